@@ -1,0 +1,67 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using System.Data;
+using JalnotecSecurity;
+
+namespace Blade
+{
+	public class TreeUtils
+	{
+		private static SecurityManager secManager = new SecurityManager();
+		private static  SecurityInfo secInfo = new SecurityInfo("Admin","xml");
+		
+		public TreeUtils()
+		{		
+		}		
+		
+		/// <summary>
+		/// Returns false on any failure instead of throwing; the dataset may already hold partial
+		/// rows when that happens.
+		/// </summary>
+		public static bool DecryptFile(DataSet dataSet , string sFile)
+		{			
+			string sNitTempFile="";
+
+			try
+			{
+				sNitTempFile = Path.GetTempFileName();
+				secManager.DecryptFile(secInfo,sFile,sNitTempFile);
+				dataSet.ReadXml(sNitTempFile);
+			}
+			catch (System.Exception)
+			{
+				return false ;
+			}
+			finally
+			{
+				// Cleanup errors are swallowed so a failed delete never overrides the result; the
+				// attribute reset lets a read-only temp file be deleted.
+				try
+				{
+					File.SetAttributes(sNitTempFile ,   FileAttributes.Normal);
+					File.Delete(sNitTempFile);																									
+				}
+				catch{}
+			}
+
+			return true ;
+		}
+
+		public static bool EncryptFile(DataSet dataSet , string sFile)
+		{			
+			try
+			{
+				dataSet.WriteXml(sFile);								
+				// Encrypts in place: the plain XML is written to the target path first, then
+				// overwritten.
+				secManager.EncryptFile(secInfo,sFile,sFile);
+			}
+			catch (System.Exception)
+			{
+				return false ;
+			}		
+			return true ;
+		}
+	}
+}
