@@ -608,7 +608,7 @@ namespace Blade
 
     #region Drag_Drop
 
-    private void ChildsListView_MouseDown ( object sender, MouseEventArgs e )
+    protected void ChildsListView_MouseDown ( object sender, MouseEventArgs e )
     {
         Point Pt = new Point(e.X, e.Y);
         // Get the Item that was clicked

@@ -21,7 +21,24 @@ namespace Blade {
 		ShowEnableAndReload,
 		ShowDisableAndReload,
 		EnableAndReload,
-		DisableAndReload
+		DisableAndReload,
+
+		// The names the tree (019), the forms engine (005) and the program (016) use.
+		RefreshNone = None, NO_CHANGE = None, REFRESH_NONE = None,
+		SHOW = Show, REFRESH_SHOW = Show, REFRESHTYPE_VISABLE = Show,
+		HIDE = Hide, REFRESH_HIDE = Hide, REFRESHTYPE_INVISABLE = Hide,
+		ENABLE = Enable, REFRESH_ENABLE = Enable, REFRESHTYPE_ENABLE = Enable,
+		DISABLE = Disable, REFRESH_DISABLE = Disable, REFRESHTYPE_DISABLE = Disable,
+		SHOW_AND_ENABLE = ShowAndEnable, REFRESH_ENABLEANDSHOW = ShowAndEnable, REFRESHTYPE_SHOW = ShowAndEnable,
+		SHOW_AND_DISABLE = ShowAndDisable, REFRESH_SHOWANDDISABLE = ShowAndDisable, REFRESHTYPE_HIDE = ShowAndDisable,
+		HIDE_AND_ENABLE = HideAndEnable, REFRESH_HIDEANDENABLE = HideAndEnable, REFRESHTYPE_INVISABLEENABLE = HideAndEnable,
+		HIDE_AND_DISABLE = HideAndDisable, REFRESH_HIDEANDDISABLE = HideAndDisable, REFRESHTYPE_INACTIVE = HideAndDisable,
+		REFRESH_RELOAD = Reload, REFRESHTYPE_RELOAD = Reload,
+		REFRESH_SHOWANDRELOAD = ShowAndReload, REFRESHTYPE_VISABLERELOAD = ShowAndReload,
+		REFRESH_SHOWANDENABLEANDRELOAD = ShowEnableAndReload, REFRESHTYPE_SHOWRELOAD = ShowEnableAndReload,
+		REFRESH_SHOWANDDISABLEANDRELOAD = ShowDisableAndReload, REFRESHTYPE_HIDERELOAD = ShowDisableAndReload,
+		REFRESH_ENABLEANDRELOAD = EnableAndReload, REFRESHTYPE_ENABLERELOAD = EnableAndReload,
+		REFRESH_DISABLEANDRELOAD = DisableAndReload, REFRESHTYPE_DISABLERELOAD = DisableAndReload
 	};
 
 	/// <summary>
@@ -33,7 +50,11 @@ namespace Blade {
 		PREV_NODE,
 		LAST_NODE,
 		PAGEUP_NODE,
-		PAGEDOWN_NODE
+		PAGEDOWN_NODE,
+
+		// The names the tree (019) and the program (016) use.
+		TOP_NODE = FIRST_NODE, TREE_NODE_POSITION_TOP = FIRST_NODE,
+		PREVIOUS_NODE = PREV_NODE, TREE_NODE_POSITION_BOTTOM = LAST_NODE
 	};
 
 	public class AppGlobals {

@@ -49,7 +49,7 @@ namespace Blade
 		#region Private Member Variables
 		private readonly string m_xmlTreeGroupName;		// Name of the tree group
 		private DataTable m_nodeinfoTable;		// data table
-		private TreeNode m_selectedNode ;		// gets set to current node
+		private System.Windows.Forms.TreeNode m_selectedNode ;		// gets set to current node
 		#endregion
 
 		#region Events
@@ -473,7 +473,7 @@ namespace Blade
 		#endregion
  
 		#region create treenodes
-		private void CreateTreeNode (TreeNode	parentNode, 
+		private void CreateTreeNode (System.Windows.Forms.TreeNode	parentNode, 
 									 string		sParentId,
 									 byte		byItemCountFromParent,
 									 int		nNodeRepeatingCount,
@@ -531,13 +531,13 @@ namespace Blade
 					sNodeUniqueId = sUniqIdStrip;
 												
 				// Create new tree node and insert it into parent node
-				TreeNode tnTreeNode;
+				System.Windows.Forms.TreeNode tnTreeNode;
 				// Nodes with neither a form nor a function use image 2 for both states; the others
 				// use images 0 and 1.
 				if (sForm.Length <= 0 && sFunctionString.Length <= 0)
-					tnTreeNode = new TreeNode (sNodeName, 2, 2);
+					tnTreeNode = new System.Windows.Forms.TreeNode (sNodeName, 2, 2);
 				else
-					tnTreeNode = new TreeNode (sNodeName, 0, 1);
+					tnTreeNode = new System.Windows.Forms.TreeNode (sNodeName, 0, 1);
 				
 				byte		byItemNoFromParent = byItemCountFromParent;	
 					
@@ -800,7 +800,7 @@ namespace Blade
 		#endregion
 		
 		#region GetNodeInsertionPosition
-		private byte GetNodeInsertionPosition (TreeNode tnInsertedNode, TreeNode tnParentNode, byte byItemNoFromParent)
+		private byte GetNodeInsertionPosition (System.Windows.Forms.TreeNode tnInsertedNode, System.Windows.Forms.TreeNode tnParentNode, byte byItemNoFromParent)
 		{
 			if (tnInsertedNode == null || tnParentNode == null)		// should not occur..sometimes does occur when xml file is wrong
 				return byItemNoFromParent;
@@ -813,7 +813,7 @@ namespace Blade
 			{
 				TreeNodeCollection childNodeCol = tnParentNode.Nodes;
 
-				foreach (TreeNode curNode in childNodeCol)
+				foreach (System.Windows.Forms.TreeNode curNode in childNodeCol)
 				{
 					DataRow curNodeInfo = (DataRow) curNode.Tag;
 					
@@ -840,7 +840,7 @@ namespace Blade
 		 
 		#region AddNodeInDataTable
 		//	AddNodeInDataTable
-		private bool AddNodeInDataTable (TreeNode tnTreeNode,
+		private bool AddNodeInDataTable (System.Windows.Forms.TreeNode tnTreeNode,
 										string	 sUniqueId,
 										string   sNodeId,
 										string   sParentId, 
@@ -919,7 +919,7 @@ namespace Blade
 		#endregion
 
 		#region IsEnabledNode
-		private bool IsEnabledNode (TreeNode treeNode)
+		private bool IsEnabledNode (System.Windows.Forms.TreeNode treeNode)
 		{
 			DataRow	drTempChild = (DataRow) treeNode.Tag;
 
@@ -933,7 +933,7 @@ namespace Blade
 		#endregion
 
 		#region IsValidNode
-		private bool IsValidNode (TreeNode treeNode)
+		private bool IsValidNode (System.Windows.Forms.TreeNode treeNode)
 		{
 			DataRow	drTempChild = (DataRow) treeNode.Tag;
 			string	sForm		= drTempChild[constColNameForm].ToString();
@@ -1081,7 +1081,7 @@ namespace Blade
 		{
 			try
 			{
-				TreeNode	parentNode	= null;
+				System.Windows.Forms.TreeNode	parentNode	= null;
 				// Top-level nodes have ParentId "00" and are inserted straight into Nodes.
 				if (!drNodeInfo[constColNameParentId].Equals (constRootItemId))
 				{	
@@ -1095,7 +1095,7 @@ namespace Blade
 					if (drArrRow[0][constColNameShow].Equals("false")) 				// If parent node is hidden no need to show this node
 						return;
 				
-					parentNode	= (TreeNode) drArrRow[0][constColNameTreeNode];			// Parent node will receive new children
+					parentNode	= (System.Windows.Forms.TreeNode) drArrRow[0][constColNameTreeNode];			// Parent node will receive new children
 				}
 				
 				string		sParentId		= drNodeInfo[constColNameParentId].ToString();
@@ -1153,7 +1153,7 @@ namespace Blade
 
 			if (!drNodeInfo.IsNull(constColNameTreeNode))
 			{
-				TreeNode treeNode = (TreeNode) drNodeInfo[constColNameTreeNode];
+				System.Windows.Forms.TreeNode treeNode = (System.Windows.Forms.TreeNode) drNodeInfo[constColNameTreeNode];
 		
 				if (!treeNode.Equals(System.DBNull.Value))
 				{
@@ -1242,12 +1242,12 @@ namespace Blade
 			if (m_selectedNode == null)
 				return;
 			
-			TreeNode	nodeToGo	= null;  
+			System.Windows.Forms.TreeNode	nodeToGo	= null;  
 			
 			switch (eNodeNavigation)
 			{
 				case TreeNavigation.TOP_NODE		:
-					for (TreeNode node = Nodes[0]; node != null; node = node.NextVisibleNode)
+					for (System.Windows.Forms.TreeNode node = Nodes[0]; node != null; node = node.NextVisibleNode)
 					{
 						if (IsEnabledNode (node))
 						{
@@ -1259,13 +1259,13 @@ namespace Blade
 				
 				// Keeps overwriting, so the last enabled visible node below the current one wins.
 				case TreeNavigation.LAST_NODE		:	
-					for (TreeNode node = m_selectedNode.NextVisibleNode; node != null; node = node.NextVisibleNode)
+					for (System.Windows.Forms.TreeNode node = m_selectedNode.NextVisibleNode; node != null; node = node.NextVisibleNode)
 						if (IsEnabledNode (node))
 							nodeToGo = node;
 					break;
 				
 				case TreeNavigation.NEXT_NODE		:
-					for (TreeNode node = m_selectedNode.NextVisibleNode; node != null; node = node.NextVisibleNode)
+					for (System.Windows.Forms.TreeNode node = m_selectedNode.NextVisibleNode; node != null; node = node.NextVisibleNode)
 					{
 						if (IsEnabledNode (node))
 						{
@@ -1276,7 +1276,7 @@ namespace Blade
 					break;
 				
 				case TreeNavigation.PREVIOUS_NODE	:	
-					for (TreeNode node = m_selectedNode.PrevVisibleNode; node != null; node = node.PrevVisibleNode)
+					for (System.Windows.Forms.TreeNode node = m_selectedNode.PrevVisibleNode; node != null; node = node.PrevVisibleNode)
 					{
 						if (IsEnabledNode (node))
 						{
@@ -1298,8 +1298,8 @@ namespace Blade
 				//	order. Once the node is found , !! return !!.
 				
 				case TreeNavigation.PAGEUP_NODE		:	
-					TreeNode	tempNode		= TopNode;
-					TreeNode	tempSelectNode	= m_selectedNode;
+					System.Windows.Forms.TreeNode	tempNode		= TopNode;
+					System.Windows.Forms.TreeNode	tempSelectNode	= m_selectedNode;
 					int			tempInt;
 					
 					// Steps up from the top node by as many rows as fit above the current one,
@@ -1330,7 +1330,7 @@ namespace Blade
 					break;
 				
 				case TreeNavigation.PAGEDOWN_NODE	:
-					TreeNode	pageNode		= m_selectedNode;
+					System.Windows.Forms.TreeNode	pageNode		= m_selectedNode;
 					int			nodeCount;
 
 					// Walks down VisibleCount - 1 nodes, i.e. one page, or stops at the last

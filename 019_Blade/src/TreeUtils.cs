@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Data;
-using JalnotecSecurity;
+using InsiteSecurity;
 
 namespace Blade
 {
