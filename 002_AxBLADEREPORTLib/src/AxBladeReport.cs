@@ -27,6 +27,11 @@ namespace AxBLADEREPORTLib
             // Lets the host show the control's about box by routing it to AboutBox, which calls
             // into the control.
             SetAboutBoxDelegate(new AxHost.AboutBoxDelegate(AboutBox));
+            if (Blade.ActiveXStandIn.OnMono)
+            {
+                this.ocx = (BLADEREPORTLib._DBladeReport)Blade.ActiveXStandIn.Create(GetType());
+                CreateSink();
+            }
         }
         
         /// <summary>
@@ -185,7 +190,10 @@ namespace AxBLADEREPORTLib
                 this.eventMulticaster = new AxBladeReportEventMulticaster(this);
                 // Must come after AttachInterfaces has set ocx, because the connection point is
                 // looked up on that object.
-                this.cookie = new AxHost.ConnectionPointCookie(this.ocx, this.eventMulticaster, typeof(BLADEREPORTLib._DBladeReportEvents));
+                if (Blade.ActiveXStandIn.OnMono)
+                    ((Blade.ActiveXStandIn.IEventSource)this.ocx).Advise(this.eventMulticaster);
+                else
+                    this.cookie = new AxHost.ConnectionPointCookie(this.ocx, this.eventMulticaster, typeof(BLADEREPORTLib._DBladeReportEvents));
             }
             catch (System.Exception )
             {
@@ -208,7 +216,25 @@ namespace AxBLADEREPORTLib
         }
         
         /// <summary>
-        /// Runs once the control is created and is the only place ocx is set. If the cast fails,
+        /// On Mono there is no COM: the control has no window of its own.
+        /// </summary>
+        protected override void CreateHandle()
+        {
+            if (!Blade.ActiveXStandIn.OnMono) base.CreateHandle();
+        }
+
+        protected override void SetVisibleCore(bool value)
+        {
+            if (!Blade.ActiveXStandIn.OnMono) base.SetVisibleCore(value);
+        }
+
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            if (!Blade.ActiveXStandIn.OnMono) base.OnHandleCreated(e);
+        }
+
+        /// <summary>
+        /// Runs once the control is created and is the only place ocx is set off Mono. If the cast fails,
         /// ocx stays null and every member below throws InvalidActiveXStateException.
         /// </summary>
         protected override void AttachInterfaces()

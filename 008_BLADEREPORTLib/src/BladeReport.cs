@@ -16,6 +16,36 @@ namespace BLADEREPORTLib {
   [TypeLibType((short)38)]
   [ComSourceInterfaces("BLADEREPORTLib._DBladeReportEvents\0\0")]
   public class BladeReportClass : _DBladeReport, BladeReport, _DBladeReportEvents_Event {
+    [DispId(1)]
+    public virtual extern string PrinterName {
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      [return: MarshalAs(UnmanagedType.BStr)]
+      get;
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      [param: MarshalAs(UnmanagedType.BStr)]
+      set;
+    }
+    [DispId(2)]
+    public virtual extern bool PrintToFile {
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      get;
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      set;
+    }
+    [DispId(3)]
+    public virtual extern bool ManualDuplex {
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      get;
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      set;
+    }
+    [DispId(4)]
+    public virtual extern bool IncludeSDPair {
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      get;
+      [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+      set;
+    }
     [DispId(-552)]
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
     public virtual extern void AboutBox();
@@ -51,6 +81,23 @@ namespace BLADEREPORTLib {
   [TypeLibType((short)0x1010)]
   [InterfaceType((short)2)]
   public interface _DBladeReport {
+    [DispId(1)]
+    string PrinterName {
+      [return: MarshalAs(UnmanagedType.BStr)]
+      get;
+      [param: MarshalAs(UnmanagedType.BStr)]
+      set;
+    }
+
+    [DispId(2)]
+    bool PrintToFile { get; set; }
+
+    [DispId(3)]
+    bool ManualDuplex { get; set; }
+
+    [DispId(4)]
+    bool IncludeSDPair { get; set; }
+
     /// <summary>
     /// -552 is the standard dispatch id for an AboutBox method.
     /// </summary>

@@ -7,6 +7,10 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
+using Terminal130 = Blade.IND130;
+using Terminal310 = Blade.TerminalDataManager;
+using Terminal560 = Blade.InSiteTerminal;
+using Terminal780 = Blade.TableValueStore;
 
 #endregion
 

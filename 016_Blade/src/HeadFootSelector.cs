@@ -5,7 +5,6 @@ namespace Blade {
     using System.Data;
     using System.IO;
     using System.Windows.Forms;
-    using Insite.Globals;
 
     /// <summary>
     /// Summary description for HeadFootSelector.

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.OleDb;
-using BladeMsgTranslator;
 
 
 namespace Blade
