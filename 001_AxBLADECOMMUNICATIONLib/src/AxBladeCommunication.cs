@@ -7,6 +7,7 @@ using System.Windows.Forms.Design;
 using System.Windows.Forms.Layout;
 
 using BLADECOMMUNICATIONLib;
+using Blade;
 
 namespace AxBLADECOMMUNICATIONLib
 {
@@ -35,6 +36,31 @@ namespace AxBLADECOMMUNICATIONLib
 		{
 			// Routes the designer's About command to AboutBox, which throws while ocx is null.
 			base.SetAboutBoxDelegate(new AxHost.AboutBoxDelegate(AboutBox));
+			// No COM on Mono: the control is the stand-in from Stubs.dll.
+			if (ActiveXStandIn.OnMono)
+			{
+				this.ocx = (BLADECOMMUNICATIONLib._DBladeCommunication)ActiveXStandIn.Create(GetType());
+				CreateSink();
+			}
+		}
+
+		// On Mono AxHost cannot create a window for the control; these run only on Windows.
+		protected override void CreateHandle()
+		{
+			if (!ActiveXStandIn.OnMono)
+				base.CreateHandle();
+		}
+
+		protected override void SetVisibleCore(bool value)
+		{
+			if (!ActiveXStandIn.OnMono)
+				base.SetVisibleCore(value);
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			if (!ActiveXStandIn.OnMono)
+				base.OnHandleCreated(e);
 		}
 	
 		/// <summary>
@@ -364,6 +390,11 @@ namespace AxBLADECOMMUNICATIONLib
 			try
 			{
 				this.eventMulticaster = new AxBladeCommunicationEventMulticaster(this);
+				if (ActiveXStandIn.OnMono)
+				{
+					((ActiveXStandIn.IEventSource)this.ocx).Advise(this.eventMulticaster);
+					return;
+				}
 				// The cookie hooks the multicaster created above to the control's
 				// _DBladeCommunicationEvents connection point. Without it neither event is ever
 				// raised.

@@ -5,11 +5,9 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 namespace BLADECOMMUNICATIONLib
 {
-    [TypeLibType(TypeLibTypeFlags.FHidden)]
     [ComVisible(false)]
     public delegate void _DBladeCommunicationEvents_OnCommEventHandler();
     [ComVisible(false)]
-    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public delegate void _DBladeCommunicationEvents_CommErrorEventHandler(int nErrorCode);
     /// <summary>
     /// Events are matched by DispId, 1 for OnComm and 2 for CommError. Changing either ID stops

@@ -127,6 +127,19 @@ namespace BLADECOMMUNICATIONLib
 			}
 		}
 
+		// The interface's events, through the add_/remove_ methods above.
+		event _DBladeCommunicationEvents_CommErrorEventHandler _DBladeCommunicationEvents_Event.CommError
+		{
+			add { add_CommError(value); }
+			remove { remove_CommError(value); }
+		}
+
+		event _DBladeCommunicationEvents_OnCommEventHandler _DBladeCommunicationEvents_Event.OnComm
+		{
+			add { add_OnComm(value); }
+			remove { remove_OnComm(value); }
+		}
+
 		public _DBladeCommunicationEvents_EventProvider(object ContainerObject)
 		{
 			m_ConnectionPointContainer = (UCOMIConnectionPointContainer)ContainerObject;
