@@ -21,8 +21,9 @@ namespace AxBLADECOMMUNICATIONLib
 	public class AxBladeCommunication : AxHost
 	{
 		/// <summary>
-		/// Null until AttachInterfaces succeeds. Every member below checks it first and throws
-		/// InvalidActiveXStateException rather than a null reference.
+		/// Null until AttachInterfaces succeeds (on Mono the constructor sets the stand-in). Every
+		/// member below checks it first and throws InvalidActiveXStateException rather than a null
+		/// reference.
 		/// </summary>
 		private BLADECOMMUNICATIONLib._DBladeCommunication ocx;
 		private AxBladeCommunicationEventMulticaster eventMulticaster;
