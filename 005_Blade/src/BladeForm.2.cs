@@ -326,9 +326,9 @@ namespace Blade
 
 				// The on-load handler runs after every control is created but before local
 				// variables and the list data are pushed into the controls.
-				if(this.j != null)
+				if(this.OnFormsEvent != null)
 				{
-					this.j(m_OnLoadArgs);
+					this.OnFormsEvent(m_OnLoadArgs);
 				}
 				
 				UpdateLocalVariablesToControls();
@@ -430,8 +430,8 @@ namespace Blade
 		}
 
 		/// <summary>
-		/// Returns false and keeps the controls when validation fails, no handler ac is set, or ac
-		/// rejects the form id; the unload handler has already run by the time ac is called.
+		/// Returns false and keeps the controls when validation fails, no OnUnloadForm handler is set, or it
+		/// rejects the form id; the unload handler has already run by the time OnUnloadForm is called.
 		/// </summary>
 		public bool UnLoadForm(bool bShowMsg)
 		{
@@ -441,14 +441,14 @@ namespace Blade
 			if(!ValidateControls(bShowMsg))
 				return false;
 
-			if(this.j != null && !m_bIsRestricted)
+			if(this.OnFormsEvent != null && !m_bIsRestricted)
 			{
-				this.j(this.m_OnUnLoadArgs);
+				this.OnFormsEvent(this.m_OnUnLoadArgs);
 			}
 
-			if(this.ac == null)
+			if(this.OnUnloadForm == null)
 				return false;
-			bool bRet = this.ac(m_sFormId);
+			bool bRet = this.OnUnloadForm(m_sFormId);
 			if(!bRet)
 				return false;
 			
@@ -456,8 +456,8 @@ namespace Blade
 			// list control first in the definition.
 			if(!m_bIsEditMode && m_bIsTableMode && IsTableMode())
 			{
-				if (this.i != null && !m_bIsRestricted)
-					this.i(((BladeListCtrl)m_FormControls[0]).ControlId);
+				if (this.UpdateTable != null && !m_bIsRestricted)
+					this.UpdateTable(((BladeListCtrl)m_FormControls[0]).ControlId);
 
 				m_bIsTableMode = false;
 				m_bIsEditMode = false;

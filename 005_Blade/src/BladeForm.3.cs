@@ -200,7 +200,7 @@ namespace Blade
                             string sCondition = strLength;
                             if (sCondition.Length > 0)
                             {
-                                if (!ab(sCondition)) continue;
+                                if (!CheckVariableCondition(sCondition)) continue;
                             }
                         }
                         catch (Exception ex)

@@ -2,10 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using DalUtility;
 
-using Disaster;
-using Disaster.Common;
 
 namespace Blade
 {

@@ -846,9 +846,9 @@ namespace Blade
 		/// <returns>Output message</returns>
 		public string GetMultilingualText(int nMsgId)
 		{
-			if(h != null)
+			if(GetNodeName != null)
 			{
-				return h(nMsgId);							
+				return GetNodeName(nMsgId);							
 			}
 
 			// With no text provider, every message id resolves to an empty string.
@@ -875,8 +875,8 @@ namespace Blade
 		/// </summary>
 		private void OnFormEvent(object sender, FormEventArgs FormsEvent)
 		{
-			if(j != null)
-				j(FormsEvent);
+			if(OnFormsEvent != null)
+				OnFormsEvent(FormsEvent);
 		}
 
 		/// <summary>
@@ -894,8 +894,8 @@ namespace Blade
 					if((localVariables != null) && (String.Compare(ControlsEvent.ControlId, localVariables.ID, true)== 0))
 					{
 						// LocalVariables
-						if(l != null)
-							l(ControlsEvent);
+						if(OnLocalEvent != null)
+							OnLocalEvent(ControlsEvent);
 
 						return;
 					}
@@ -903,8 +903,8 @@ namespace Blade
 			} // if(m_LocalVariables != null)
 
 			// Control Events
-			if(k != null)
-				k(ControlsEvent);
+			if(OnControlsEvent != null)
+				OnControlsEvent(ControlsEvent);
 		}
 
 		/// <summary>
@@ -914,7 +914,7 @@ namespace Blade
 		{
 			try
 			{
-				if(m != null)
+				if(OnButtonEvent != null)
 				{
 					string sFunction = btnEventArgs.FuncName;
 					// Arguments are substituted when the button is clicked, so they carry the
@@ -922,7 +922,7 @@ namespace Blade
 					ReplaceFunctionParameters(ref sFunction);
 
 					ButtonEventArgs NewButtonsEvent = new ButtonEventArgs(btnEventArgs.FormName, sFunction, btnEventArgs.CallOrder, btnEventArgs.ReadVariables, btnEventArgs.WriteVariables);
-					m(NewButtonsEvent);
+					OnButtonEvent(NewButtonsEvent);
 				}
 			}
 			catch(Exception eX)

@@ -4,8 +4,6 @@
 using System;
 using System.Windows.Forms;
 using Blade; 
-using InSite.Globals;
-using InSite.Security;
 using System.Resources;
 
 namespace Blade
@@ -171,7 +169,7 @@ namespace Blade
 							// defaults above.
 							if(sCondition.Length > 0 || sAction.Length > 0)
 							{
-								retCode = this.p (sCondition, sAction);
+								retCode = this.GetControlRefresh (sCondition, sAction);
 								switch(retCode)
 								{
 									
@@ -367,7 +365,7 @@ namespace Blade
 		}
 
         /// <summary>
-        /// This method does nothing unless both this.s and this.t are set. It also does nothing for
+        /// This method does nothing unless both GetAllValues and GetValue are set. It also does nothing for
         /// types with no case here. Errors are written to the console and never rethrown.
         /// </summary>
         private void ReloadControl( Control ctrlTemp, string sSharedVar )
@@ -375,7 +373,7 @@ namespace Blade
             string sType;
             try
             {
-                if ( this.s == null || this.t == null )
+                if ( this.GetAllValues == null || this.GetValue == null )
                 {
                     return;
                 }
@@ -384,12 +382,12 @@ namespace Blade
                 {
                     case "Blade.BladeLabel":
                     {
-                        this.SetValue( sSharedVar, this.t( sSharedVar ) );
+                        this.SetValue( sSharedVar, this.GetValue( sSharedVar ) );
                         return;
                     }
                     case "Blade.BladeStaticLabel":
                     {
-                        this.SetValue( sSharedVar, this.t( sSharedVar ) );
+                        this.SetValue( sSharedVar, this.GetValue( sSharedVar ) );
                         return;
                     }
                     case "Blade.BladeComboBox":
@@ -397,8 +395,8 @@ namespace Blade
                         // The items must be loaded before the selection is set, because
                         // SetSelectedValue looks the value up among the loaded items. Firing the
                         // combo event afterwards lets handlers see the reloaded selection.
-                        this.SetComboValues( sSharedVar, this.s( sSharedVar ) );
-                        ( ( BladeComboBox )ctrlTemp ).SetSelectedValue( this.t( sSharedVar ) );
+                        this.SetComboValues( sSharedVar, this.GetAllValues( sSharedVar ) );
+                        ( ( BladeComboBox )ctrlTemp ).SetSelectedValue( this.GetValue( sSharedVar ) );
                         ( ( BladeComboBox )ctrlTemp ).FireComboEvent();
                         return;
                     }
@@ -409,7 +407,7 @@ namespace Blade
                         // empty name, the current unit is kept.
                         if ( bWeightTemp.UnitSharedVariable.Length > 0 )
                         {
-                            bWeightTemp.Unit = this.u( bWeightTemp.UnitSharedVariable, false );
+                            bWeightTemp.Unit = this.GetDisplayValue( bWeightTemp.UnitSharedVariable, false );
                             return;
                         }
                         return;
@@ -693,25 +691,25 @@ namespace Blade
 											// value and unit are applied.
 											if (bWeightCtrl.WeightCombo)
 											{
-												bWeightCtrl.LoadUnits(this.s( bWeightCtrl.UnitSharedVariable) );
+												bWeightCtrl.LoadUnits(this.GetAllValues( bWeightCtrl.UnitSharedVariable) );
 											}
 											bWeightCtrl.Text = sValue;
 											// The unit is not refreshed when the trimmed value
 											// contains an inner space, for example "12.5 kg", or
 											// when no unit variable is configured. A plain "12.5"
-											// with a unit variable takes its unit from this.u.
+											// with a unit variable takes its unit from GetDisplayValue.
 											if ((sValue.Trim().IndexOf(" ") != -1) || bWeightCtrl.UnitSharedVariable.Length <= 0)
 											{
 												continue;
 											}
 											if (!bWeightCtrl.WeightCombo)
 											{
-												bWeightCtrl.Unit = this.u( bWeightCtrl.UnitSharedVariable, false);
+												bWeightCtrl.Unit = this.GetDisplayValue( bWeightCtrl.UnitSharedVariable, false);
 												continue;
 											}
 											else
 											{
-												bWeightCtrl.Unit = this.u( bWeightCtrl.UnitSharedVariable, false );
+												bWeightCtrl.Unit = this.GetDisplayValue( bWeightCtrl.UnitSharedVariable, false );
 												continue;
 											}
 										}

@@ -11,7 +11,6 @@ using System.Drawing.Drawing2D;
 using System.Collections;
 using System.Collections.Specialized;
 using Blade;
-using ControlGlobals;
 
 namespace Blade
 {
@@ -53,10 +52,10 @@ namespace Blade
                     BladeSoftKey bladeSoftKey = bladeSoftKeyBox.GetSoftKey(i);
                     // A soft key whose value trims to "0" keeps the text it already shows; any
                     // other value is read again and set untrimmed.
-                    string sSoftKeyValue = t(bladeSoftKey.ControlId);
+                    string sSoftKeyValue = GetValue(bladeSoftKey.ControlId);
                     sSoftKeyValue = sSoftKeyValue.Trim();
                     if (sSoftKeyValue != "0")
-                        bladeSoftKey.SetSoftKeyValue(t(bladeSoftKey.ControlId));
+                        bladeSoftKey.SetSoftKeyValue(GetValue(bladeSoftKey.ControlId));
                 }
 
             }
@@ -264,8 +263,8 @@ namespace Blade
         {
             try
             {
-                if (q != null)
-                    return q(sSharedVar, nFrom, nCount);
+                if (GetRangeValue != null)
+                    return GetRangeValue(sSharedVar, nFrom, nCount);
             }
 
             catch(Exception e)
@@ -278,8 +277,8 @@ namespace Blade
         {
             try
             {
-                if (r != null)
-                    return r(sSharedVar, nFrom, nCount);
+                if (GetEnumRangeValue != null)
+                    return GetEnumRangeValue(sSharedVar, nFrom, nCount);
             }
 
             catch(Exception e)
@@ -557,9 +556,9 @@ namespace Blade
                 mEventArgs.FormName = sForm;
 
                 // Send Data back to service and form with OnFormEvent
-                if (null != m && null != mEventArgs)
+                if (null != OnButtonEvent && null != mEventArgs)
                 {
-                    m(mEventArgs);
+                    OnButtonEvent(mEventArgs);
                 }
 
             }
@@ -791,18 +790,18 @@ namespace Blade
 		}
         public void SendDataToDevWithoutFrame(string sMsg)
         {
-            if (z != null)
-                z(sMsg);
+            if (SendDataToDeviceWithoutFrame != null)
+                SendDataToDeviceWithoutFrame(sMsg);
         }
         public void DisplayFormMessage(int nMsg, int nOption)
         {
-            if (v != null)
-                v(nMsg, nOption);
+            if (DisplayMessage != null)
+                DisplayMessage(nMsg, nOption);
         }
         public void DisplayFormStatusMessage(int nMsgId)
         {
-            if (w != null)
-                w(nMsgId);
+            if (DisplayStatusMessage != null)
+                DisplayStatusMessage(nMsgId);
         }
         public void FocusEditControl()
         {
@@ -1044,8 +1043,8 @@ namespace Blade
                 if (!bEnable)
                     return true;
 
-                if (aa != null)
-                    return aa (vldEventArgs);
+                if (ControlValidating != null)
+                    return ControlValidating (vldEventArgs);
             }
 
 
@@ -1054,7 +1053,7 @@ namespace Blade
                 System.Console.WriteLine("BladeForm  OnControlValidate" + e.Message);
             }
 
-           // Validation passes when aa is not set or throws.
+           // Validation passes when ControlValidating is not set or throws.
            return true;
         }
         public void AddNewRecord()

@@ -254,7 +254,7 @@ namespace Blade {
     private bool bladeSoftKeyBox_OnCheckPacCondition(
       object sender, string sPac)
     {
-      return n(sPac);
+      return OnPacLoadCompleted(sPac);
     }
     #endregion
 
@@ -264,9 +264,9 @@ namespace Blade {
     ///</summary>
     private void bladeWeightDis_OnWeightTimeOutEvent(object sender)
     {
-      if(o != null)
+      if(OnCommTimeOutEvent != null)
       {
-        o();
+        OnCommTimeOutEvent();
       }
     }
     #endregion

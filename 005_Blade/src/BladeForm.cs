@@ -15,68 +15,6 @@ namespace Blade {
 	/// </summary>
     public partial class BladeForm {
 
-		//--------------Delegates Server/Client---------------------------------
-
-		#region Delegates Server/Client
-
-		// all delegate definitions (server/client)
-		public delegate void GetNodeNameHandler(object sender,
-			GetNodeNameEventArgs gne_args);
-
-		public delegate void UpdateTableHandler(object sender,
-			EventArgs al_args);
-
-		public delegate void FormEventsHandler(object sender,
-			BladeFormEventArgs ea_args);
-
-		public delegate void ControlEventsHandler(object sender,
-			ControlEventArgs cea_args);
-
-		public delegate void ButtonEventsHandler(object sender,
-			ButtonEventArgs bea_args);
-
-		public delegate void LocalEventsHandler(object sender,
-			LocalEventArgs lea_args);
-
-		public delegate void PacLoadedHandler(object sender,
-			PacLoadedEventArgs ple_args);
-
-		public delegate void CommTimeOutEvent(object sender, CommTimeoutEventArgs e);
-
-		public delegate bool ControlRefreshHandler(object sender,
-			ControlRefreshEventArgs cre_args);
-
-		public delegate bool GetRangeValueHandler(object sender,
-			RangeEventArgs re_args);
-
-		public delegate void GetAllValuesHandler(object sender,
-			AllValuesEventArgs ave_args);
-
-		public delegate bool GetValueHandler(object sender,
-			ValueEventArgs ve_args);
-
-		public delegate void GetDisplayValueHandler(object sender,
-			DisplayValueEventArgs dve_args);
-
-		public delegate void DisplayMessageHandler(object sender,
-			DisplayMessageEventArgs dme_args);
-
-		public delegate void DisplayStatusMessageHandler(object sender,
-			DisplayMessageEventArgs dme_args);
-
-		//this is for Server ONLY client ignores this event
-		public delegate int SendDataToDeviceHandlerWithoutFrame(object sender,
-			SendDataToDeviceEventArgsWithoutFrame sdde_args);
-
-		public delegate int ValidateEvent(object sender,VariableEventArgs vea );
-	
-		public delegate bool CheckVariableConditionHandler(object sender,
-			string sCondition);
-
-		public delegate void UnloadFormHandler(object sender, EventArgs e);
-
-		#endregion
-
 		#region Constants
 
 		//form control type

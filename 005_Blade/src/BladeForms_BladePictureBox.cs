@@ -569,6 +569,23 @@ namespace Blade
 
 		#region draganddrop
 
+		/// <summary>
+		/// Pressing on a source key records its key row and a drag box around the point; the drag
+		/// starts when the mouse leaves the box. No drag starts while operations are disabled.
+		/// </summary>
+		private void m_ListView_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			ListViewItem item = m_ListView.GetItemAt(e.X, e.Y);
+			if(item == null || m_bDisableOperations)
+			{
+				dragBoxFromMouseDown = Rectangle.Empty;
+				return;
+			}
+			indexOfItemUnderMouseToDrag = item.ImageIndex;
+			Size dragSize = SystemInformation.DragSize;
+			dragBoxFromMouseDown = new Rectangle(new Point(e.X - (dragSize.Width / 2), e.Y - (dragSize.Height / 2)), dragSize);
+		}
+
 		private void m_ListView_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			// Resets the rectable for every mouse down

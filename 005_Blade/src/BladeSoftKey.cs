@@ -87,7 +87,7 @@ namespace Blade
 			// or its assignment would be pushed off the end.
 			if(!m_BladeSoftKeyBox.CanBeDeleted(SoftKeyBox.BladeSoftKeys[SoftKeyBox.SoftKeyCount-1]))
 			{
-				SoftKeyBox.ParentForm.DisplayFormMessage(1959, (int)BladeForm.DisplayMessageType.WARNING);
+				SoftKeyBox.ParentForm.DisplayFormMessage(1959, BladeForm.MESSAGEBOX_EXCLAMATION);
 				return;
 			}
 			// Clearing the copy buffer here keeps Paste from offering a key that the insert has
@@ -107,7 +107,7 @@ namespace Blade
 		{
 			if(!m_BladeSoftKeyBox.CanBeDeleted(this))
 			{
-				SoftKeyBox.ParentForm.DisplayFormMessage(1958, (int)BladeForm.DisplayMessageType.WARNING);
+				SoftKeyBox.ParentForm.DisplayFormMessage(1958, BladeForm.MESSAGEBOX_EXCLAMATION);
 				return;
 			}
 			SoftKeyBox.BufferSoftKey = null;

@@ -144,7 +144,7 @@ namespace Blade
 						{
 							// Needs SetParentForm to have been called when validation fails while
 							// focused.
-							m_bParentForm.DisplayFormMessage(1940, (int)BladeForm.DisplayMessageType.ERROR);
+							m_bParentForm.DisplayFormMessage(1940, BladeForm.MESSAGEBOX_ERROR);
 						}
 						return;
 					}
@@ -427,7 +427,7 @@ namespace Blade
 			{
 				if( this.Focused )
 				{
-					m_bParentForm.DisplayFormMessage(1940, (int)BladeForm.DisplayMessageType.ERROR);
+					m_bParentForm.DisplayFormMessage(1940, BladeForm.MESSAGEBOX_ERROR);
 
 				}
 				// Cancelling keeps focus in the box until the value passes validation.

@@ -1,7 +1,4 @@
 using System;
-using Insite.Data;
-using Insite.Cab.Globals;
-using Insite.Cab.Containers;
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -1,8 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Insite.Data;
-using Insite.Cab.Globals;
-using Insite.Cab.Containers;
 
 namespace Blade
 {

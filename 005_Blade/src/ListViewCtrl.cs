@@ -541,7 +541,7 @@ namespace Blade
 				return;
 			if(IsSelectedLastEntry())
 			{
-				m_bParentForm.DisplayFormMessage(1938, FORMS_MSG_TYPE.INFORMATION);
+				m_bParentForm.DisplayFormMessage(1938, BladeForm.MESSAGEBOX_INFORMATION);
 				return; //do nothing
 			}
 			// MenuEvents[0] is the double-click action and MenuEvents[1] is the Delete key action;
@@ -642,7 +642,7 @@ namespace Blade
 					return;
 				if(IsSelectedLastEntry())
 				{
-			     	m_bParentForm.DisplayFormMessage(1938, FORMS_MSG_TYPE.INFORMATION);
+			     	m_bParentForm.DisplayFormMessage(1938, BladeForm.MESSAGEBOX_INFORMATION);
 					return; //do nothing
 				}
 				ButtonEventArgs btnEventArgs = MenuEvents[1];

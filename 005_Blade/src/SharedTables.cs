@@ -1,12 +1,12 @@
 using System.Collections;
 
-internal class SharedTables
+internal class Generic
 {
 	/// <summary>
 	/// These static tables start as null and are shared by everything in the assembly.
 	/// </summary>
-	internal static Hashtable Table1;
-	internal static Hashtable Table2;
+	internal static Hashtable BladeGenericTypeConverter;
+	internal static Hashtable BladeResizeGenericTypeConverter;
 	internal static Hashtable Table3;
 	internal static Hashtable Table4;
 	internal static Hashtable Table5;
