@@ -334,14 +334,14 @@ namespace Blade
 						// 0 - Normal
 						// 1 - Overload
 						// 2 - Underload
-						this.SetInvalidWeight(2);
+						this.SetInvalidWeight(1);
 					}
 					else if (bInValid == true)
 					{
 						// 0 - Normal
 						// 1 - Overload
 						// 2 - Underload
-						this.SetInvalidWeight(1);
+						this.SetInvalidWeight(2);
 					}
 					else
 					{

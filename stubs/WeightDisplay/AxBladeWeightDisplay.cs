@@ -46,7 +46,7 @@ namespace AxBLADEWEIGHTDISPLAYLib
 
 		public void BeginInit() { m_bInitializing = true; }
 
-		public void EndInit() { m_bInitializing = false; Invalidate(); }
+		public void EndInit() { m_bInitializing = false; Redraw(); }
 
 		/// <summary>
 		/// A new weight replaces the over/underload display.
@@ -54,43 +54,43 @@ namespace AxBLADEWEIGHTDISPLAYLib
 		public string NetWeight
 		{
 			get { return m_sNetWeight; }
-			set { m_sNetWeight = value; m_nInvalidWeight = 0; Invalidate(); }
+			set { m_sNetWeight = value; m_nInvalidWeight = 0; Redraw(); }
 		}
 
 		public string TareWeight
 		{
 			get { return m_sTareWeight; }
-			set { m_sTareWeight = value; Invalidate(); }
+			set { m_sTareWeight = value; Redraw(); }
 		}
 
 		public string Unit
 		{
 			get { return m_sUnit; }
-			set { m_sUnit = value; Invalidate(); }
+			set { m_sUnit = value; Redraw(); }
 		}
 
 		public string ScaleName
 		{
 			get { return m_sScaleName; }
-			set { m_sScaleName = value; Invalidate(); }
+			set { m_sScaleName = value; Redraw(); }
 		}
 
 		public bool ShowNet
 		{
 			get { return m_bShowNet; }
-			set { m_bShowNet = value; Invalidate(); }
+			set { m_bShowNet = value; Redraw(); }
 		}
 
 		public bool ShowStable
 		{
 			get { return m_bShowStable; }
-			set { m_bShowStable = value; Invalidate(); }
+			set { m_bShowStable = value; Redraw(); }
 		}
 
 		public bool ShowTareWindow
 		{
 			get { return m_bShowTareWindow; }
-			set { m_bShowTareWindow = value; Invalidate(); }
+			set { m_bShowTareWindow = value; Redraw(); }
 		}
 
 		/// <summary>
@@ -99,13 +99,13 @@ namespace AxBLADEWEIGHTDISPLAYLib
 		public short Keys
 		{
 			get { return (short)m_sKeyText.Length; }
-			set { Array.Resize(ref m_sKeyText, value); Invalidate(); }
+			set { Array.Resize(ref m_sKeyText, value); Redraw(); }
 		}
 
 		public void SetKeyText(short index, string text)
 		{
 			m_sKeyText[index] = text;
-			Invalidate();
+			Redraw();
 		}
 
 		/// <summary>
@@ -114,12 +114,23 @@ namespace AxBLADEWEIGHTDISPLAYLib
 		public void SetInvalidWeight(int code)
 		{
 			m_nInvalidWeight = code;
-			Invalidate();
+			Redraw();
 		}
 
 		public int InvalidWeight
 		{
 			get { return m_nInvalidWeight; }
+		}
+
+		/// <summary>
+		/// The owner's weight timer sets the weight state from a pool thread.
+		/// </summary>
+		private void Redraw()
+		{
+			if (InvokeRequired)
+				BeginInvoke(new MethodInvoker(Invalidate));
+			else
+				Invalidate();
 		}
 
 		private Rectangle KeyRect(int index)
