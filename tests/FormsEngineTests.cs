@@ -229,5 +229,38 @@ namespace Tests
 			form.SetValue("Weight", Frame(2, 0x04 | 0x02, 1, "999999", "     0"));
 			Assert.Equal(2, display.InvalidWeight);
 		}
+
+		static string Search(BladeListCtrl list, int column, string value)
+		{
+			using (BladeListSearchForm search = new BladeListSearchForm())
+			{
+				search.SetColumnHeader(list);
+				search.Show();
+				search.Controls.OfType<ComboBox>().Single().SelectedIndex = column;
+				search.Controls.OfType<TextBox>().Single().Text = value;
+				search.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+				return search.Query;
+			}
+		}
+
+		[Fact]
+		public void ListSearchFiltersByNumberOrByTextInTheChosenColumn()
+		{
+			BladeListCtrl list = new BladeListCtrl();
+			list.Columns.Add(new BladeColumnHeader { Text = "No", Name = "Id", Type = "number" });
+			list.Columns.Add(new BladeColumnHeader { Text = "Name", Name = "Name", Type = "" });
+			DataTable table = new DataTable();
+			table.Columns.Add("Id", typeof(int));
+			table.Columns.Add("Name");
+			table.Rows.Add(1, "Flour");
+			table.Rows.Add(12, "O'Brien's flour");
+			table.Rows.Add(2, "Sugar");
+
+			Assert.Equal(12, table.Select(Search(list, 0, "12")).Single()["Id"]);
+			Assert.Equal(2, table.Select(Search(list, 1, "flour")).Length);
+			Assert.Equal(12, table.Select(Search(list, 1, "o'b")).Single()["Id"]);
+			Assert.Empty(table.Select(Search(list, 1, "[F]")));
+			Assert.Equal("", Search(list, 0, " "));
+		}
 	}
 }
