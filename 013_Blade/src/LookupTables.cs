@@ -2,7 +2,7 @@
 /// Every table is a static field that starts as null; it must be assigned before use, and all
 /// callers share the same instance.
 /// </summary>
-internal class LookupTables
+internal partial class LookupTables
 {
 	internal static System.Collections.Hashtable Entries;
 

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using System.IO;
 
 
+namespace Blade
+{
 public partial class TerminalDataManager
 {
     #region INTERFACE TO UTILITY
@@ -1227,4 +1229,5 @@ public partial class TerminalDataManager
         return true;
     }
     #endregion
+}
 }

@@ -2,6 +2,8 @@ using System;
 using System.Xml.XPath;
 using System.Windows.Forms;
 
+namespace Blade
+{
 public partial class TerminalDataManager
 {	
 	#region SET_DEFAULT_VALUE
@@ -974,4 +976,5 @@ public partial class TerminalDataManager
 		get{return m_bTerminalReady;}
 	}
 	#endregion
+}
 }

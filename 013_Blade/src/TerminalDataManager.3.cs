@@ -5,8 +5,10 @@ using System.Resources;
 using System.Windows.Forms;
 
 
+namespace Blade
+{
 // InSite Container Interface
-public class TerminalDataManager
+public partial class TerminalDataManager
 {
 
     #region "Enums"
@@ -245,4 +247,5 @@ public class TerminalDataManager
     #region ItemPresentChecks
 
     #endregion
+}
 }

@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Windows.Forms;
 
+namespace Blade
+{
 public partial class TerminalDataManager {
     public string GetCurrentValue(string sVariableID, bool getStoredValue) {
         // Return if the data table is empty
@@ -853,4 +855,5 @@ public partial class TerminalDataManager {
         }
         return true;
     }
+}
 }

@@ -707,6 +707,18 @@ namespace Blade
         }
 
         /// <summary>
+        /// Packs decimal digits two to a byte, the first digit in the high nibble: "001250" gives
+        /// 00 12 50. An odd last digit goes in the high nibble of the last byte ("005" gives 00 50).
+        /// </summary>
+        private byte[] StringToBCD(string sDigits)
+        {
+            byte[] byBCD = new byte[(sDigits.Length + 1) / 2];
+            for (int i = 0; i < sDigits.Length; i++)
+                byBCD[i / 2] |= (byte)((sDigits[i] - '0') << ((i % 2 == 0) ? 4 : 0));
+            return byBCD;
+        }
+
+        /// <summary>
         /// Enumerations are stored as "key=text,key=text". In mode 0 the key is matched and the
         /// text returned. In mode 1 the text is matched and the key returned. Matching ignores
         /// case. An entry without "=" ends the search with "".

@@ -149,6 +149,93 @@ namespace Blade
 			return true;
 		}
 
+		/// <summary>
+		/// Writes back the table that LoadDataTable loaded last (m_nLoadedTable): shift lists and
+		/// connections into their variables, database tables through their adapters. Tables
+		/// built offline have no adapter and are kept in the setup file only.
+		/// </summary>
+		public void UpdateTable(string sTable)
+		{
+			try
+			{
+				switch(m_nLoadedTable)
+				{
+					case SABRETABLES.TABLE_SHIFTVAL1:
+						if(m_dtShiftVal1 != null)
+							UpdateShiftValues(1, m_dtShiftVal1);
+						break;
+					case SABRETABLES.TABLE_SHIFTVAL2:
+						if(m_dtShiftVal2 != null)
+							UpdateShiftValues(2, m_dtShiftVal2);
+						break;
+					case SABRETABLES.TABLE_CONNECTIONS:
+						if(m_ConnTable == null)
+							break;
+						// Each row sets the bit of its assignment in its port's value, the
+						// inverse of AddConnValues.
+						int[] nConnValue = new int[2];
+						foreach(DataRow row in m_ConnTable.Rows)
+						{
+							if(row.RowState != DataRowState.Deleted)
+								nConnValue[Convert.ToInt32(row[CONNTABLE_COMPORTNO]) - 1] |= 1 << (Convert.ToInt32(row[CONNTABLE_ASSNNO]) - 1);
+						}
+						SetVariable(COMM_PORT1_SHAREDVAR, nConnValue[0].ToString());
+						SetVariable(COMM_PORT2_SHAREDVAR, nConnValue[1].ToString());
+						break;
+					case SABRETABLES.TABLE_CALTEST1:
+						if(m_CalTest1TableAdapter != null)
+							m_CalTest1TableAdapter.Update(m_CalTest1TableDataSet);
+						break;
+					case SABRETABLES.TABLE_CALTEST2:
+						if(m_CalTest2TableAdapter != null)
+							m_CalTest2TableAdapter.Update(m_CalTest2TableDataSet);
+						break;
+					case SABRETABLES.TABLE_A1TABLE:
+						if(m_A1TableAdapter != null)
+							m_A1TableAdapter.Update(m_A1TableDataSet);
+						break;
+					case SABRETABLES.TABLE_A2TABLE:
+						if(m_A2TableAdapter != null)
+							m_A2TableAdapter.Update(m_A2TableDataSet);
+						break;
+					case SABRETABLES.TABLE_A3TABLE:
+						if(m_A3TableAdapter != null)
+							m_A3TableAdapter.Update(m_A3TableDataSet);
+						break;
+					case SABRETABLES.TABLE_A4TABLE:
+						if(m_A4TableAdapter != null)
+							m_A4TableAdapter.Update(m_A4TableDataSet);
+						break;
+					case SABRETABLES.TABLE_INDEXTABLE:
+						if(m_IndexTableAdapter != null)
+							m_IndexTableAdapter.Update(m_IndexTableDataSet);
+						break;
+					case SABRETABLES.TABLE_VEHICLETABLE:
+						if(m_VehicleTableAdapter != null)
+							m_VehicleTableAdapter.Update(m_VehicleTableDataSet);
+						break;
+					case SABRETABLES.TABLE_TEMPORARYTABLE:
+						if(m_TemporaryTableAdapter != null)
+							m_TemporaryTableAdapter.Update(m_TemporaryTableDataSet);
+						break;
+					// The logs are only ever cleared as a whole (Rows.Clear leaves no deleted
+					// rows for Update), so their delete command runs once.
+					case SABRETABLES.TABLE_ALIBITABLE:
+						if(m_AlibiTableAdapter != null)
+							m_AlibiTableAdapter.DeleteCommand.ExecuteNonQuery();
+						break;
+					case SABRETABLES.TABLE_MAINTENANCELOG:
+						if(m_MaintLogAdapter != null)
+							m_MaintLogAdapter.DeleteCommand.ExecuteNonQuery();
+						break;
+				}
+			}
+			catch(Exception ex)
+			{
+				System.Console.WriteLine("IND310 UpdateTable " + ex.Message);
+			}
+		}
+
 		private void UpdateShiftValues(int nScale, DataTable dtTable)
 		{
 			int nRows = dtTable.Rows.Count;

@@ -116,17 +116,8 @@ namespace Blade
 
 		#endregion
 		private const int CONST_DEC_1000000X = 16777216;
-		private const string PRODUCT_NAME = "IND310";
 
 		#region Delegates
-
-		public delegate void OnProductTalkHandler(int code, string info);
-
-		public delegate void OnSendStringToTerminal(string sDestApp, string sCommand, string sParams);
-
-		public delegate void OnSendBytesToTerminal(string sDestApp, string sCommand, byte[] byParams, int iParamByteSize);
-
-		public delegate void GetMultilingualComboValues(string sNameSpace, string sControlName, ref string sValueID, ref string sValueString);
 
 		private OnProductTalkHandler productTalkHandler;
 		private OnSendStringToTerminal sendStringHandler;
@@ -216,7 +207,6 @@ namespace Blade
 		private DataTable m_dtShiftVal2;
 		private DataTable m_MaintLog;
 		private SABRETABLES m_nLoadedTable;
-		private Encoding m_InSiteEncoding;
 		private DataSet m_UpdateXML;
 		private OdbcConnection SabreConnection;
 		private OdbcDataAdapter m_CalTest1TableAdapter;
@@ -257,10 +247,8 @@ namespace Blade
 		private string m_sNotes = "Comments : ";
 		private string m_sSavedFileVersion = "1.00i";
 		private string m_sReplaceVariable = "[XX]";
-		private string m_sDownloadApp = "";
 		private bool m_bIsModified = false;
 		private string m_sResetXMLFile = "";
-		private string m_sReadWriteAllFile = "";
         private string m_sSoftKeysXML = "";
 		/// <summary>
 		/// The table name is substituted for {0}, giving for example "Select * from A1".

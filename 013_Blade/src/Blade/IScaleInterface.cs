@@ -1,0 +1,9 @@
+namespace Blade
+{
+	/// <summary>
+	/// The scale interface TerminalDataManager offers its host; it declares no members of its own.
+	/// </summary>
+	public interface IScaleInterface
+	{
+	}
+}
