@@ -921,11 +921,10 @@ public partial class TerminalDataManager
 
         //now update the value in the Table
         int iIndex = 0;
-        // The stored IDs are upper-cased before they are compared, but sVariableID is compared
-        // exactly as passed in.
+        // Both IDs are upper-cased before they are compared.
         for (iIndex = 0; iIndex < m_dtUpdate.Rows.Count; iIndex++)
         {
-            if (m_dtUpdate.Rows[iIndex]["ID"].ToString().ToUpper() == sVariableID)
+            if (m_dtUpdate.Rows[iIndex]["ID"].ToString().ToUpper() == sVariableID.ToUpper())
             {
                 m_bIsModified = true;
                 //found the row for the variableID hence update the value
