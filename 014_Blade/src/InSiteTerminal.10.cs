@@ -5,6 +5,9 @@ using System.Windows.Forms; //for text box return
 using System.Collections;
 using System.Collections.Specialized;
 using InsiteSecurity;
+using LookupCaches = HashtableRegistry;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -1275,4 +1278,5 @@ public partial class InSiteTerminal
         }
     }
     #endregion
+}
 }

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Text;
 using System.Data;
 using System.Globalization;
+namespace Blade
+{
 
 
 public partial class InSiteTerminal
@@ -1098,4 +1100,5 @@ public partial class InSiteTerminal
         }
         return true;
     }
+}
 }

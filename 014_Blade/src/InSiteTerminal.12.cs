@@ -15,6 +15,8 @@ using System.Text.RegularExpressions;
 using System.Net.Sockets;
 using System.Xml.Serialization;
 using InsiteSecurity;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -177,7 +179,39 @@ public partial class InSiteTerminal
         MSG_OPENPORT,
         MSG_CLOSEPORT,
         WND_DISABLEFORMOPER = 41,
-        WND_ENABLEFORMOPER
+        WND_ENABLEFORMOPER,
+        // The names IND560.Class.cs uses (through the alias Action).
+        DOWNLOAD_FILE = MSG_DLD_FILE,
+        UPLOAD_FILE = MSG_UPLD_FILE,
+        SHOW_PROGRESS = WND_DISABLEFORMOPER,
+        HIDE_PROGRESS = WND_ENABLEFORMOPER
+    }
+
+    // The same numbers as EXCALTABLES: LoadDataTable unboxes an EXCALTABLES value as LOADTABLES.
+    private enum LOADTABLES
+    {
+        CALIBRATIONFREECALC1 = 1, CALIBRATIONFREECALC2, CALIBRATIONFREECALC3, CALIBRATIONFREECALC4,
+        TARETABLELIST, TARGETTABLELIST, SHIFTLIST1, SHIFTLIST2, SHIFTLIST3, SHIFTLIST4,
+        ALIBILIST, MAINTENANCELIST, ERRORLIST,
+        CALIBRATIONTESTLIST1, CALIBRATIONTESTLIST2, CALIBRATIONTESTLIST3, CALIBRATIONTESTLIST4,
+        CHANGELIST, DISCRETEINPUTLIST, DISCRETEOUTPUTLIST, CONTAINERTABLELIST
+    }
+
+    // The DIOValidity column of the discrete I/O table.
+    private enum DIOValidity
+    {
+        INPUT_DIO = DIO_DISCRETEINPUT,
+        OUTPUT_DIO = DIO_DISCRETEOUTPUT
+    }
+
+    // Talk ids used when a setup file is read: an error message, and the yes/no question.
+    private static class OnProductEventHandler
+    {
+        public static class ResourceSource
+        {
+            public const int Error = (int)enumProductTalkID.MSGID_ERR_OK;
+            public const int ConfigFile = (int)enumProductTalkID.MSGID_ERR_YESNO;
+        }
     }
     
     //Events
@@ -1253,4 +1287,5 @@ public partial class InSiteTerminal
 		public int nStartPos;
 	}
 	#endregion
+}
 }

@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using System.Security.Cryptography;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -578,4 +580,5 @@ public partial class InSiteTerminal
 
       return "";
    }
+}
 }

@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Collections;
 using System.Runtime.InteropServices;
+using LookupCaches = HashtableRegistry;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -937,4 +940,5 @@ public partial class InSiteTerminal
         // text.
         return "";
     }
+}
 }

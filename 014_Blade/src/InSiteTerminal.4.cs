@@ -7,6 +7,9 @@ using System.Resources;
 using System.Windows.Forms;
 using System.IO.Ports;
 using Microsoft.Win32;
+using LookupCaches = HashtableRegistry;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -1029,4 +1032,5 @@ public partial class InSiteTerminal
         string chval = i.ToString();
         return InSiteEncoding.GetBytes(chval);
     }
+}
 }

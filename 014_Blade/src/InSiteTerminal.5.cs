@@ -1,3 +1,5 @@
+namespace Blade
+{
 public partial class InSiteTerminal
 {
 	/// <summary>
@@ -1088,4 +1090,5 @@ public partial class InSiteTerminal
 		}
 		return true;
 	}
+}
 }

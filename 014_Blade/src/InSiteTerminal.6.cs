@@ -4,6 +4,8 @@ using System.IO;
 using System.Xml;
 using System.Data;
 using System.Windows.Forms;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -894,4 +896,5 @@ public partial class InSiteTerminal
 		    }
 		}
 		#endregion
+}
 }

@@ -8,6 +8,8 @@ using System.Collections.Specialized;
 using Blade;
 
 #endregion
+namespace Blade
+{
 
 //**********************************************
 //Includes the Load, Save, Upload, Download 
@@ -1160,3 +1162,4 @@ public partial class InSiteTerminal {
     }
 }
 #endregion
+}

@@ -8,6 +8,8 @@ using System.Data;
 using System.Threading;
 
 using InsiteSecurity;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -1463,4 +1465,5 @@ public partial class InSiteTerminal
         }
         return true;
     }
+}
 }

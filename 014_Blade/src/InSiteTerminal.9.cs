@@ -3,6 +3,9 @@ using System.Windows.Forms;
 using System.Data;
 using System.Collections;
 using System.Collections.Specialized;
+using LookupCaches = HashtableRegistry;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -1010,4 +1013,5 @@ public partial class InSiteTerminal
 
 
 
+}
 }

@@ -8,6 +8,8 @@ using System.Collections.Specialized;
 using System.Security.Principal;
 
 using InsiteSecurity;
+namespace Blade
+{
 
 #region InSiteTerminal
 public partial class InSiteTerminal
@@ -964,3 +966,4 @@ public partial class InSiteTerminal
 
    }
 #endregion
+}

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Blade;
 
 //Lib
-using Insite.Authority;
 
 /// <summary>
 /// 不得不用的全局变量。
@@ -25,4 +24,13 @@ internal class HashtableRegistry
     internal static System.Collections.Hashtable OctonaryTable = null;
     internal static System.Collections.Hashtable NonaryTable = null;
     internal static System.Collections.Hashtable DenaryTable = null;
+
+    // The IND560 model's tables; 014 names this class LookupCaches.
+    internal static Hashtable MapCache = null;
+    internal static Hashtable IndexCache = null;
+    internal static Hashtable ValueLookup = null;
+    internal static Hashtable ScaleCache = null;
+    internal static Hashtable MessageCache = null;
+    internal static Hashtable ParamCache = null;
+    internal static Hashtable StateCache = null;
 }

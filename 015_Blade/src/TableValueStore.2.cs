@@ -5,6 +5,8 @@ using System.Collections;
 using System.Windows.Forms;
 
 using InsiteSecurity;
+namespace Blade
+{
 
 public partial class TableValueStore
 {
@@ -1164,4 +1166,5 @@ public partial class TableValueStore
             return (-1);
         }
         #endregion
+}
 }

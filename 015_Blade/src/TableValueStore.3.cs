@@ -7,6 +7,8 @@ using System.Xml;
 using System.Windows.Forms;
 using System.IO;
 using Blade;
+namespace Blade
+{
 
 /// <summary>
 /// Class to handle and manipulate terminal parameter data.
@@ -1107,4 +1109,5 @@ public partial class TableValueStore
 
         return iReturn;
     }
+}
 }

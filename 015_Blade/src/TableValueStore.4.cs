@@ -2,6 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.Data;
 using System.Windows.Forms;
+namespace Blade
+{
 
 public partial class TableValueStore
 {
@@ -125,9 +127,9 @@ public partial class TableValueStore
 		string sCommand = "READ " + sVariableID;
 		m_bWaitForResponse = true;
 
-		if(c != null)
+		if(sendStringCallback != null)
 		{
-			c(sCommand);
+			sendStringCallback(sCommand);
 		}
 
 		// Returns only once m_bWaitForResponse turns false; Application.DoEvents keeps window
@@ -397,4 +399,5 @@ public partial class TableValueStore
 			arrayList.Add(sItem);
 		}
 	}
+}
 }

@@ -5,6 +5,8 @@ using System.Data;
 using System.Collections.Specialized;
 using System.Security.Cryptography;
 using InsiteSecurity;
+namespace Blade
+{
 
 
 public partial class TableValueStore
@@ -1215,4 +1217,5 @@ public partial class TableValueStore
       }
 
 #endregion
+}
 }

@@ -2,8 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Data;
 using Microsoft.CSharp;
-using InSite;
-using InSite.UI;
+namespace Blade
+{
 
 public partial class TableValueStore
 {
@@ -707,4 +707,5 @@ public partial class TableValueStore
     }
     #endregion
 
+}
 }

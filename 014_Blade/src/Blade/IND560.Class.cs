@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Collections.Specialized;
 using System.IO;
 using System.Data;
-using InSite_Interface;
+using Action = Blade.InSiteTerminal.enumProductTalkID;
 
 
 namespace Blade

@@ -49,6 +49,20 @@ namespace Blade
 			TABLE_DISCRETE_OUTPUT =	20
 		};
 
+		// Reply codes of the terminal, as ProcessDataFromTerminal maps them.
+		enum RESPONSE_COMMAND
+		{
+			PROMPT, HELP, LOGIN, PASS, CLOSE, USER,
+			ERROR_SYNTAX, ERROR_CMD_NOT_FOUND, ERROR_ACCESS, ERROR_READWRITE
+		};
+
+		// Data types of the product definition's Terminal.Type column.
+		enum VARIABLE_DATA
+		{
+			BOOLEAN, BYTE, USHORT, LONG, ULONG, FLOAT, DOUBLE,
+			ARRAY_OF_BYTE, ARRAY_OF_BOOLEAN, ARRAY_OF_LONG, STRING, STRUCT
+		};
+
 		/// <summary>
 		/// Rebuilds the per-cell shift table only when the terminal's cell count differs from the
 		/// current row count, so user edits survive when the count is unchanged.

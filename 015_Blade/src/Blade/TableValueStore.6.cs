@@ -4,10 +4,9 @@ using Blade;
 
 
 //Lib
-using Insite.Authority;
 
 namespace Blade {
-    public class TableValueStore {
+    public partial class TableValueStore {
 
         /// <summary>
         /// Codes are grouped by tens: message boxes and status in 1-13, port data in 21-22, file
