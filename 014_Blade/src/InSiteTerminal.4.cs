@@ -999,7 +999,8 @@ public partial class InSiteTerminal
                     if (i == nArrayIndex - 1)
                     {
                         // Get the replaced string
-                        string sReplace = sData.Substring(0, nEndPos + 1) + sValue + sData.Substring(nEndPos + sValue.Length + 1);
+                        Int32 nNextPos = sData.IndexOf(@" ", nEndPos + 1);
+                        string sReplace = sData.Substring(0, nEndPos + 1) + sValue + (nNextPos < 0 ? "" : sData.Substring(nNextPos));
                         return SetVariable(sVariableID, sReplace);
                     }
                     nStartPos = nEndPos + 1;

@@ -138,7 +138,7 @@ public partial class InSiteTerminal
 
 	private DataSet		m_dsSoftKeys = null;
 
-	private static Encoding m_InSiteEncoding = new UTF8Encoding();
+	private static Encoding m_InSiteEncoding;
 
 	//---------------- Declarations related to table configuration ---------------
 	#region <TABLE VARIABLES>

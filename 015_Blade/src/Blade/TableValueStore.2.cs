@@ -1097,12 +1097,10 @@ namespace Blade
 						if (i == nArrayIndex - 1)
 						{//if index matches, replace
 							// Splices sValue in after the space that precedes element nArrayIndex,
-							// then resumes sValue.Length characters later, so the new text
-							// overwrites the same number of characters; a value of a different
-							// length than the old element shifts or cuts into the following
-							// elements.
+							// in place of the old element, which runs to the next space.
+							int nSpaceAfter = sCurrentValue.IndexOf(" ", nSpaceNext + 1);
 							string sComplete = sCurrentValue.Substring(0, nSpaceNext+1) + sValue
-								+ sCurrentValue.Substring(nSpaceNext + sValue.Length +1);
+								+ (nSpaceAfter < 0 ? "" : sCurrentValue.Substring(nSpaceAfter));
 							return SetVariable(sVariableID,sComplete);
 						}
 						nSpaceFrom = nSpaceNext +1;
@@ -1111,10 +1109,8 @@ namespace Blade
 				else //replace in Value string at positions
 				{
 					int nSpaceNext = sCurrentValue.IndexOf(" ", 0);
-					// Element 0 path: keeps the tail starting sValue.Length - 1 characters past
-					// the first space, which is not the same splice rule as the indexed path
-					// above.
-					string sComplete = sValue + sCurrentValue.Substring(nSpaceNext + sValue.Length -1);
+					// Element 0 path: keeps the tail from the first space on.
+					string sComplete = sValue + sCurrentValue.Substring(nSpaceNext);
 					return SetVariable(sVariableID,sComplete);
 					
 				}
