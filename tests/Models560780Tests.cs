@@ -46,6 +46,8 @@ namespace Tests
 		{
 			m_Talk.Add(iID + ":" + sData);
 			string[] f = sData.Split(',');
+			if ((iID == 31 || iID == 32) && f.Length != 5)
+				return false;
 			if (iID == 31)
 			{
 				string sSource = Path.Combine(Terminal, f[1].Substring(f[1].LastIndexOf('\\') + 1));
@@ -324,6 +326,23 @@ namespace Tests
 			Assert.Equal(1, dt2.Rows.Count);
 			foreach (DataColumn c in dt.Columns)
 				Assert.Equal(dt.Rows[0][c.ColumnName].ToString(), dt2.Rows[0][c.ColumnName].ToString());
+		}
+
+		[Fact]
+		public void Ind780_TareTableFromTerminalAndBack()
+		{
+			string sOriginal = File.ReadAllText(Path.Combine(Product, "Standard_a1.csv"));
+			File.WriteAllText(Path.Combine(Terminal, "Standard_a1.csv"), sOriginal);
+			TableValueStore m = New780();
+			m.TerminalConnected = true;
+			DataTable dt = null;
+			Assert.True(m.LoadDataTable("TareTableList", "", ref dt));
+			Assert.Equal(2, dt.Rows.Count);
+			Assert.Equal("Crate ¤ 4", dt.Rows[1]["Description"]);
+
+			File.Delete(Path.Combine(Terminal, "Standard_a1.csv"));
+			m.UpdateTable("TareTableList");
+			Assert.Equal(sOriginal, File.ReadAllText(Path.Combine(Terminal, "Standard_a1.csv")));
 		}
 
 		[Fact]

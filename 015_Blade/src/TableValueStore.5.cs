@@ -860,10 +860,10 @@ public partial class TableValueStore
                 return true;
 
             //copy the maintenance history file to the working directory
-            String sCommand = "\\Terminal\\his,Maintenance.csv," + WorkingDir +",Maintenance.csv";
+            String sCommand = "\\Terminal\\his,Maintenance.csv," + WorkingDir +",Maintenance.csv" + ",False";
 
             // Command 31 copies a file from the terminal. The argument is "source dir,source
-            // file,target dir,target file".
+            // file,target dir,target file,hide messages".
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)
                 return false;
@@ -919,7 +919,7 @@ public partial class TableValueStore
                 return true;
 
             //copy the change history file to the working directory
-            String sCommand = "\\Terminal\\his,Change.csv," + WorkingDir + ",Change.csv";
+            String sCommand = "\\Terminal\\his,Change.csv," + WorkingDir + ",Change.csv" + ",False";
 
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)
@@ -977,7 +977,7 @@ public partial class TableValueStore
                 return true;
 
             //copy the alibi history file to the working directory
-            String sCommand = "\\Terminal\\his,alibi.csv," + WorkingDir + ",alibi.csv";
+            String sCommand = "\\Terminal\\his,alibi.csv," + WorkingDir + ",alibi.csv" + ",False";
 
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)
@@ -1030,7 +1030,7 @@ public partial class TableValueStore
                 return true;
 
             //copy the error history file to the working directory
-            String sCommand = "\\Terminal\\his,Error.csv," + WorkingDir + ",Error.csv";
+            String sCommand = "\\Terminal\\his,Error.csv," + WorkingDir + ",Error.csv" + ",False";
 
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)
@@ -1088,7 +1088,7 @@ public partial class TableValueStore
                 return true;
 
             //copy the tare table file to the working directory
-            String sCommand = "\\Terminal\\Tables,Standard_a1.csv," + WorkingDir + ",Standard_a1.csv";
+            String sCommand = "\\Terminal\\Tables,Standard_a1.csv," + WorkingDir + ",Standard_a1.csv" + ",False";
 
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)
@@ -1148,7 +1148,7 @@ public partial class TableValueStore
                 return true;
 
             //copy the target table file to the working directory
-            String sCommand = "\\Terminal\\Tables,Standard_a2.csv," + WorkingDir + ",Standard_a2.csv";
+            String sCommand = "\\Terminal\\Tables,Standard_a2.csv," + WorkingDir + ",Standard_a2.csv" + ",False";
 
             bool bReadData = productTalkHandler.Invoke(31, sCommand);
             if (!bReadData)

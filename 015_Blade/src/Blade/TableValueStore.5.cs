@@ -527,7 +527,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_CHANGE:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Change.csv" + ",\\Terminal\\his,Change.csv";
+							cmd = WorkingDir + ",Change.csv" + ",\\Terminal\\his,Change.csv" + ",False";
 							// Command 32 copies the local file to the terminal path. On failure
 							// the method returns at once, keeping the local file and the
 							// loaded-table marker.
@@ -543,7 +543,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_ERROR:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Error.csv" + ",\\Terminal\\his,Error.csv";
+							cmd = WorkingDir + ",Error.csv" + ",\\Terminal\\his,Error.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -555,7 +555,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_MAINTENANCE:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Maintenance.csv" + ",\\Terminal\\his,Maintenance.csv";
+							cmd = WorkingDir + ",Maintenance.csv" + ",\\Terminal\\his,Maintenance.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -612,7 +612,7 @@ namespace Blade
 							sWriter.Flush();
 							sWriter.Close();
 
-							cmd = WorkingDir + ",Standard_a1.csv" + ",\\Terminal\\Tables,Standard_a1.csv";
+							cmd = WorkingDir + ",Standard_a1.csv" + ",\\Terminal\\Tables,Standard_a1.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -650,7 +650,7 @@ namespace Blade
 							sWriterT.Flush();
 							sWriterT.Close();
 
-							cmd = WorkingDir + ",Standard_a2.csv" + ",\\Terminal\\Tables,Standard_a2.csv";
+							cmd = WorkingDir + ",Standard_a2.csv" + ",\\Terminal\\Tables,Standard_a2.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
