@@ -8,6 +8,8 @@ using System.Collections.Specialized;
 using System.Security.Principal;
 
 using InsiteSecurity;
+namespace Blade
+{
 
 #region InSiteTerminal
 public partial class InSiteTerminal
@@ -136,7 +138,7 @@ public partial class InSiteTerminal
 
 	private DataSet		m_dsSoftKeys = null;
 
-	private static Encoding m_InSiteEncoding = new UTF8Encoding();
+	private static Encoding m_InSiteEncoding;
 
 	//---------------- Declarations related to table configuration ---------------
 	#region <TABLE VARIABLES>
@@ -964,3 +966,4 @@ public partial class InSiteTerminal
 
    }
 #endregion
+}
