@@ -49,6 +49,20 @@ namespace Blade
 			TABLE_DISCRETE_OUTPUT =	20
 		};
 
+		// Reply codes of the terminal, as ProcessDataFromTerminal maps them.
+		enum RESPONSE_COMMAND
+		{
+			PROMPT, HELP, LOGIN, PASS, CLOSE, USER,
+			ERROR_SYNTAX, ERROR_CMD_NOT_FOUND, ERROR_ACCESS, ERROR_READWRITE
+		};
+
+		// Data types of the product definition's Terminal.Type column.
+		enum VARIABLE_DATA
+		{
+			BOOLEAN, BYTE, USHORT, LONG, ULONG, FLOAT, DOUBLE,
+			ARRAY_OF_BYTE, ARRAY_OF_BOOLEAN, ARRAY_OF_LONG, STRING, STRUCT
+		};
+
 		/// <summary>
 		/// Rebuilds the per-cell shift table only when the terminal's cell count differs from the
 		/// current row count, so user edits survive when the count is unchanged.
@@ -513,7 +527,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_CHANGE:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Change.csv" + ",\\Terminal\\his,Change.csv";
+							cmd = WorkingDir + ",Change.csv" + ",\\Terminal\\his,Change.csv" + ",False";
 							// Command 32 copies the local file to the terminal path. On failure
 							// the method returns at once, keeping the local file and the
 							// loaded-table marker.
@@ -529,7 +543,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_ERROR:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Error.csv" + ",\\Terminal\\his,Error.csv";
+							cmd = WorkingDir + ",Error.csv" + ",\\Terminal\\his,Error.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -541,7 +555,7 @@ namespace Blade
 					case EXCALTABLES.TABLE_MAINTENANCE:
 						if(TerminalConnected == true)
 						{
-							cmd = WorkingDir + ",Maintenance.csv" + ",\\Terminal\\his,Maintenance.csv";
+							cmd = WorkingDir + ",Maintenance.csv" + ",\\Terminal\\his,Maintenance.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -598,7 +612,7 @@ namespace Blade
 							sWriter.Flush();
 							sWriter.Close();
 
-							cmd = WorkingDir + ",Standard_a1.csv" + ",\\Terminal\\Tables,Standard_a1.csv";
+							cmd = WorkingDir + ",Standard_a1.csv" + ",\\Terminal\\Tables,Standard_a1.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
@@ -636,7 +650,7 @@ namespace Blade
 							sWriterT.Flush();
 							sWriterT.Close();
 
-							cmd = WorkingDir + ",Standard_a2.csv" + ",\\Terminal\\Tables,Standard_a2.csv";
+							cmd = WorkingDir + ",Standard_a2.csv" + ",\\Terminal\\Tables,Standard_a2.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
 							if(bSuccess == false)
 								return;
