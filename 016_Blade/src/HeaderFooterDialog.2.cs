@@ -31,7 +31,8 @@ namespace Blade
 				}
 				if( szFit.Length > 0 )
 				{
-					SizeF FitSize = GetStringSize( grfx, szFit, DrawFont );
+					// Trailing spaces count, so "Page " and "1" stay apart.
+					SizeF FitSize = grfx.MeasureString( szFit, DrawFont, PointF.Empty, new StringFormat( StringFormatFlags.MeasureTrailingSpaces ) );
 					m_DrawInfo.Add( new DrawData( szFit, DrawFont, FitSize ) );
 					m_fLineHeight = Math.Max( m_fLineHeight, FitSize.Height );
 					DrawRect.X += FitSize.Width;
