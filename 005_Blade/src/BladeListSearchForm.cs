@@ -10,41 +10,23 @@ namespace Blade
 	/// list applies to its DataTable: a number column matches the number, any other column (or a
 	/// value that is no number) matches the text anywhere in the cell. An empty value shows all rows.
 	/// </summary>
-	public class BladeListSearchForm : Form
+	public class BladeListSearchForm : ComboTextDialog
 	{
-		private ComboBox cbColumn = new ComboBox();
-		private TextBox tbValue = new TextBox();
-		private Button btnOK = new Button();
-		private Button btnCancel = new Button();
+		private ComboBox cbColumn;
+		private TextBox tbValue;
 		private BladeColumnHeader[] m_Columns = new BladeColumnHeader[0];
 		private string m_sQuery = "";
 
-		public BladeListSearchForm()
+		public BladeListSearchForm() : this(new ComboBox(), new TextBox())
 		{
-			Label lblColumn = new Label();
-			Label lblValue = new Label();
-			lblColumn.Text = "Column";
-			lblColumn.SetBounds(12, 15, 80, 20);
-			lblValue.Text = "Value";
-			lblValue.SetBounds(12, 45, 80, 20);
-			cbColumn.SetBounds(95, 12, 160, 21);
+		}
+
+		private BladeListSearchForm(ComboBox combo, TextBox text) : base("Search", "Column", combo, "Value", text)
+		{
+			cbColumn = combo;
+			tbValue = text;
 			cbColumn.DropDownStyle = ComboBoxStyle.DropDownList;
-			tbValue.SetBounds(95, 42, 160, 21);
-			btnOK.Text = "OK";
-			btnOK.SetBounds(95, 75, 75, 25);
 			btnOK.Click += new EventHandler(btnOK_Click);
-			btnCancel.Text = "Cancel";
-			btnCancel.SetBounds(180, 75, 75, 25);
-			btnCancel.DialogResult = DialogResult.Cancel;
-			Controls.AddRange(new Control[] { lblColumn, cbColumn, lblValue, tbValue, btnOK, btnCancel });
-			AcceptButton = btnOK;
-			CancelButton = btnCancel;
-			ClientSize = new System.Drawing.Size(270, 110);
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Text = "Search";
 		}
 
 		/// <summary>
