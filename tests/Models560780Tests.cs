@@ -85,7 +85,8 @@ namespace Tests
 			m.ReadWriteAllFile = sPath + "ReadWriteAll.xml";
 			m.OnProductTalk += new InSiteTerminal.OnProductTalkHandler(OnTalk);
 			m.OnSendString += new InSiteTerminal.OnSendStringToTerminal(OnSend);
-			m.OnGetMultilingualComboValues += new InSiteTerminal.GetMultilingualComboValues(s => s.Replace("Operator", "Bediener"));
+			// As the host does: "code=messageId" entries become "code=text" in the chosen language.
+			m.OnGetMultilingualComboValues += new InSiteTerminal.GetMultilingualComboValues(s => s.Replace("=3201", "=kg").Replace("=3202", "=lb").Replace("=3211", "=Bediener"));
 			m.ProductPath = Product;
 			m_Feed = (b, n) => m.ProcessDataFromTerminal(b, n);
 			return m;
@@ -183,8 +184,8 @@ namespace Tests
 		public void Ind560_EnumValuesFromGetAllValues()
 		{
 			InSiteTerminal m = New560();
-			Assert.Equal("1=Bediener,2=Supervisor,3=Maintenance,4=Administrator", m.GetAllValues("xu0203"));
-			Assert.Equal("0=None,1=Zero only,2=Full only,3=Both", m.GetAllValues("99NA14"));
+			Assert.Equal("1=Bediener,2=3212,3=3213,4=3214", m.GetAllValues("xu0203"));
+			Assert.Equal("0=3215,1=3216,2=3217,3=3218", m.GetAllValues("99NA14"));
 			Assert.Equal("", m.GetAllValues("xu1103"));
 		}
 

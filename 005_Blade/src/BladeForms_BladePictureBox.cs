@@ -725,7 +725,7 @@ namespace Blade
 				string imgfile = IconPath+ "\\"+sGraphFile;
 				try
 				{
-					img = Image.FromFile(imgfile);
+					img = Image.FromFile(imgfile.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 				}
 				catch(Exception ex)
 				{
@@ -735,7 +735,7 @@ namespace Blade
 					excludedKeys.Add(i);
 					try
 					{
-						img = Image.FromFile(imageFileName);
+						img = Image.FromFile(imageFileName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 					}
 					catch (Exception exDefault)
 					{
@@ -1031,7 +1031,7 @@ namespace Blade
 			}
 			else
 			{
-				softKey.Image = Image.FromFile(imageFileName);
+				softKey.Image = Image.FromFile(imageFileName.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 			}
 
 			softKey.ApplicationIndex = sAppIndex;

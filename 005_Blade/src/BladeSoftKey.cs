@@ -275,7 +275,7 @@ namespace Blade
 					if(!File.Exists(iconFileName))
 						Text = sToolTip;
 					else
-						Image = Image.FromFile(iconFileName);
+						Image = Image.FromFile(iconFileName.Replace('\\', Path.DirectorySeparatorChar));
 				}
 				catch(Exception ex)
 				{
