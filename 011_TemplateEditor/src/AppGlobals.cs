@@ -6,7 +6,7 @@ namespace TemplateEditor
     public class AppGlobals
     {
         public static System.Text.Encoding m_JalnoTecEncoding;
-        public static System.Text.Encoding JalnoTecEncoding
+        public static System.Text.Encoding InSiteEncoding
         {
             get
             {

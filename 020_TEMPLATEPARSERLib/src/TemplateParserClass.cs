@@ -17,6 +17,16 @@ namespace TEMPLATEPARSERLib
 		TemplateParser, 
 		_DTemplateParserEvents_Event
 	{
+		[DispId(1)]
+		public virtual extern string SDValue { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		public virtual extern event _DTemplateParserEvents_GetSDElementEventHandler GetSDElement;
+		public virtual extern event _DTemplateParserEvents_WriteParentEventHandler WriteParent;
+		public virtual extern event _DTemplateParserEvents_WriteChildEventHandler WriteChild;
+		public virtual extern event _DTemplateParserEvents_WriteTemplateEventHandler WriteTemplate;
+		public virtual extern event _DTemplateParserEvents_ValidateShareDataEventHandler ValidateShareData;
+		public virtual extern event _DTemplateParserEvents_WriteElementEventHandler WriteElement;
+
 		/// <summary>
 		/// DispIds must match _DTemplateParser, because calls are dispatched by id, not by name.
 		/// </summary>

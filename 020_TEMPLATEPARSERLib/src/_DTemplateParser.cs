@@ -15,6 +15,12 @@ namespace TEMPLATEPARSERLib
 	public interface _DTemplateParser
 	{
 		/// <summary>
+		/// The text of the shared-data element the control last asked for in GetSDElement.
+		/// </summary>
+		[DispId(1)]
+		string SDValue { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
+
+		/// <summary>
 		/// Renumbering these ids or changing their parameter types would break calls into the
 		/// native control with no compile-time error.
 		/// </summary>

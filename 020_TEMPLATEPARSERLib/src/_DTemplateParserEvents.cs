@@ -40,32 +40,26 @@ namespace TEMPLATEPARSERLib
 	}
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_GetSDElementEventHandler
-	[TypeLibType((short)16)]
 	[ComVisible(false)]
 	public delegate void _DTemplateParserEvents_GetSDElementEventHandler([MarshalAs(UnmanagedType.BStr)] string SDElement);
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_ValidateShareDataEventHandler
 	[ComVisible(false)]
-	[TypeLibType((short)16)]
 	public delegate void _DTemplateParserEvents_ValidateShareDataEventHandler([MarshalAs(UnmanagedType.BStr)] string szFieldName, ref short nValid, ref short nDefLen);
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_WriteChildEventHandler
-	[TypeLibType((short)16)]
 	[ComVisible(false)]
 	public delegate void _DTemplateParserEvents_WriteChildEventHandler(short ChildID, short TemplateID);
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_WriteElementEventHandler
-	[TypeLibType((short)16)]
 	[ComVisible(false)]
 	public delegate void _DTemplateParserEvents_WriteElementEventHandler(short TemplateIndex, short TokenType, [MarshalAs(UnmanagedType.BStr)] string Data, short DataLength, short RecordLength, short Justification, [MarshalAs(UnmanagedType.BStr)] string SharePrefix, [MarshalAs(UnmanagedType.BStr)] string DisplayString, [MarshalAs(UnmanagedType.BStr)] string Token, short RecordStatus, short SplValue, bool LeadZero);
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_WriteParentEventHandler
-	[TypeLibType((short)16)]
 	[ComVisible(false)]
 	public delegate void _DTemplateParserEvents_WriteParentEventHandler(short ParentID, short TemplateID);
 
 	// TEMPLATEPARSERLib._DTemplateParserEvents_WriteTemplateEventHandler
-	[TypeLibType((short)16)]
 	[ComVisible(false)]
 	public delegate void _DTemplateParserEvents_WriteTemplateEventHandler(short ID, short nStatus);
 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Reflection;
 using System.Resources;
+using RenreVex.Windows.FlickerFreeControls;
 
 namespace TemplateEditor 
 {
@@ -560,7 +561,7 @@ namespace TemplateEditor
 			switch(Record)
 			{
 				//String
-				case RECORD_TYPE.RECORD_STRING:
+				case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 					TextLabel.Text = GetMessageString(MSG_TEXT);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left+(PanelClientArea.Width * 2)/100,
 									 PanelClientArea.Top+(PanelClientArea.Height * 3)/100);
@@ -622,8 +623,8 @@ namespace TemplateEditor
 
 
 				//Repeat Character
-				case RECORD_TYPE.SLASH_REPEAT_CHAR:
-				case RECORD_TYPE.REPEAT_CHAR:
+				case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
 					TextLabel.Text = GetMessageString(MSG_CHARACTER);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left + (PanelClientArea.Width) / 100, 
 					PanelClientArea.Top + (PanelClientArea.Height * 10	) / 100);
@@ -663,8 +664,8 @@ namespace TemplateEditor
 					break;
 
 				//Repeat Literal String, SLASH_REPEAT_LITERAL_STRING
-				case RECORD_TYPE.REPEAT_LITERAL_STRING:
-						case RECORD_TYPE.SLASH_REPEAT_LITERAL_STRING:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+						case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 					TextLabel.Text = GetMessageString(MSG_STRING);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left, 
 						PanelClientArea.Top + (PanelClientArea.Height * 10	) / 100);
@@ -739,7 +740,7 @@ namespace TemplateEditor
 					break;
 
 				// Repeat new line record
-				case RECORD_TYPE.REPEAT_NL:
+				case RECORD_TYPE.RECORD_TYPE_LINE:
 					TextLabel.Text = GetMessageString(MSG_CHARACTER);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left + (PanelClientArea.Width) / 100, 
 						PanelClientArea.Top + (PanelClientArea.Height * 10	) / 100);
@@ -762,7 +763,7 @@ namespace TemplateEditor
 					break;
 
 				// Number of lines record
-				case RECORD_TYPE.REPEAT_NL_NUMBER:
+				case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
 					TextLabel.Text = GetMessageString(MSG_NUMBER_OF_LINES);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left + (PanelClientArea.Width) / 100, 
 						PanelClientArea.Top + (PanelClientArea.Height * 10	) / 100);
@@ -782,7 +783,7 @@ namespace TemplateEditor
 					break;
 
 				// EndofLine Special character
-				case RECORD_TYPE.EOL_SPECIAL:
+				case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 					TextLabel.Text = GetMessageString(MSG_CHARACTER);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left + (PanelClientArea.Width * 2) / 100, 
 					PanelClientArea.Top + (PanelClientArea.Height * 7	) / 100);
@@ -813,12 +814,12 @@ namespace TemplateEditor
 					break;
 
 				// Shared Data / Template Records
-				case RECORD_TYPE.LOCAL_SHARED_DATA:
-				case RECORD_TYPE.REMOTE_SHARED_DATA:
-				case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-				case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:
-				case RECORD_TYPE.REMOTE_TEMPLATE:
-				case RECORD_TYPE.LOCAL_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
 					TextLabel.Text = GetMessageString (MSG_SHARED_DATA_ITEM);
 					TextLabel.Location = new System.Drawing.Point(PanelClientArea.Left , 
 						PanelClientArea.Top + (PanelClientArea.Height * (3	) / 100));
@@ -905,7 +906,7 @@ namespace TemplateEditor
 					break;
 
 				// Error Record
-				case RECORD_TYPE.ERROR_RECORD:
+				case RECORD_TYPE.RECORD_TYPE_ERROR:
 					
 					ErrorLabel.Location = new System.Drawing.Point(PanelClientArea.Left + (PanelClientArea.Width) / 100, 
 					PanelClientArea.Top + (PanelClientArea.Height * (3)) / 100);
@@ -999,7 +1000,7 @@ namespace TemplateEditor
 					LeadZeroButton.Enabled = !m_bReadOnly;
 					// Lead zero stays disabled unless the stored justification is ZERO_FILL, even
 					// in edit mode.
-					if ( Justification != JUSTIFICATION_TYPE.ZERO_FILL)
+					if ( Justification != JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT)
 					{
 						LeadZeroButton.Enabled = false;
 					}
@@ -1018,29 +1019,29 @@ namespace TemplateEditor
 						switch(Record)
 						{
 
-							case RECORD_TYPE.REPEAT_NL:
+							case RECORD_TYPE.RECORD_TYPE_LINE:
 								// With wrapping off, entering edit mode on a new line record
 								// checks the end-of-line box.
 								if (m_bWrap == false)
 									EndofLineButton.Checked = true;
 								TextEdit.Focus();
 								break;
-							case RECORD_TYPE.REPEAT_CHAR:
-							case RECORD_TYPE.REPEAT_LITERAL_STRING:
-							case RECORD_TYPE.REPEAT_NL_NUMBER:
-							case RECORD_TYPE.RECORD_STRING:
-							case RECORD_TYPE.SLASH_REPEAT_CHAR:
+							case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+							case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+							case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
+							case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
+							case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
 								TextEdit.Focus();
 								break;
-							case RECORD_TYPE.EOL_SPECIAL:
+							case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 								cbnSpecialChar.Focus();
 								break;
-							case RECORD_TYPE.LOCAL_SHARED_DATA:
-							case RECORD_TYPE.REMOTE_SHARED_DATA:
-							case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:
-							case RECORD_TYPE.LOCAL_TEMPLATE:
-							case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-							case RECORD_TYPE.REMOTE_TEMPLATE:
+							case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+							case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+							case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+							case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+							case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+							case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
 								TextEdit.Focus();			
 								break;
 						}
@@ -1068,7 +1069,7 @@ namespace TemplateEditor
 			// the update below then fails.
 			if (Copy_Record_Status != null)
 			{
-				Copy_Record_Status(UNDO_ACTION_CODE.RECORD_MODIFIED);
+				Copy_Record_Status(UNDO_ACTION_CODE.UNDO_ACTION_CODE_EDIT);
 			}
 			// A failed update returns here and leaves the panel in edit mode. When validation
 			// caused the failure, focus is on the offending field.
@@ -1129,17 +1130,17 @@ namespace TemplateEditor
 			RECORD_TYPE Record = (RECORD_TYPE)Convert.ToInt32(Table.Rows[m_nActiveIndex]["Type"]);
 			switch(Record)
 			{
-				case RECORD_TYPE.RECORD_STRING:
+				case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 					// A string's width follows its text, e.g. "ABC" sets a width of 3.
 					RecordLenEdit.Text = TextEdit.Text.Length.ToString();
 					break;
 
-				case RECORD_TYPE.LOCAL_SHARED_DATA:
-				case RECORD_TYPE.REMOTE_SHARED_DATA:
-				case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:
-				case RECORD_TYPE.LOCAL_TEMPLATE:
-				case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-				case RECORD_TYPE.REMOTE_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
 					bool bVisible = true;
 					// Data starting with "pt" in either case (0x70 and 0x74 are p and t) hides the
 					// alignment, width and lead-zero controls. Shorter text keeps them shown.
@@ -1199,53 +1200,53 @@ namespace TemplateEditor
 
 			switch(RecordType)
 			{
-				case RECORD_TYPE.RECORD_STRING:
+				case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 					Captionbar.Text = GetMessageString(MSG_STRING);
 					break;
 
-				case RECORD_TYPE.SLASH_REPEAT_CHAR:
-				case RECORD_TYPE.REPEAT_CHAR:
+				case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
 					Captionbar.Text = GetMessageString(MSG_REPEAT_CHAR);
 					break;
 
-				case RECORD_TYPE.EOL_SPECIAL:
+				case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 					Captionbar.Text = GetMessageString(MSG_SPECIAL_CHAR);
 					break;
 
-				case RECORD_TYPE.REPEAT_NL:
+				case RECORD_TYPE.RECORD_TYPE_LINE:
 					Captionbar.Text = GetMessageString(MSG_LINE);
 					break;
 
-				case RECORD_TYPE.REPEAT_NL_NUMBER:
+				case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
 					Captionbar.Text = GetMessageString(MSG_NEW_LINE);
 					break;
 
-				case RECORD_TYPE.REMOTE_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
 					Captionbar.Text = GetMessageString(MSG_REMOTE_SHARED_DATA);
 					break;
 
-				case RECORD_TYPE.LOCAL_SHARED_DATA:
-				case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
 					Captionbar.Text = GetMessageString(MSG_LOCAL_SHARED_DATA);
 					break;
-				case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-				case RECORD_TYPE.LOCAL_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
 					Captionbar.Text = GetMessageString(MSG_LOCAL_TEMPLATE);
 					break;
-				case RECORD_TYPE.REMOTE_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
 					Captionbar.Text = GetMessageString(MSG_REMOTE_TEMPLATE);
 					break;
 
-				case RECORD_TYPE.REPEAT_LITERAL_STRING:
-				case RECORD_TYPE.SLASH_REPEAT_LITERAL_STRING:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 					Captionbar.Text = GetMessageString(MSG_REPEAT_LITERAL_STRING);
 					break;
 
-				case RECORD_TYPE.END_OF_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
 					Captionbar.Text = GetMessageString(MSG_END_OF_TEMPLATE);
 					break;
 
-				case RECORD_TYPE.ERROR_RECORD:
+				case RECORD_TYPE.RECORD_TYPE_ERROR:
 					Captionbar.Text = GetMessageString(MSG_ERROR_RECORD);
 					break;
 
@@ -1256,7 +1257,7 @@ namespace TemplateEditor
 
 			// Update record no on the container. Note if selected record is END_OF_TEMPLATE
 			// there is no need to show the record number
-			if (RecordType == RECORD_TYPE.END_OF_TEMPLATE )
+			if (RecordType == RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE )
 				Clear_Record_Status();
 			else
 				Update_Record_Status(m_nActiveIndex + 1, RecordCount - 1);
@@ -1292,7 +1293,7 @@ namespace TemplateEditor
 				{
 					// For record string need to update the datalength control
 					// record length and justification update handled by common code
-					case RECORD_TYPE.RECORD_STRING:
+					case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 						// The stored justification is used directly as the combo index, so the
 						// item order (default, left, center, right) must match the
 						// JUSTIFICATION_TYPE values. A stored value of 4 or more throws, and the
@@ -1309,8 +1310,8 @@ namespace TemplateEditor
 
 					// For literal strings and shared data need to update justification and 
 					// format specification in justification textbox
-					case RECORD_TYPE.REPEAT_LITERAL_STRING:
-					case RECORD_TYPE.SLASH_REPEAT_LITERAL_STRING:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 
 						AlignmentCombo.SelectedIndex = (int)Justification;
 						RepeatEdit.Text = DataLength.ToString();
@@ -1322,9 +1323,9 @@ namespace TemplateEditor
 
 					// repeat character and end of line character check for ascii and high ascii
 					// set the edit appropriately
-					case RECORD_TYPE.REPEAT_NL:
-					case RECORD_TYPE.REPEAT_CHAR:
-					case RECORD_TYPE.SLASH_REPEAT_CHAR:
+					case RECORD_TYPE.RECORD_TYPE_LINE:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+					case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
 						
 						RepeatEdit.Text = DataLength.ToString();
 						// Characters 32 to 126 show as stored. Anything else shows as x plus four
@@ -1340,12 +1341,12 @@ namespace TemplateEditor
 						break;
 
 					// Update the number controls
-					case RECORD_TYPE.REPEAT_NL_NUMBER:
+					case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
 						TextEdit.Text = DataLength.ToString() ;					
 						break;
 
 					// Special characters must be ascii, high ascii or hex
-					case RECORD_TYPE.EOL_SPECIAL:
+					case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 						
 						// Codes 0 to 31 select the list entry at the same index, because the list
 						// is built in code order. Codes 32 to 126 show the character itself, and
@@ -1362,12 +1363,12 @@ namespace TemplateEditor
 					// For Shared data and templates, check if the "pt" ab update alignment controls
 					// else disable them. The local and remote shared data records detection is s
 					// done based on prefix number
-					case RECORD_TYPE.REMOTE_SHARED_DATA:
-					case RECORD_TYPE.LOCAL_SHARED_DATA:				
-					case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:
-					case RECORD_TYPE.LOCAL_TEMPLATE:
-					case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-					case RECORD_TYPE.REMOTE_TEMPLATE:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:				
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
 						// Assigning the text raises TextEdit_TextChanged, which already applies
 						// the "pt" visibility rule and calls UpdateSharedDataDesc. The block below
 						// repeats both for the loaded value.
@@ -1412,7 +1413,7 @@ namespace TemplateEditor
 
 					// For error records the display parameters are different
 					// Error Message is shown in the error box
-					case RECORD_TYPE.ERROR_RECORD:
+					case RECORD_TYPE.RECORD_TYPE_ERROR:
 						ErrorLabel.Text = Data;
 						RecordLenEdit.Text = DataLength.ToString();
 						break;
@@ -1472,7 +1473,7 @@ namespace TemplateEditor
 				switch(RecordType)
 				{
 					// For record strings validate the components and update the XML
-					case RECORD_TYPE.RECORD_STRING:
+					case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 						Justification = (JUSTIFICATION_TYPE)AlignmentCombo.SelectedIndex;
 						if (RecordLenEdit.Text.Length > 0)
 							RecordLength = Convert.ToInt32(RecordLenEdit.Text);
@@ -1485,7 +1486,7 @@ namespace TemplateEditor
 						break;
 					
 					// For literal arrays, validate the components and update the XML
-					case RECORD_TYPE.SLASH_REPEAT_LITERAL_STRING:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 						Justification = (JUSTIFICATION_TYPE)AlignmentCombo.SelectedIndex;
 						if (RepeatEdit.Text.Length > 0)
 							DataLength = Convert.ToInt32(RepeatEdit.Text);
@@ -1503,10 +1504,10 @@ namespace TemplateEditor
 						break;
 
 					// For repeat character and end of line character, validate the components and update the XML
-					case RECORD_TYPE.REPEAT_NL:
-					case RECORD_TYPE.REPEAT_CHAR:
-					case RECORD_TYPE.REPEAT_LITERAL_STRING:		
-						case RECORD_TYPE.SLASH_REPEAT_CHAR:
+					case RECORD_TYPE.RECORD_TYPE_LINE:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+					case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:		
+						case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
 						
 						// For these types the width equals the repeat count, e.g. 5 gives
 						// DataLength and RecordLength of 5. Justification stays 0.
@@ -1519,7 +1520,7 @@ namespace TemplateEditor
 						break;
 
 					// For end of line, do common code;
-					case RECORD_TYPE.REPEAT_NL_NUMBER:
+					case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
 						ShareProfix = TextEdit.Text;
 						// The line count record always stores a width of 40. Its DataLength is
 						// taken from the text only after validation.
@@ -1527,7 +1528,7 @@ namespace TemplateEditor
 						break;
 
 					// For special chararacter validate the components and update the XML
-					case RECORD_TYPE.EOL_SPECIAL:
+					case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 						// Parses the list form "0DH - CR". The part before '-' is trimmed to
 						// "0DH", an x is put in front and the trailing H is dropped, giving "x0D",
 						// which GetSpecialCharacter later turns into 13. Typed text of two or more
@@ -1563,13 +1564,13 @@ namespace TemplateEditor
 						break;
 
 					// For shared and template records, validate the components and update the XML
-					case RECORD_TYPE.END_OF_TEMPLATE:
-					case RECORD_TYPE.REMOTE_SHARED_DATA:
-					case RECORD_TYPE.LOCAL_SHARED_DATA:
-					case RECORD_TYPE.LOCAL_FIXED_TEMPLATE:     
-					case RECORD_TYPE.LOCAL_TEMPLATE:
-					case RECORD_TYPE.REMOTE_FIXED_TEMPLATE:
-					case RECORD_TYPE.REMOTE_TEMPLATE:
+					case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:     
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
 						ShareProfix = TextEdit.Text;
 						Justification = (JUSTIFICATION_TYPE)AlignmentCombo.SelectedIndex;
 						if (RecordLenEdit.Text.Length > 0)
@@ -1581,7 +1582,7 @@ namespace TemplateEditor
 						break;
 
 					// Error Record has no updatable properties
-					case RECORD_TYPE.ERROR_RECORD:										
+					case RECORD_TYPE.RECORD_TYPE_ERROR:										
 						break;
 
 					default:
@@ -1590,7 +1591,7 @@ namespace TemplateEditor
 
 				// The lead-zero flag is kept only with ZERO_FILL justification. Any other
 				// alignment stores false whatever the box shows.
-				if (Justification == JUSTIFICATION_TYPE.ZERO_FILL)
+				if (Justification == JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT)
 					bLeadZero = LeadZeroButton.Checked;
 				else
 					bLeadZero = false;
@@ -1600,10 +1601,10 @@ namespace TemplateEditor
 					return false;
 				
 				// Update special header
-				if (RecordType == RECORD_TYPE.SLASH_REPEAT_CHAR ||
-				    RecordType == RECORD_TYPE.REPEAT_CHAR ||
-				    RecordType == RECORD_TYPE.EOL_SPECIAL ||
-				    RecordType == RECORD_TYPE.REPEAT_NL)
+				if (RecordType == RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN ||
+				    RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR ||
+				    RecordType == RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR ||
+				    RecordType == RECORD_TYPE.RECORD_TYPE_LINE)
 				{
 					// Converts the validated text to one character: a literal such as "A", hex
 					// such as "x0D", or decimal such as "13". Text that cannot be parsed yields a
@@ -1611,7 +1612,7 @@ namespace TemplateEditor
 					SplCharInvalid = GetSpecialCharacter(ShareProfix);
 					ShareProfix = SplCharInvalid.ToString();
 
-					if (RecordType == RECORD_TYPE.EOL_SPECIAL)
+					if (RecordType == RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR)
 					{
 						byte[] bytes = AppGlobals.InSiteEncoding.GetBytes(ShareProfix);
 						// The stored special value is the character's code, e.g. 13 for "x0D".
@@ -1620,22 +1621,22 @@ namespace TemplateEditor
 				}
 
 
-				if (RecordType == RECORD_TYPE.REPEAT_NL_NUMBER)
+				if (RecordType == RECORD_TYPE.RECORD_TYPE_NEW_LINE)
 				{
 					// Text that is not a decimal number throws here and the save returns false.
 					// For example, "12" stores a DataLength of 12.
 					DataLength = Convert.ToInt32(ShareProfix);
 				}
 				
-				if (RecordType  == RECORD_TYPE.LOCAL_SHARED_DATA || 
-				    RecordType == RECORD_TYPE.REMOTE_SHARED_DATA || 
-				    RecordType == RECORD_TYPE.REMOTE_FIXED_TEMPLATE ||
-				    RecordType == RECORD_TYPE.LOCAL_FIXED_TEMPLATE ||
-				    RecordType == RECORD_TYPE.LOCAL_TEMPLATE ||
-					RecordType == RECORD_TYPE.REMOTE_TEMPLATE)
+				if (RecordType  == RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA || 
+				    RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA || 
+				    RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT ||
+				    RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT ||
+				    RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE ||
+					RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
 				{
 					// LocalTemplate Needs the deletion of shared parent
-					if (RecordType == RECORD_TYPE.LOCAL_TEMPLATE || RecordType == RECORD_TYPE.REMOTE_TEMPLATE)
+					if (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
 					{
 						if (GetActiveTemplateID != null && DeleteParent != null)
 						{
@@ -1663,11 +1664,11 @@ namespace TemplateEditor
 						    ScId > 0 &&
 						    ScId <= MaxTemplates)
 						{
-							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.REMOTE_TEMPLATE).ToString();
+							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE).ToString();
 						}
 						else
 						{
-							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.REMOTE_SHARED_DATA).ToString();
+							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA).ToString();
 						}
 						Captionbar.Text = GetMessageString(MSG_REMOTE_SHARED_DATA);
 					}
@@ -1678,11 +1679,11 @@ namespace TemplateEditor
 						    ScId > 0 &&
 						    ScId <= MaxTemplates)
 						{
-							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.LOCAL_TEMPLATE).ToString();
+							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE).ToString();
 						}
 						else
 						{
-							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.LOCAL_SHARED_DATA).ToString();
+							Table.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA).ToString();
 						}
 						Captionbar.Text = GetMessageString(MSG_LOCAL_SHARED_DATA);
 					}
@@ -1706,7 +1707,7 @@ namespace TemplateEditor
 				Table.Rows[m_nActiveIndex]["RecordLength"] = RecordLength.ToString();
 				Table.Rows[m_nActiveIndex]["Data"] = ShareProfix;
 				Table.Rows[m_nActiveIndex]["SplValue"] = SplCharValue;
-				Table.Rows[m_nActiveIndex]["RecordStatus"] = Convert.ToInt32(TEMPLATE_STATUS.REFRESH);
+				Table.Rows[m_nActiveIndex]["RecordStatus"] = Convert.ToInt32(TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL);
 				Table.Rows[m_nActiveIndex]["LeadZero"] = bLeadZero;
 
 				// AcceptChanges runs after every column is written and marks the row Unchanged
@@ -1867,9 +1868,9 @@ namespace TemplateEditor
 			{
 				// Checks run in a fixed order and stop at the first failure, which selects the
 				// offending field's text and focuses it so it can be retyped.
-				if (!ValidateInputData(FIELD_TYPE.FIELD_DATA, sData))
+				if (!ValidateInputData(FIELD_TYPE.FIELD_TYPE_TEXT, sData))
 				{
-					if (RecordType == RECORD_TYPE.EOL_SPECIAL)
+					if (RecordType == RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR)
 					{
 						cbnSpecialChar.SelectionStart = 0;
 						cbnSpecialChar.SelectionLength = cbnSpecialChar.Text.Length;
@@ -1884,13 +1885,13 @@ namespace TemplateEditor
 					return false;
 				}
 
-				if ((RecordType == RECORD_TYPE.REPEAT_LITERAL_STRING) ||
-						(RecordType == RECORD_TYPE.REPEAT_CHAR) ||        
-					    (RecordType == RECORD_TYPE.SLASH_REPEAT_LITERAL_STRING) ||
-					    (RecordType == RECORD_TYPE.SLASH_REPEAT_CHAR) ||        
-					    (RecordType == RECORD_TYPE.REPEAT_NL))
+				if ((RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING) ||
+						(RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR) ||        
+					    (RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING) ||
+					    (RecordType == RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN) ||        
+					    (RecordType == RECORD_TYPE.RECORD_TYPE_LINE))
 				{
-					if (!ValidateInputData(FIELD_TYPE.FIELD_REPEAT, DataLength.ToString()))
+					if (!ValidateInputData(FIELD_TYPE.FIELD_TYPE_REPEAT, DataLength.ToString()))
 					{
 						RepeatEdit.SelectionStart = 0;
 						RepeatEdit.SelectionLength = RepeatEdit.Text.Length;
@@ -1899,24 +1900,24 @@ namespace TemplateEditor
 					}
 				}
 
-				if ( (RecordType == RECORD_TYPE.RECORD_STRING) ||
-				    (RecordType == RECORD_TYPE.LOCAL_SHARED_DATA ) ||  
-				    (RecordType == RECORD_TYPE.REMOTE_SHARED_DATA )  || 
-				    (RecordType == RECORD_TYPE.LOCAL_FIXED_TEMPLATE ) ||
-				    (RecordType == RECORD_TYPE.LOCAL_TEMPLATE ) ||
-					(RecordType == RECORD_TYPE.REMOTE_FIXED_TEMPLATE ) ||
-				    (RecordType == RECORD_TYPE.REMOTE_TEMPLATE )
+				if ( (RecordType == RECORD_TYPE.RECORD_TYPE_LITERAL_STRING) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA ) ||  
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA )  || 
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT ) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE ) ||
+					(RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT ) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE )
 				   )
 				{
 					// This validates the visible combo text, not the index. With no selection (-1)
 					// it throws and the catch returns false.
-					if (!ValidateInputData (FIELD_TYPE.FIELD_JUSTIFICATION,AlignmentCombo.Items[AlignmentCombo.SelectedIndex].ToString()) )
+					if (!ValidateInputData (FIELD_TYPE.FIELD_TYPE_ALIGNMENT,AlignmentCombo.Items[AlignmentCombo.SelectedIndex].ToString()) )
 					{
 						AlignmentCombo.Focus();
 						return false;
 					}
 
-					if (!ValidateInputData(FIELD_TYPE.FIELD_LENGTH, RecordLength.ToString()))
+					if (!ValidateInputData(FIELD_TYPE.FIELD_TYPE_RECORD_LEN, RecordLength.ToString()))
 					{
 						RecordLenEdit.SelectionStart = 0;
 						RecordLenEdit.SelectionLength = RecordLenEdit.Text.Length;
@@ -1925,15 +1926,15 @@ namespace TemplateEditor
 					}
 	  
 				}
-				if ((RecordType == RECORD_TYPE.LOCAL_SHARED_DATA ) || 
-				    (RecordType == RECORD_TYPE.REMOTE_SHARED_DATA) ||
-				    (RecordType == RECORD_TYPE.LOCAL_FIXED_TEMPLATE) ||
-				    (RecordType == RECORD_TYPE.LOCAL_TEMPLATE ) ||
-					(RecordType == RECORD_TYPE.REMOTE_FIXED_TEMPLATE ) ||
-				    (RecordType == RECORD_TYPE.REMOTE_TEMPLATE )
+				if ((RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA ) || 
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE ) ||
+					(RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT ) ||
+				    (RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE )
 				   )
 				{
-					if (!ValidateInputData(FIELD_TYPE.FIELD_SHAREPREFIX, RemoteEdit.Text))
+					if (!ValidateInputData(FIELD_TYPE.FIELD_TYPE_REMOTE_EXCAL, RemoteEdit.Text))
 					{
 						RemoteEdit.SelectionStart = 0;
 						RemoteEdit.SelectionLength = RemoteEdit.Text.Length;
@@ -2018,7 +2019,7 @@ namespace TemplateEditor
 				Justification = (JUSTIFICATION_TYPE)AlignmentCombo.SelectedIndex;
 				// Lead zero is enabled only for ZERO_FILL while editing. A SelectedIndex of -1
 				// matches nothing and disables it.
-				if ( Justification == JUSTIFICATION_TYPE.ZERO_FILL && m_bReadOnly == false) 
+				if ( Justification == JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT && m_bReadOnly == false) 
 				{
 					LeadZeroButton.Enabled = true;
 				}

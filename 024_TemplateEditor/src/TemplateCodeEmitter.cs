@@ -59,18 +59,18 @@ namespace TemplateEditor
             // before appending.
             switch (JustificationType)
             {
-                case JUSTIFICATION_TYPE.LEFT_JUST:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_LEFT:
                     JustificationToken = LEFT_JUSTIFY;
                     // The width is written unpadded, so 5 gives "!/L5/" and 12 gives "!/L12/".
                     JustificationToken += RecordLength.ToString();
                     JustificationToken += FS;
                     break;
-                case JUSTIFICATION_TYPE.CENTER_JUST:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_CENTER:
                     JustificationToken = CENTER_JUSTIFY;
                     JustificationToken += RecordLength.ToString();
                     JustificationToken += FS;
                     break;
-                case JUSTIFICATION_TYPE.RIGHT_JUST:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT:
                     JustificationToken = RIGHT_JUSTIFY;
                     JustificationToken += RecordLength.ToString();
                     JustificationToken += FS;
@@ -92,7 +92,7 @@ namespace TemplateEditor
                 string sJustification = "";
                 switch (RecordType)
                 {
-                    case RECORD_TYPE.ALPHA_TYPE_INPUT_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
                         {
                             if (sData.Length > 0)
                             {
@@ -100,7 +100,7 @@ namespace TemplateEditor
                                 // Space padding up to RecordLength happens only when no
                                 // justification is asked for; characters of sData beyond
                                 // RecordLength are dropped in this branch.
-                                if (RecordLength > DataLength && JustificationType == JUSTIFICATION_TYPE.NO_JUST)
+                                if (RecordLength > DataLength && JustificationType == JUSTIFICATION_TYPE.JUSTIFICATION_DEFAULT)
                                 {
                                     for (int i = 0; i < RecordLength; i++)
                                     {
@@ -145,7 +145,7 @@ namespace TemplateEditor
                         }
                         break;
 
-                    case RECORD_TYPE.LINE_FEED:
+                    case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
                         {
                             sTemplateString = NEW_LINE_CHAR;
                             // The count is zero-padded to three digits, e.g. 2 becomes "!/n002/".
@@ -153,9 +153,9 @@ namespace TemplateEditor
                             sTemplateString += FS;
                         }
                         break;
-                    case RECORD_TYPE.REPEAT_CHARACTER:
-                    case RECORD_TYPE.SKIP_RECORD:
-                    case RECORD_TYPE.REPEAT_OLD_CHARACTER:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+                    case RECORD_TYPE.RECORD_TYPE_LINE:
+                    case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
                         {
                             sTemplateString = REPEAT_CHAR;
                             if (sData.Length > 0)
@@ -192,7 +192,7 @@ namespace TemplateEditor
                             
                         }
                         break;
-                    case RECORD_TYPE.SPECIAL_CHARACTER_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
                         {
                             sTemplateString = SPECIAL_CHAR;
                             // Values 0 to 31 come from SplCharValue; any other value falls back to
@@ -205,8 +205,8 @@ namespace TemplateEditor
                             sTemplateString += FS;
                         }
                         break;
-                    case RECORD_TYPE.ALPHA_TYPE_INPUT_RECORD_REPEAT:
-                    case RECORD_TYPE.ALPHA_NUMERIC_INPUT_RECORD_REPEAT:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
                         {
                             sTemplateString = "\"";
                             // An empty string is sent as a single quoted space so the repeat token
@@ -229,7 +229,7 @@ namespace TemplateEditor
                             sTemplateString += FS;
                             
                             // Justification Added
-                            if (RecordType == RECORD_TYPE.ALPHA_NUMERIC_INPUT_RECORD_REPEAT)
+                            if (RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING)
                             {
                                 sJustification = GetJustificationToken(JustificationType, RecordLength);
                                 if (sJustification.Length > 0)
@@ -241,10 +241,10 @@ namespace TemplateEditor
                                 sTemplateString += ZERO_PAD + FS;
                         }
                         break;
-                    case RECORD_TYPE.ALPHA_NUMERIC_INPUT_RECORD:
-                    case RECORD_TYPE.ALPHA_NUMERIC_INPUT_RECORD_WITH_SHARE_PREFIX:
-                    case RECORD_TYPE.DECIMAL_JUST_NF_RECORD:
-                    case RECORD_TYPE.DECIMAL_JUSTIFIED_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
                         {
                             sTemplateString = "!/";
                             // A prefix is written as two digits and its own separator, e.g. 7
@@ -263,8 +263,8 @@ namespace TemplateEditor
                         }
                         break;
 
-                    case RECORD_TYPE.SHARED_PREFIX_INPUT_RECORD:
-                    case RECORD_TYPE.NO_JUST_SHARE_PREFIX_INPUT_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
                         {
                             sTemplateString = "!/";
                             if (SharePrefix > 0)
@@ -272,18 +272,18 @@ namespace TemplateEditor
                             sTemplateString += sData;
                         }
                         break;
-                    case RECORD_TYPE.INSTRUCTION_TEXT_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_ERROR:
                         {
                             sTemplateString = sData;
                         }
                         break;
                     // These record types produce nothing themselves, only the end-of-line token
                     // when bEndofLine is set.
-                    case RECORD_TYPE.DIE_TYPE_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_NONE:
                         break;
-                    case RECORD_TYPE.CUSTOM_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_LAST_USED:
                         break;
-                    case RECORD_TYPE.UNSUPORT_RECORD:
+                    case RECORD_TYPE.RECORD_TYPE_CLIPBOARD:
                         break;
                 }
                 // The line break is added after every record type, including empty ones, as

@@ -62,7 +62,7 @@ namespace TemplateEditor
 			for (int i=0;i<m_nMaxTemplates;i++)
 			{
 				Templates.Add(new char[1000]);
-				m_TemplateStatus[i] = TEMPLATE_STATUS.TE_OPENED;
+				m_TemplateStatus[i] = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
 			}
 
 			// Each char is counted as one byte, which holds while the strings are single-byte
@@ -233,7 +233,7 @@ namespace TemplateEditor
 				{
 					m_TemplateOffset[i] = binaryReader.ReadInt32();
 					m_TemplateSize[i]	= binaryReader.ReadInt32();
-					m_TemplateStatus[i] = TEMPLATE_STATUS.TE_OPENED;
+					m_TemplateStatus[i] = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
 				}
 
 				// read the remainder of the reserved bytes

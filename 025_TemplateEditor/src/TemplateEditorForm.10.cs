@@ -10,9 +10,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using Blade;
-using CommServer;
-using Config;
-using TemplateEditor.Properties;
 
 namespace TemplateEditor
 {
@@ -44,7 +41,7 @@ namespace TemplateEditor
 				switch(m_enumUndoCode)
 				{
 					#region Single Action
-					case UNDO_ACTION_CODE.UNDO_SINGLE_ACTION:
+					case UNDO_ACTION_CODE.UNDO_ACTION_CODE_EDIT:
 						m_nActiveIndex = Convert.ToInt32(m_dtUndoTable.Rows[0]["Position"]);	// Row Number on which the action is required
 
 						szToken = (string) m_dtDataTable.Rows[m_nActiveIndex]["TemplateToken"]; // Template token for the Current State
@@ -74,9 +71,9 @@ namespace TemplateEditor
 							string szNewRecord = GetMessage(MSG_NEW_RECORD);
 
 							m_dtDataTable.Rows[m_nActiveIndex]["TemplateID"] = m_dtUndoTable.Rows[0]["TemplateID"];
-							m_dtDataTable.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.FREE_FORM).ToString();
+							m_dtDataTable.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_NONE).ToString();
 							m_dtDataTable.Rows[m_nActiveIndex]["Data"] = szNewRecord;
-							m_dtDataTable.Rows[m_nActiveIndex]["Justification"] = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT).ToString();
+							m_dtDataTable.Rows[m_nActiveIndex]["Justification"] = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 							m_dtDataTable.Rows[m_nActiveIndex]["DataLength"] = m_dtUndoTable.Rows[0]["DataLength"];
 							m_dtDataTable.Rows[m_nActiveIndex]["RecordLength"] = m_dtUndoTable.Rows[0]["RecordLength"];
 							m_dtDataTable.Rows[m_nActiveIndex]["DisplayString"] = szNewRecord;
@@ -124,7 +121,7 @@ namespace TemplateEditor
 					#endregion 
 
 					#region Multiple Cut Action
-					case UNDO_ACTION_CODE.UNDO_CUT_ACTION:
+					case UNDO_ACTION_CODE.UNDO_ACTION_CODE_DELETE:
 						iRecordCount = m_dtUndoTable.Rows.Count;
 
 						NewLength = 0;
@@ -189,9 +186,9 @@ namespace TemplateEditor
 					#endregion
 
 					#region Multiple Action Request
-					case UNDO_ACTION_CODE.UNDO_ACTION_QUEUE:
-					case UNDO_ACTION_CODE.UNDO_ACTION_QUEUE_PASTE:
-						ACTION_CODE ActionCode = ACTION_CODE.DELETE;
+					case UNDO_ACTION_CODE.UNDO_ACTION_CODE_INSERT:
+					case UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE:
+						ACTION_CODE ActionCode = ACTION_CODE.ACTION_CODE_CUT;
 
 						iRecordCount = m_dtUndoTable.Rows.Count;
 						int nPasteLoop = 0;
@@ -213,7 +210,7 @@ namespace TemplateEditor
 								nLocal_ActiveIndex = nRow;
 
 							ActionCode = (ACTION_CODE) Convert.ToInt32(m_dtUndoTable.Rows[i]["UndoActionCode"]);
-							if(ActionCode == ACTION_CODE.DELETE)
+							if(ActionCode == ACTION_CODE.ACTION_CODE_CUT)
 							{
 								// Before the first reinsertion, pending deletes are committed so
 								// that InsertAt counts only live rows. Deleted rows stay in Rows
@@ -303,7 +300,7 @@ namespace TemplateEditor
 						break;
 					#endregion
 
-					case UNDO_ACTION_CODE.UNDO_NONE:
+					case UNDO_ACTION_CODE.UNDO_ACTION_CODE_NONE:
 						break;
 
 					default:
@@ -312,7 +309,7 @@ namespace TemplateEditor
 
 				// Once undone, the action cannot be undone again. If an exception is thrown above,
 				// this reset is skipped and undo stays enabled.
-				m_enumUndoCode = UNDO_ACTION_CODE.UNDO_NONE;
+				m_enumUndoCode = UNDO_ACTION_CODE.UNDO_ACTION_CODE_NONE;
 				miEdit_Undo.Enabled = false;
 				tbEditUndo.Enabled = false;
 			}
@@ -407,7 +404,7 @@ namespace TemplateEditor
 			DataTable LocalLanguageTable = m_dsBladeXML.Tables["Language"];
 
 			System.Console.WriteLine("Loading English....");
-			m_BladeMsgTranslator.SetEnglishMessageFile((int)enumLanguages.ENGLISH, m_sCurrentDir + "\\English.xml");
+			m_BladeMsgTranslator.SetEnglishMessageFile((int)enumLanguages.LNG_ENGLISH, m_sCurrentDir + "\\English.xml");
 
 			System.Console.WriteLine("Loading Other Languages....");
 			// The language enum value is used as a row index, so Language rows must be in enum

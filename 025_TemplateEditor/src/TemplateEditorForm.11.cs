@@ -6,11 +6,6 @@ using System.Xml;
 using System.Security;
 using System.Security.Permissions;
 using System.Data;
-using Ind780;
-using Ind310;
-using Ind130;
-using Ind560;
-using BladeMsgTranslator;
 
 namespace TemplateEditor
 {
@@ -438,7 +433,7 @@ namespace TemplateEditor
 					nRecordType = (RECORD_TYPE)(Convert.ToInt32(Row["Type"]));
 					szRecordData = (string)Row["Data"];
 
-					if (nRecordType == RECORD_TYPE.RECORD_TYPE_TEMPLATE || nRecordType == RECORD_TYPE.RECORD_TYPE_TEMPLATE_EX)
+					if (nRecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || nRecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
 					{//Checks the Template: Nested templates. Info from clipboard
 						if (szRecordData.Length < 6)
 						{

@@ -7,13 +7,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using Microsoft.Win32;
 using System.Runtime.Serialization.Formatters.Binary;
-using BladeMsgTranslator;
-using TemplateCodeEmitter;
-using FlickerFreePanel;
-using Interop.GLOBALLib;
-using Interop.MESSAGE_BLADETEMPLATELib;
-using ExceptionMessageManager;
-using CLAPDialogControl.CLAPDialog;
+using RenreVex.Windows.FlickerFreeControls;
 
 namespace TemplateEditor
 {

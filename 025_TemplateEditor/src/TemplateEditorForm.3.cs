@@ -6,8 +6,7 @@ namespace TemplateEditor {
     using System.Resources;
     using AxTEMPLATEPARSERLib;
     using TEMPLATEPARSERLib;
-    using InSiteComms;
-    using InSiteDatabase;
+    using RenreVex.Windows.FlickerFreeControls;
 
     /// <summary>
     /// This is the main Template Editor Form.

@@ -59,25 +59,25 @@ namespace TemplateEditor
             // created empty here.
             TemplateTree.AddParentNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_TEXT));
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_STRING),
-                m_szIconsDir + "String.ico", new ToolboxDropDetail(RECORD_TYPE.STRING, (int)enumToolboxGroupText.enumTextString),"",false,false);
+                m_szIconsDir + "String.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LITERAL_STRING, (int)enumToolboxGroupText.enumTextString),"",false,false);
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_REPEAT_STRING),
-                m_szIconsDir + "RepeatString.ico", new ToolboxDropDetail(RECORD_TYPE.REPEATED_STRING, (int)enumToolboxGroupText.enumTextRepeatedString),"",false,false);
+                m_szIconsDir + "RepeatString.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING, (int)enumToolboxGroupText.enumTextRepeatedString),"",false,false);
             // For that one product name, the Character item is left out of the Text group.
             if(m_szProductName != "IND560")
             {
                 TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_CHARACTER),
-                    m_szIconsDir + "char.ico", new ToolboxDropDetail(RECORD_TYPE.CHARACTER, (int)enumToolboxGroupText.enumTextCharacter),"",false,false);
+                    m_szIconsDir + "char.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR, (int)enumToolboxGroupText.enumTextCharacter),"",false,false);
             }
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_SPEICALCHARACTER),
-                m_szIconsDir + "SpecialChar.ico", new ToolboxDropDetail(RECORD_TYPE.SPECIAL_CHARACTER, (int)enumToolboxGroupText.enumTextSpecialCharacter),"",false,false);
+                m_szIconsDir + "SpecialChar.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR, (int)enumToolboxGroupText.enumTextSpecialCharacter),"",false,false);
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_LINE), 
-                m_szIconsDir + "Line.ico", new ToolboxDropDetail(RECORD_TYPE.LINE, (int)enumToolboxGroupText.enumTextLine),"",false,false);
+                m_szIconsDir + "Line.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LINE, (int)enumToolboxGroupText.enumTextLine),"",false,false);
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpText, GetMessage(MSG_NEWLINE),
-                m_szIconsDir + "NewLine.ico", new ToolboxDropDetail(RECORD_TYPE.NEW_LINE, (int)enumToolboxGroupText.enumTextNewLine),"",false,false);
+                m_szIconsDir + "NewLine.ico", new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_NEW_LINE, (int)enumToolboxGroupText.enumTextNewLine),"",false,false);
 
             TemplateTree.AddParentNode((int)enumToolboxGroups.enumGrpSharedData, GetMessage(MSG_SHARED_DATA));
             TemplateTree.AddChildNode((int)enumToolboxGroups.enumGrpSharedData, GetMessage(MSG_NEW_SHARED_DATA_ITEM), 
-                m_szIconsDir + "NewData.ico",new ToolboxDropDetail(RECORD_TYPE.SHARED_FIELD, (int)enumSharedDataItems.enumDataNewSharedItem),"",false,false);
+                m_szIconsDir + "NewData.ico",new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA, (int)enumSharedDataItems.enumDataNewSharedItem),"",false,false);
 
             TemplateTree.AddParentNode((int)enumToolboxGroups.enumGrpMyData, GetMessage(MSG_MY_DATA));
 
@@ -465,7 +465,7 @@ namespace TemplateEditor
             if (nRows <= 0)
                 return;
             int nRcdLen = 0;
-            RECORD_TYPE RcdType = RECORD_TYPE.NONE;
+            RECORD_TYPE RcdType = RECORD_TYPE.RECORD_TYPE_NONE;
             string szDisplayStr = "";
             string szData = "";
             int nDataLen = 0;
@@ -491,15 +491,15 @@ namespace TemplateEditor
 
                     switch (RcdType)
                     {
-                        case RECORD_TYPE.END:
+                        case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
                             // The end marker is padded to the full page width, and its
                             // RecordLength becomes that width.
-                            szDisplayStr = GetJustifiedString(JUSTIFICATION_TYPE.LEFT_JUSTIFY, GetMessage(MSG_END_OF_TEMPLATE), tbPageWidth, bLeadZero);
+                            szDisplayStr = GetJustifiedString(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT, GetMessage(MSG_END_OF_TEMPLATE), tbPageWidth, bLeadZero);
                             nRcdLen = tbPageWidth;
                             m_dtDataTable.Rows[ctr]["RecordLength"] = nRcdLen.ToString();
                             m_dtDataTable.Rows[ctr]["DisplayString"] = szDisplayStr;
                             break;
-                        case RECORD_TYPE.NEW_LINE:
+                        case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
                             // A NEW_LINE shows one pilcrow per line break, with a page width of
                             // blanks between them. For example, DataLength 3 at width 40 gives
                             // pilcrow, 40 blanks, pilcrow, 40 blanks, pilcrow, which is 83
@@ -513,7 +513,7 @@ namespace TemplateEditor
                             }
                             m_dtDataTable.Rows[ctr]["DisplayString"] = szDisplayStr;
                             break;
-                        case RECORD_TYPE.LINE:
+                        case RECORD_TYPE.RECORD_TYPE_LINE:
                             // The first character of Data is repeated across the page, so "-" at
                             // width 80 gives 80 dashes. An empty Data value throws here, and the
                             // catch leaves that row unchanged.
@@ -604,19 +604,19 @@ namespace TemplateEditor
 
         private void Edit_Cut_Click(System.Object sender, System.EventArgs e)
         {
-            OnCut_CopyAction(ACTION_CODE.CUT_RECORDS);
+            OnCut_CopyAction(ACTION_CODE.ACTION_CODE_CUT);
         }
 
         private void Edit_Copy_Click(System.Object sender, System.EventArgs e)
         {
-            OnCut_CopyAction(ACTION_CODE.COPY_RECORDS);
+            OnCut_CopyAction(ACTION_CODE.ACTION_CODE_COPY);
         }
 
         private void OnCut_CopyAction(ACTION_CODE ActionCode)
         {
             if (!TemplateLayout.Enabled)
                 return;
-            TEMPLATE_STATUS status = TEMPLATE_STATUS.OK;
+            TEMPLATE_STATUS status = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
             RECORD_TYPE rcdType = 0;
 
             // A single END record or errored record anywhere in the selection aborts the whole cut
@@ -625,8 +625,8 @@ namespace TemplateEditor
             {
                 rcdType = (RECORD_TYPE)Convert.ToInt32(m_dtDataTable.Rows[row]["Type"]);
                 status = (TEMPLATE_STATUS)Convert.ToInt32(m_dtDataTable.Rows[row]["RecordStatus"]);
-                if (rcdType == RECORD_TYPE.END ||
-                    status != TEMPLATE_STATUS.OK)
+                if (rcdType == RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE ||
+                    status != TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL)
                 {
                     MessageBox.Show(GetMessage(MSG_BLOCK_CONTAINS_ERROR), GetMessage(MSG_CAPTION), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
@@ -666,7 +666,7 @@ namespace TemplateEditor
             int nClipRows = m_ClipboardDataTable.Rows.Count;
             // Passes the index of the last clipboard row, which is -1 when the clipboard is empty.
             PasteSelection(true, (nClipRows - 1));
-            m_nActionCode = ACTION_CODE.NO_ACTION;
+            m_nActionCode = ACTION_CODE.ACTION_CODE_NONE;
         }
 
         private void Edit_Insert_Clipboard_Click(System.Object sender, System.EventArgs e)

@@ -1,4 +1,3 @@
-using SplashScreen;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,13 +6,8 @@ using System.IO;
 using System.Media;
 using System.Xml;
 using System.Data;
-using BladeMeasure;
 using RenreVex.Windows.Forms;
-using TemplateCodeEmitter;
-using BladeMsgTranslator;
-using Global;
 using System.IO.Ports;
-using CommServer;
 using InsiteSecurity;
 
 namespace TemplateEditor
@@ -361,7 +355,7 @@ namespace TemplateEditor
                         string szErr = "";
                         // Only a missing template also reports the nest index that could not be
                         // resolved.
-                        if (nStatus == TEMPLATE_STATUS.TEMPLATE_NOT_FOUND)
+                        if (nStatus == TEMPLATE_STATUS.INVALID_NESTING)
                         {
                             szErr = string.Format("{0} : pt01{1:D2} {2} \r\n {3} : {4} - pt01{5:D2}\r\n\r\n {6}", GetMessage(MSG_TEMPLATE), i, GetMessage(MSG_CONTAINS_ERROR), GetMessage(MSG_ERROR), nStatus, m_Parser.GetInvalidNestIndex(), GetMessage(MSG_CONTINUE_NEX_TEMPLATE));
                         }
@@ -489,7 +483,7 @@ namespace TemplateEditor
                     nRecordType = (RECORD_TYPE)Convert.ToInt32(m_dtDataTable.Rows[nCount]["Type"]);
                     // Nest start and end rows keep the display string read from the file; every
                     // other type has it rebuilt from its data, length and justification.
-                    if (nRecordType != RECORD_TYPE.RECORD_NEST_START && nRecordType != RECORD_TYPE.RECORD_NEST_END)
+                    if (nRecordType != RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE && nRecordType != RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
                     {
                         UpdateRecordString(nCount);
                     }
@@ -549,25 +543,25 @@ namespace TemplateEditor
                 string szFrameTemplateStr = "";
                 switch (nRecordType)
                 {
-                    case RECORD_TYPE.RECORD_STRING:
-                    case RECORD_TYPE.RECORD_REPEAT_STRING:
-                    case RECORD_TYPE.RECORD_LINE:
-                    case RECORD_TYPE.RECORD_EOL:
-                    case RECORD_TYPE.RECORD_CR:
-                    case RECORD_TYPE.RECORD_LF:
-                    case RECORD_TYPE.RECORD_FF:
-                    case RECORD_TYPE.RECORD_ESC:
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE:
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE_LEAD:
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE_LEAD_SPACES:
-                    case RECORD_TYPE.RECORD_USER_PREDEF:
-                    case RECORD_TYPE.RECORD_USERPREDEF_LEAD:
-                    case RECORD_TYPE.RECORD_SHARED_DATA:
-                    case RECORD_TYPE.RECORD_SHARED_DATA_LEAD:
+                    case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
+                    case RECORD_TYPE.RECORD_TYPE_LINE:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+                    case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
+                    case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
+                    case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
+                    case RECORD_TYPE.RECORD_TYPE_ERROR:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_NONE:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
                         m_dtDataTable.Rows[RecordIndex]["DisplayString"] = UpdateRecordInfo(szData, Convert.ToInt32(m_dtDataTable.Rows[RecordIndex]["DataLength"]), Convert.ToInt32(m_dtDataTable.Rows[RecordIndex]["RecordLength"]), nRecordType, (JUSTIFICATION_TYPE)Convert.ToInt32(m_dtDataTable.Rows[RecordIndex]["Justification"]), RecordIndex, Convert.ToInt32(m_dtDataTable.Rows[RecordIndex]["SplValue"]), Convert.ToBoolean(m_dtDataTable.Rows[RecordIndex]["LeadZero"]));
                         break;
-                    case RECORD_TYPE.RECORD_NEST_START:
-                    case RECORD_TYPE.RECORD_NEST_END:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
                         // Characters 4 and 5 of a nest record's Data hold the two-digit frame
                         // template number; for Data shaped like "pt0107" this yields 7. Data
                         // shorter than six characters throws, and the catch below logs it and
@@ -579,7 +573,7 @@ namespace TemplateEditor
                         m_dtDataTable.Rows[RecordIndex]["DataLength"] = szFrameTemplateStr.Length.ToString();
                         m_dtDataTable.Rows[RecordIndex]["Color"] = m_NestTemplateColor.ToArgb().ToString();
                         break;
-                    case RECORD_TYPE.RECORD_USERPREDEF_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_LAST_USED:
                         break;
                 }
             }
@@ -601,7 +595,7 @@ namespace TemplateEditor
             {
                 switch (RecordType)
                 {
-                    case RECORD_TYPE.RECORD_LINE:
+                    case RECORD_TYPE.RECORD_TYPE_LINE:
                         {
                             // The display string is built with the stored length first; only the
                             // row's RecordLength is then widened to the page width, so the text
@@ -611,7 +605,7 @@ namespace TemplateEditor
                             m_dtDataTable.Rows[RecordIndex]["RecordLength"] = RecordLength.ToString();
                         }
                         break;
-                    case RECORD_TYPE.RECORD_REPEAT_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
                         {
                             szData = GetRecordString(sData, DataLength, RecordLength, RecordType, JustificationType, SplCharValue, bLeadZero);
                             m_dtDataTable.Rows[RecordIndex]["Color"] = m_ActiveTemplateColor.ToArgb().ToString();
@@ -619,10 +613,10 @@ namespace TemplateEditor
                             m_dtDataTable.Rows[RecordIndex]["RecordLength"] = RecordLength.ToString();
                         }
                         break;
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE:
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE_LEAD:
-                    case RECORD_TYPE.RECORD_USER_PREDEF:
-                    case RECORD_TYPE.RECORD_USERPREDEF_LEAD:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
                         {
                             // A variable the product does not recognise is widened to the full
                             // page width before the display string is built, so the string is
@@ -636,17 +630,17 @@ namespace TemplateEditor
                             m_dtDataTable.Rows[RecordIndex]["Color"] = m_ActiveTemplateColor.ToArgb().ToString();
                         }
                         break;
-                    case RECORD_TYPE.RECORD_EOL:
-                    case RECORD_TYPE.RECORD_CR:
-                    case RECORD_TYPE.RECORD_LF:
-                    case RECORD_TYPE.RECORD_FF:
-                    case RECORD_TYPE.RECORD_ESC:
-                    case RECORD_TYPE.RECORD_FIXED_VARIABLE_LEAD_SPACES:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+                    case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
+                    case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
+                    case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
+                    case RECORD_TYPE.RECORD_TYPE_ERROR:
+                    case RECORD_TYPE.RECORD_TYPE_NONE:
                         szData = GetRecordString(sData, DataLength, RecordLength, RecordType, JustificationType, SplCharValue, bLeadZero);
                         m_dtDataTable.Rows[RecordIndex]["Color"] = m_ActiveTemplateColor.ToArgb().ToString();
                         break;
-                    case RECORD_TYPE.RECORD_SHARED_DATA:
-                    case RECORD_TYPE.RECORD_SHARED_DATA_LEAD:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
                         // Empty shared data becomes one space so the string and the length below
                         // are never built from nothing.
                         if (sData.Length == 0)
@@ -654,7 +648,7 @@ namespace TemplateEditor
                             sData = " ";
                         }
                         szData = GetRecordString(sData, DataLength, RecordLength, RecordType, JustificationType, SplCharValue, bLeadZero);
-                        if (RecordType == RECORD_TYPE.RECORD_SHARED_DATA)
+                        if (RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING)
                         {
                             // Only the non-lead shared type recomputes its length, as data length
                             // times DataLength; one space with a DataLength of 10 gives 10. The
@@ -663,18 +657,18 @@ namespace TemplateEditor
                         }
                         m_dtDataTable.Rows[RecordIndex]["Color"] = m_ActiveTemplateColor.ToArgb().ToString();
                         break;
-                    case RECORD_TYPE.RECORD_NEST_START:
-                    case RECORD_TYPE.RECORD_NEST_END:
+                    case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+                    case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
                         szData = GetRecordString(sData, DataLength, RecordLength, RecordType, JustificationType, SplCharValue, bLeadZero);
                         m_dtDataTable.Rows[RecordIndex]["RecordLength"] = szData.Length.ToString();
                         m_dtDataTable.Rows[RecordIndex]["DataLength"] = szData.Length.ToString();
                         break;
-                    case RECORD_TYPE.RECORD_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
                         // Plain strings are shown exactly as stored, with no padding or
                         // truncation.
                         szData = sData;
                         break;
-                    case RECORD_TYPE.RECORD_USERPREDEF_STRING:
+                    case RECORD_TYPE.RECORD_TYPE_LAST_USED:
                         break;
                 }
             }
@@ -696,7 +690,7 @@ namespace TemplateEditor
                 return sData.Substring(0, RecordLength);
             switch (JustificationType)
             {
-                case JUSTIFICATION_TYPE.JUSTIFY_CENTER:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_CENTER:
                     {
                         // The odd space goes on the right: "AB" in a field of 7 becomes two
                         // spaces, "AB", then three spaces.
@@ -705,7 +699,7 @@ namespace TemplateEditor
                         sPad += new string(' ', RecordLength - sPad.Length);
                     }
                     break;
-                case JUSTIFICATION_TYPE.JUSTIFY_RIGHT:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT:
                     {
                         if (bLeadZero == true)
                         {
@@ -720,7 +714,7 @@ namespace TemplateEditor
                         sPad += sData;
                     }
                     break;
-                case JUSTIFICATION_TYPE.JUSTIFY_LEFT:
+                case JUSTIFICATION_TYPE.JUSTIFICATION_LEFT:
                 default:
                     {
                         // "AB" in a field of 5 becomes "AB   "; data exactly as long as the field

@@ -6,12 +6,6 @@ using System.Data;
 
 
 using TEMPLATEPARSERLib;
-using BladeCommServer.BladeMessageTranslator;
-using Common;
-using Blade.BladeProduct;
-using LayoutEditor;
-using PropertiesEditor;
-using TemplateCodeEmitter;
    namespace TemplateEditor
 {
 	public partial class TemplateEditorForm : System.Windows.Forms.Form
@@ -26,14 +20,14 @@ using TemplateCodeEmitter;
           return false;
 
         int nRows = m_dtDataTable.Rows.Count;
-        RECORD_TYPE RecordType = RECORD_TYPE.NONE;
-        TEMPLATE_STATUS RecordStatus = TEMPLATE_STATUS.TS_OK;
+        RECORD_TYPE RecordType = RECORD_TYPE.RECORD_TYPE_NONE;
+        TEMPLATE_STATUS RecordStatus = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
 
         for(int index = 0; index < nRows; index++)
         {
             try
             {
-                RecordStatus = TEMPLATE_STATUS.TS_OK;
+                RecordStatus = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
                 // If either conversion throws, RecordType keeps the previous row's value (NONE on
                 // the first row). RecordStatus stays TS_OK because it is reset before the
                 // conversions.
@@ -44,22 +38,22 @@ using TemplateCodeEmitter;
 
             switch (RecordType)
             {
-                case RECORD_TYPE.NONE:
-                    m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TS_NULL_TYPE;
+                case RECORD_TYPE.RECORD_TYPE_NONE:
+                    m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TEMPLATE_RECORD_TYPE_NOTSPECIFIED;
                     return false;
-                case RECORD_TYPE.TYPE_ERROR_RECORD:
-                    m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TS_ERROR_RECORD;
+                case RECORD_TYPE.RECORD_TYPE_ERROR:
+                    m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TEMPLATE_HAS_ERROR_RECORD;
                     return false;
                 default:
                      if( (short) RecordStatus != 0 ) 
                      {
-                      m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TS_ERROR_RECORD;
+                      m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TEMPLATE_HAS_ERROR_RECORD;
                       return false;
                     }
                     break;
              }
         }
-        m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TS_OK;
+        m_FileHeader.m_TemplateStatus[m_nTemplateIndex] = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
         return true;
      }
      
@@ -73,7 +67,7 @@ using TemplateCodeEmitter;
        
         switch ( Status) 
         {
-            case TEMPLATE_STATUS.TS_NULL_TYPE :
+            case TEMPLATE_STATUS.TEMPLATE_RECORD_TYPE_NOTSPECIFIED :
               if( bActionSave)
               {
                  cMessage = string.Format("{0}:{1} {2}" , GetMessage(MSG_TEMPLATE), TemplateIndex, GetMessage(MSG_RECORD_TYPE_NOT_SPECIFIED));
@@ -83,7 +77,7 @@ using TemplateCodeEmitter;
                  cMessage = string.Format("{0}:{1} {2} \n {3}" ,GetMessage(MSG_TEMPLATE), TemplateIndex, GetMessage(MSG_RECORD_TYPE_NOT_SPECIFIED),GetMessage(MSG_QUIT_WITHOUT_SAVE));
               }
              break;
-            case TEMPLATE_STATUS.TS_ERROR_RECORD:
+            case TEMPLATE_STATUS.TEMPLATE_HAS_ERROR_RECORD:
                if( bActionSave)
                {
                   cMessage = string.Format("{0}:{1} {2}" , GetMessage(MSG_TEMPLATE), TemplateIndex, GetMessage(MSG_ERROR_RECORD_IS_PRESENT));
@@ -95,7 +89,7 @@ using TemplateCodeEmitter;
              break;
         }
 
-        if(Status == TEMPLATE_STATUS.TS_NULL_TYPE || Status == TEMPLATE_STATUS.TS_ERROR_RECORD)
+        if(Status == TEMPLATE_STATUS.TEMPLATE_RECORD_TYPE_NOTSPECIFIED || Status == TEMPLATE_STATUS.TEMPLATE_HAS_ERROR_RECORD)
         {
            if( bActionSave)
            {
@@ -139,7 +133,7 @@ using TemplateCodeEmitter;
         {
           szTemp.CopyTo(0,m_FileHeader.Templates[i] as char[] ,0, szTemp.Length);
           m_FileHeader.m_TemplateSize[i] = szTemp.Length;
-          m_FileHeader.m_TemplateStatus[i] = TEMPLATE_STATUS.TS_OK;
+          m_FileHeader.m_TemplateStatus[i] = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
         }
          LoadTemplateProject("",true);
          if(PopulateTemplateData(m_szOutputFileName))
@@ -248,7 +242,7 @@ using TemplateCodeEmitter;
           //Emit Code and insert it into the Display String.
           IsValidTemplate();
           string szTemp = "";
-          m_CodeEmitter.EmitTemplate(m_dtDataTable,ref szTemp);
+          m_CodeEmitter.EmitTemplate(m_dtDataTable,out szTemp);
 
         // The limit matches the 1000-char buffer allocated below. Longer emitted code would not
         // fit, so the stored template is left unchanged.
@@ -470,7 +464,7 @@ using TemplateCodeEmitter;
             try
             {
             DataRow MainRow = m_dtTemplateTable.Rows[TemplateIndex-1];
-            RECORD_TYPE RecordType = RECORD_TYPE.NONE;
+            RECORD_TYPE RecordType = RECORD_TYPE.RECORD_TYPE_NONE;
             
             string szData = "";
             string szTempTemplate = "";
@@ -491,7 +485,7 @@ using TemplateCodeEmitter;
 
                
 
-               if (RecordType == RECORD_TYPE.COND_START || RecordType == RECORD_TYPE.CALL_TEMPLATE)
+               if (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
                 {
                         TEMPLATE_STATUS RecordStatus = (TEMPLATE_STATUS)Convert.ToInt32(SubRows["RecordStatus"]);
                     if( (short) RecordStatus == 0)
@@ -508,7 +502,7 @@ using TemplateCodeEmitter;
                   }
                 else
                 {
-                   if (RecordType == RECORD_TYPE.END || RecordType == RECORD_TYPE.TYPE_ERROR_RECORD)
+                   if (RecordType == RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE || RecordType == RECORD_TYPE.RECORD_TYPE_ERROR)
                         {
                           // Pads the preview to the next multiple of Width so the end marker
                           // starts on a fresh line. With Width 40 and a length of 95, 25 spaces
@@ -522,7 +516,7 @@ using TemplateCodeEmitter;
 
                    //Convert the record into its display string.
                    szTempTemplate  = GetRecordString(szData, Convert.ToInt32(SubRows["DataLength"]),Convert.ToInt32(SubRows["RecordLength"]), RecordType, (JUSTIFICATION_TYPE) (Convert.ToInt32(SubRows["Justification"])), Convert.ToInt32(SubRows["SplValue"]), Convert.ToBoolean(SubRows["LeadZero"]));  
-                   if(RecordType == RECORD_TYPE.END && m_bShowControlChar == false)
+                   if(RecordType == RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE && m_bShowControlChar == false)
 				   {
 				       // With control characters hidden, the end record adds nothing after
 				       // content. On an empty template it adds one blank line instead.
@@ -532,7 +526,7 @@ using TemplateCodeEmitter;
 							szTempTemplate = new string(' ', TemplateLayout.PageWidth);
                     }
 
-                   if(RecordType == RECORD_TYPE.INCOMPLETE_LINE)
+                   if(RecordType == RECORD_TYPE.RECORD_TYPE_NEW_LINE)
                        {
                            // Fills the rest of the current preview line with spaces. For example,
                            // with Width 40, an existing length of 45 and a 1-char marker, 34
@@ -576,19 +570,19 @@ using TemplateCodeEmitter;
          switch(RecordType)
          {
 
-               case RECORD_TYPE.TYPE_ERROR_RECORD:
+               case RECORD_TYPE.RECORD_TYPE_ERROR:
                   szRecordString = GetMessage(MSG_ERROR_RECORD);
                   szRecordString += new string (' ', TemplateLayout.PageWidth - szRecordString.Length);
                   break;
-               case RECORD_TYPE.END:
-                  szRecordString = GetJustifiedString( JUSTIFICATION_TYPE.LEFT,GetMessage(MSG_END_OF_TEMPLATE) ,TemplateLayout.PageWidth, bLeadZero);
+               case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
+                  szRecordString = GetJustifiedString( JUSTIFICATION_TYPE.JUSTIFICATION_LEFT,GetMessage(MSG_END_OF_TEMPLATE) ,TemplateLayout.PageWidth, bLeadZero);
                   break;
 
-               case RECORD_TYPE.CHAR:
+               case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
                    szRecordString =   new string (sData[0], DataLength) ;
                   break;
 
-               case RECORD_TYPE.PROMPT:
+               case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
                   string szResult = sData;
                     foreach (char chData in szResult) 
                    {         
@@ -618,10 +612,10 @@ using TemplateCodeEmitter;
                      }
                   break;
 
-               case RECORD_TYPE.SHARED_DATA:
-               case RECORD_TYPE.SHARED_DATA_FILE_NAME:
-               case RECORD_TYPE.SHARED_DATA_SHARE_PATH:
-               case RECORD_TYPE.SHARED_DATA_FILE_PATH:
+               case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+               case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+               case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+               case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
                   if(m_clProduct.IsVariableValid(sData))
                   {
                     sData = m_clProduct.GetDefaultValue(sData, 1);
@@ -633,7 +627,7 @@ using TemplateCodeEmitter;
                   szRecordString = GetJustifiedString(JustificationType, sData, RecordLength, bLeadZero); 
                   break;
 
-               case RECORD_TYPE.INCOMPLETE_LINE:
+               case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
                   char szTempChar;
                   int nIndex;
                   szTempChar = System.Convert.ToChar('¶');      
@@ -647,15 +641,15 @@ using TemplateCodeEmitter;
                      szRecordString += szTempChar.ToString();
                   }
                   break;          
-               case RECORD_TYPE.CR_LF      :  
-               case RECORD_TYPE.DUMMY_LF :
+               case RECORD_TYPE.RECORD_TYPE_LINE      :  
+               case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN :
                  if(sData.Length > 0)
                     szRecordString =   new string (sData[0], DataLength) ;
                   
                   break;          
 
-               case RECORD_TYPE.WAIT_FOR_BUFFER:
-               case RECORD_TYPE.WAIT_FOR_KEY:
+               case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+               case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
                   szResult = sData;
                     foreach (char chData in szResult) 
                    {         
@@ -680,11 +674,11 @@ using TemplateCodeEmitter;
                   for(int Index = 0;Index < DataLength;Index++)
                      szRecordString +=  sData;
 				  
-                  if(RecordType == RECORD_TYPE.WAIT_FOR_KEY)
+                  if(RecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING)
                     szRecordString = GetJustifiedString(JustificationType, szRecordString, RecordLength, bLeadZero); 
                   break;
                 
-               case RECORD_TYPE.SPL_CHAR :
+               case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR :
                   // Nul, tab, line feed, carriage return and codes 28 to 31 are shown as char 1.
                   // Emitting them raw would shift the fixed-width preview.
                   if(SplCharValue == 0
@@ -701,15 +695,15 @@ using TemplateCodeEmitter;
                   }
                   break;
                   
-               case RECORD_TYPE.NONE      :
+               case RECORD_TYPE.RECORD_TYPE_NONE      :
                   szRecordString = sData;
                   break;
 
-               case RECORD_TYPE.COND_START :
+               case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE :
                   
-               case RECORD_TYPE.CALL_TEMPLATE :
+               case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE :
                   
-               case RECORD_TYPE.RETURN :
+               case RECORD_TYPE.RECORD_TYPE_LAST_USED :
 
                            
                   break;
@@ -802,7 +796,7 @@ using TemplateCodeEmitter;
                // TemplateID is stored as "1" to the maximum, so row i of this table holds template
                // i+1. The code that indexes Rows relies on this.
                TemplateRow["TemplateID"] = i.ToString();
-               TemplateRow["TemplateStatus"] = Convert.ToInt32(TEMPLATE_STATUS.TS_OK);
+               TemplateRow["TemplateStatus"] = Convert.ToInt32(TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL);
              
                 m_dtTemplateTable.Rows.Add(TemplateRow);
             }  

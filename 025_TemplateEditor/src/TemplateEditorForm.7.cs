@@ -11,7 +11,6 @@ namespace TemplateEditor
 	using System.Resources;
 	using System.Xml.XPath;
 	using System.Reflection.Emit;
-	using TemplateCodeEmitter;
 	using Blade;
 	using InsiteSecurity;
 	
@@ -52,7 +51,7 @@ namespace TemplateEditor
 				
 				switch(nType)
 				{
-					case RECORD_TYPE.TEMPLATE_ACTIVE_SECTION:
+					case RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE:
 						miEdit_InsertAfter.Enabled 		= false;
 						m_bmiInsertAfterFlag 			= false;
 
@@ -76,7 +75,7 @@ namespace TemplateEditor
 						}
 						break;
 
-					case RECORD_TYPE.TEMPLATE_DUMMY_RECORD:
+					case RECORD_TYPE.RECORD_TYPE_NONE:
 						miEdit_InsertAfter.Enabled 		= true;
 						m_bmiInsertAfterFlag 			= true;
 
@@ -95,7 +94,7 @@ namespace TemplateEditor
 						m_bmiCutFlag 					= true;
 						break;
 
-					case RECORD_TYPE.TEMPLATE_INACTIVE_SECTION:
+					case RECORD_TYPE.RECORD_TYPE_ERROR:
 						miEdit_InsertAfter.Enabled 		= true;
 						m_bmiInsertAfterFlag 			= true;
 
@@ -160,11 +159,11 @@ namespace TemplateEditor
 				nRecordStatus = (TEMPLATE_STATUS)(short)Convert.ToInt32(m_dtDataTable.Rows[RecordIndex]["RecordStatus"]);
 				switch(nRecordStatus)
 				{
-					case TEMPLATE_STATUS.INVALID_TOKEN_DATA:
+					case TEMPLATE_STATUS.INVALID_TEMPLATE_FORMAT:
 						PortStatus.Text = GetMessage(MSG_INVALID_TOKEN_STRING);
 						break;
 
-					case TEMPLATE_STATUS.INVALID_SHARED_DATA:
+					case TEMPLATE_STATUS.INVALID_SHARED_DATA_NAME:
 						PortStatus.Text = GetMessage(MSG_INVALID_SHARED_DATA);
 						break;
 
@@ -251,10 +250,10 @@ namespace TemplateEditor
 						// A new record whose code was not inserted is reset to an empty
 						// placeholder of blank width rather than removed.
 						string szOrg = GetMessage(MSG_NEW_RECORD);
-						m_dtDataTable.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.TEMPLATE_DUMMY_RECORD).ToString();
+						m_dtDataTable.Rows[m_nActiveIndex]["Type"] = Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_NONE).ToString();
 						m_dtDataTable.Rows[m_nActiveIndex]["Data"] = szOrg;
 						m_dtDataTable.Rows[m_nActiveIndex]["DataLength"] = TemplateLayout.GetBlankWidth();
-						m_dtDataTable.Rows[m_nActiveIndex]["Justification"] = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+						m_dtDataTable.Rows[m_nActiveIndex]["Justification"] = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 						m_dtDataTable.Rows[m_nActiveIndex]["DisplayString"] = szOrg;
 					}
 				}
@@ -285,7 +284,7 @@ namespace TemplateEditor
 				RECORD_TYPE	nType     = (RECORD_TYPE)Convert.ToInt32(m_dtDataTable.Rows[m_nActiveIndex]["Type"]);
 				string szNAV          = (string)m_dtDataTable.Rows[m_nActiveIndex]["Data"];
 
-				if (nType == RECORD_TYPE.TEMPLATE_STRING_AUTO_OVERRIDE || nType == RECORD_TYPE.TEMPLATE_STRING_OVERRIDE)
+				if (nType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || nType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
 				{
 					// Data must hold at least six characters. Characters 4 and 5 are read as the
 					// other template's number, which is linked as a child of the active template
@@ -333,10 +332,10 @@ namespace TemplateEditor
 					DataRow row;
 					row = m_dtDataTable.NewRow();
 					row["TemplateID"]     	= GetActiveTemplateID();
-					row["Type"]           	= Convert.ToInt32(RECORD_TYPE.TEMPLATE_NEW_LINE).ToString();
+					row["Type"]           	= Convert.ToInt32(RECORD_TYPE.RECORD_TYPE_NEW_LINE).ToString();
 					row["Data"]				= "";
 					row["DataLength"]     	= 1;
-					row["Justification"]  	= Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+					row["Justification"]  	= Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 					row["RecordLength"]   	= 1;
 					row["sharePrefix"]    	= "";
 					row["DisplayString"]  	= "";
@@ -350,7 +349,7 @@ namespace TemplateEditor
 					row["EndLength"]      	= 0;
 					row["EOL"]        		= false;
 					row["Highlight"]      	= false;
-					row["RecordStatus"]		= Convert.ToInt32(TEMPLATE_STATUS.VALID_TOKEN_DATA).ToString();
+					row["RecordStatus"]		= Convert.ToInt32(TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL).ToString();
 					row["SplValue"]			= 0;
 					row["LeadZero"]			= false;
 
@@ -389,12 +388,12 @@ namespace TemplateEditor
 			    
 				switch(nType)
 				{
-					case RECORD_TYPE.TEMPLATE_STRING_OVERRIDE	:
-					case RECORD_TYPE.TEMPLATE_STRING_AUTO_OVERRIDE	:
-					case RECORD_TYPE.TEMPLATE_SHARE_STRING_OVERRIDE	:
-					case RECORD_TYPE.TEMPLATE_SHARE_STRING_AUTO_OVERRIDE	:
-					case RECORD_TYPE.TEMPLATE_SHARE_STRING_AUTO_NUMBER	:
-					case RECORD_TYPE.TEMPLATE_SHARE_STRING_INCREMENT	:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE	:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE	:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA	:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA	:
+					case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT	:
+					case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT	:
 						AddSharedData_to_tree((string)m_dtDataTable.Rows[m_nActiveIndex]["Data"]);
 						break;
 				}
@@ -445,7 +444,7 @@ namespace TemplateEditor
 		/// </summary>
 		public void OnRecordInsert(int RecordIndex)
 		{
-			Copy_Record_State(UNDO_ACTION_CODE.BEFORE_INSERT_RECORD);
+			Copy_Record_State(UNDO_ACTION_CODE.UNDO_ACTION_CODE_INSERT);
 			m_bTemplateModified = true;
 			
 		}
@@ -462,7 +461,7 @@ namespace TemplateEditor
 			if (nRecordIndex < 0 || nRecordIndex > RecordCount)
 				return;
             
-			RECORD_TYPE nType = RECORD_TYPE.TEMPLATE_DUMMY_RECORD;
+			RECORD_TYPE nType = RECORD_TYPE.RECORD_TYPE_NONE;
 			
 			try
 			{
@@ -476,7 +475,7 @@ namespace TemplateEditor
 			// Dropping onto anything other than a placeholder inserts a row first, so the existing
 			// record is not overwritten. The fields below are written at the index read before
 			// that insert.
-			if(nType != RECORD_TYPE.TEMPLATE_DUMMY_RECORD && nRectype != RECORD_TYPE.TEMPLATE_CLIPBOARD_PASTE)
+			if(nType != RECORD_TYPE.RECORD_TYPE_NONE && nRectype != RECORD_TYPE.RECORD_TYPE_CLIPBOARD)
 			{
 				m_bDroppedRecord = true;
 				TemplateLayout.InsertRecord(false, true);
@@ -485,63 +484,63 @@ namespace TemplateEditor
 			RECORD_TYPE 	nRecordType = nRectype;
 			switch(nRectype)
 			{
-				case RECORD_TYPE.TEMPLATE_NEW_STRING:
+				case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
 				{
-						m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+						m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 						m_dtDataTable.Rows[nRecordIndex]["Data"]                = GetMessage(MSG_NEW_STRING);
 						m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_STRING);
 				}
 				break;
 
-				case RECORD_TYPE.TEMPLATE_NEW_LINE:
+				case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
 					m_dtDataTable.Rows[nRecordIndex]["DataLength"]          = 1;
 					m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_NEW_LINE);
 					break;
 
-				case RECORD_TYPE.TEMPLATE_FILL:
-				case RECORD_TYPE.TEMPLATE_STRINGA:
-				case RECORD_TYPE.TEMPLATE_REPEAT_PATTERN:
+				case RECORD_TYPE.RECORD_TYPE_LINE:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+				case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
 					m_dtDataTable.Rows[nRecordIndex]["Data"]				= "*";
-					if( nRectype == RECORD_TYPE.TEMPLATE_STRINGA || nRectype == RECORD_TYPE.TEMPLATE_REPEAT_PATTERN)
+					if( nRectype == RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR || nRectype == RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN)
 						m_dtDataTable.Rows[nRecordIndex]["DisplayString"]      = GetMessage(MSG_NEW_REPEAT_CHAR);
 					else
 						m_dtDataTable.Rows[nRecordIndex]["DisplayString"]      = GetMessage(MSG_NEW_LINE);
 					break;
 
-				case RECORD_TYPE.TEMPLATE_SPECIAL:
+				case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
 					m_dtDataTable.Rows[nRecordIndex]["DataLength"]          = 1;
 					m_dtDataTable.Rows[nRecordIndex]["Data"]                = "*";
 					m_dtDataTable.Rows[nRecordIndex]["SplValue"]            = "42";
 					m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_SPECIAL_CHAR);
 					break;
 				
-				case RECORD_TYPE.TEMPLATE_SHARE_STRING_OVERRIDE:
-				case RECORD_TYPE.TEMPLATE_SHARE_STRING_AUTO_OVERRIDE:
-				case RECORD_TYPE.TEMPLATE_SHARE_STRING_AUTO_NUMBER:
-				case RECORD_TYPE.TEMPLATE_SHARE_STRING_INCREMENT:
-					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
+					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 					m_dtDataTable.Rows[nRecordIndex]["Data"]                = "";
 					m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_SHARED_DATA);
 					break;
 
-				case RECORD_TYPE.TEMPLATE_STRING_OVERRIDE:
-				case RECORD_TYPE.TEMPLATE_STRING_AUTO_OVERRIDE:
-					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+				case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
+				case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 					m_dtDataTable.Rows[nRecordIndex]["Data"]                = "";
 					m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_TEMPLATE_STRING);
 					break;
 
-				case RECORD_TYPE.TEMPLATE_SHARE_STRING:
+				case RECORD_TYPE.RECORD_TYPE_LAST_USED:
 					// A shared string picked from the last-used list is stored as a shared-string
 					// override record. ChildIndex is 1-based into that list.
-					nRecordType = RECORD_TYPE.TEMPLATE_SHARE_STRING_OVERRIDE;
+					nRecordType = RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA;
 
-					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+					m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 					m_dtDataTable.Rows[nRecordIndex]["Data"]                = m_LastusedTable.Rows[ChildIndex-1]["SharedData"]; ;
 					m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_SHARED_DATA);
 					break;
 			
-				case RECORD_TYPE.TEMPLATE_CLIPBOARD_PASTE:
+				case RECORD_TYPE.RECORD_TYPE_CLIPBOARD:
 				{
 					if(m_nUsage >= 1000)
 						return;
@@ -556,11 +555,11 @@ namespace TemplateEditor
 				// rewritten below.
 				return;
 
-				case RECORD_TYPE.TEMPLATE_REPEAT_STRING:
-				case RECORD_TYPE.TEMPLATE_SHARE_REPEAT_STRING:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
+				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 				{
 						m_dtDataTable.Rows[nRecordIndex]["DataLength"]          = 1;
-						m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.LEFT_JUSTIFICATION).ToString();
+						m_dtDataTable.Rows[nRecordIndex]["Justification"]       = Convert.ToInt32(JUSTIFICATION_TYPE.JUSTIFICATION_LEFT).ToString();
 						m_dtDataTable.Rows[nRecordIndex]["Data"]                = GetMessage(MSG_NEW_STRING);
 						m_dtDataTable.Rows[nRecordIndex]["DisplayString"]       = GetMessage(MSG_NEW_REPEAT_STRING);
 				}
@@ -580,7 +579,7 @@ namespace TemplateEditor
 			//
 			//Update Property Window and select the default property page
 			//
-			if(nRectype == RECORD_TYPE.TEMPLATE_SHARE_STRING)
+			if(nRectype == RECORD_TYPE.RECORD_TYPE_LAST_USED)
 			{
 				string szPrefixVal = m_LastusedTable.Rows[ChildIndex-1]["SharedData"].ToString();
 				

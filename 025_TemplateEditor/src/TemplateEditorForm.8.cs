@@ -110,7 +110,7 @@ namespace TemplateEditor
                         TemplateTree.AddChildNode(TreeHead.LASTUSED, 
                             m_LastusedTable.Rows[i]["SharedData"].ToString(), 
                             IconName, 
-                            new ToolboxDropDetail(RECORD_TYPE.SHAREDDATA, i + 1), "", false, false);
+                            new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LAST_USED, i + 1), "", false, false);
                     }
                 }
 
@@ -150,7 +150,7 @@ namespace TemplateEditor
                     nNumber = nLen - System.Convert.ToInt32(m_ClipboardDataTable.Rows[i]["ShuffleIndex"]);
                     TemplateTree.AddChildNode(TreeHead.MULTISELECT, szMyDataName,
                         m_szIconsDir + "MultiSelect.ico",
-                        new ToolboxDropDetail(RECORD_TYPE.MYDATA, nNumber), szTooltiptext, true, true);
+                        new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_CLIPBOARD, nNumber), szTooltiptext, true, true);
                 }
                 if ((null == m_DefSettingsTable) || m_DefSettingsTable.Rows.Count == 0)
                 {
@@ -232,7 +232,7 @@ namespace TemplateEditor
                 {
                     string IconName = String.Format(m_szIconsDir + "Lastuse{0}.ico", m_LastusedTable.Rows.Count + 1);
                     TemplateTree.AddChildNode(TreeHead.LASTUSED, SharedData, IconName,
-                        new ToolboxDropDetail(RECORD_TYPE.SHAREDDATA, m_LastusedTable.Rows.Count + 1), "", false, false);
+                        new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LAST_USED, m_LastusedTable.Rows.Count + 1), "", false, false);
                     System.Data.DataRow dtrow = m_LastusedTable.NewRow();
                     dtrow["SharedData"] = SharedData;
                     m_LastusedTable.Rows.Add(dtrow);
@@ -252,14 +252,14 @@ namespace TemplateEditor
                     TemplateTree.SetChildNodeInfo(TreeHead.LASTUSED, i + 1,
                         m_LastusedTable.Rows[i]["SharedData"].ToString(), "", false, false);
                     TemplateTree.SetChildNodeTag(TreeHead.LASTUSED, i + 1,
-                        new ToolboxDropDetail(RECORD_TYPE.SHAREDDATA, i + 1));
+                        new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LAST_USED, i + 1));
                 }
 
                 m_LastusedTable.Rows[0]["SharedData"] = SharedData;
                 TemplateTree.SetChildNodeInfo(TreeHead.LASTUSED, 1,
                         m_LastusedTable.Rows[0]["SharedData"].ToString(), "", false, false);
                 TemplateTree.SetChildNodeTag(TreeHead.LASTUSED, 1,
-                    new ToolboxDropDetail(RECORD_TYPE.SHAREDDATA, 1));               
+                    new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_LAST_USED, 1));               
             }
             catch (System.Exception ex)
             {
@@ -441,7 +441,7 @@ namespace TemplateEditor
                 return false;
             }
 
-            RECORD_TYPE nRecordType = RECORD_TYPE.NONE;
+            RECORD_TYPE nRecordType = RECORD_TYPE.RECORD_TYPE_NONE;
             int MtI = -1;
             int nTemplateNo = 0;
             string szVarable = "";
@@ -455,7 +455,7 @@ namespace TemplateEditor
                 nTemplateNo = 0;
                 switch (FieldType)
                 {
-                    case FIELD_TYPE.DATALENGTH:
+                    case FIELD_TYPE.FIELD_TYPE_RECORD_LEN:
                         // An empty data length is allowed. Only a value that parses to zero or
                         // less is rejected.
                         if ((szValidationData.Length > 0) && System.Convert.ToInt32(szValidationData, 10) <= 0)
@@ -464,9 +464,9 @@ namespace TemplateEditor
                             return false;
                         }
                         break;
-                    case FIELD_TYPE.REPEATCOUNT:
-                        if ((nRecordType == RECORD_TYPE.STRING) || (nRecordType == RECORD_TYPE.MACROTEXTOUT) ||
-                            (nRecordType == RECORD_TYPE.MACROCHAROUT) || (nRecordType == RECORD_TYPE.NCHAR))
+                    case FIELD_TYPE.FIELD_TYPE_REPEAT:
+                        if ((nRecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING) || (nRecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING) ||
+                            (nRecordType == RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR) || (nRecordType == RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN))
                         {
                             // An empty or non-numeric repeat count makes the parse throw. The
                             // catch then returns false without a message.
@@ -477,13 +477,13 @@ namespace TemplateEditor
                             }
                         }
                         break;
-                    case FIELD_TYPE.DATASTRING:
+                    case FIELD_TYPE.FIELD_TYPE_TEXT:
                         switch (nRecordType)
                         {
-                            case RECORD_TYPE.CHAR:
-                            case RECORD_TYPE.MACROCHAROUT:
-                            case RECORD_TYPE.MACDELTASTAT:
-                            case RECORD_TYPE.NCHAR:
+                            case RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR:
+                            case RECORD_TYPE.RECORD_TYPE_REPEAT_CHAR:
+                            case RECORD_TYPE.RECORD_TYPE_LINE:
+                            case RECORD_TYPE.REPEAT_SPECIAL_CHARACTER_TOKEN:
                                 if (szValidationData.Length <= 0)
                                 {
                                      System.Windows.Forms.MessageBox.Show(GetMessage(MSG_CHAR_CANNOT_BE_EMPTY), GetMessage(MSG_CAPTION), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
@@ -492,9 +492,9 @@ namespace TemplateEditor
                                 // Character types return the result of CheckValidChar directly,
                                 // skipping the final return.
                                 return CheckValidChar(szValidationData);
-                            case RECORD_TYPE.MACROTEXTOUT:
-                            case RECORD_TYPE.MACTEXTOUTESC:
-                            case RECORD_TYPE.STRING:
+                            case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
+                            case RECORD_TYPE.RECORD_TYPE_LITERAL_STRING:
+                            case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
                                 if (szValidationData.Length <= 0)
                                 {
                                     System.Windows.Forms.MessageBox.Show(GetMessage(MSG_STRING_CANNOT_BE_EMPTY), GetMessage(MSG_CAPTION), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
@@ -507,10 +507,10 @@ namespace TemplateEditor
                                     return false;
                                 }
                                 break;
-                            case RECORD_TYPE.MACINLINEDATAIN:
-                            case RECORD_TYPE.MACINLINEDATAOUT:
-                            case RECORD_TYPE.MACINLINEDATAWITHXON:
-                            case RECORD_TYPE.SHAREDDATA525:
+                            case RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA:
+                            case RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA:
+                            case RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT:
+                            case RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT:
                                 if (szValidationData.Length <= 0)
                                 {
                                     System.Windows.Forms.MessageBox.Show(GetMessage(MSG_SHARED_DATA_CANNOT_BE_EMPTY), GetMessage(MSG_CAPTION), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
@@ -544,7 +544,7 @@ namespace TemplateEditor
                                     return false;
                                 }
                                 break;
-                            case RECORD_TYPE.NEWLINE:
+                            case RECORD_TYPE.RECORD_TYPE_NEW_LINE:
                                 if (szValidationData.Length <= 0)
                                 {
                                     System.Windows.Forms.MessageBox.Show(GetMessage(MSG_NEWLINE_CANNOT_BE_EMPTY), GetMessage(MSG_CAPTION), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
@@ -556,8 +556,8 @@ namespace TemplateEditor
                                     return false;
                                 }
                                 break;
-                            case RECORD_TYPE.EXTERNALCALLSTART:
-                            case RECORD_TYPE.EXTERNALCALLEND:
+                            case RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE:
+                            case RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE:
                                 // Length greater than 5 is the same six-character minimum as the
                                 // shared-data case, needed for Substring(4, 2).
                                 if (szValidationData.Length <= 5)
@@ -586,10 +586,10 @@ namespace TemplateEditor
                                 break;
                          }
                         break;
-                    case FIELD_TYPE.REMOTVAR:
-                        if (nRecordType == RECORD_TYPE.MACINLINEDATAIN || nRecordType == RECORD_TYPE.MACINLINEDATAOUT ||
-                            nRecordType == RECORD_TYPE.MACINLINEDATAWITHXON || nRecordType == RECORD_TYPE.SHAREDDATA525 ||
-                            nRecordType == RECORD_TYPE.EXTERNALCALLSTART || nRecordType == RECORD_TYPE.EXTERNALCALLEND)
+                    case FIELD_TYPE.FIELD_TYPE_REMOTE_EXCAL:
+                        if (nRecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA || nRecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA ||
+                            nRecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_FORMAT || nRecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT ||
+                            nRecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || nRecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
                         {
                             if (szValidationData.Length > 0)
                             {
@@ -603,9 +603,9 @@ namespace TemplateEditor
                             }
                         }
                         break;
-                    case FIELD_TYPE.JUSTIFICATION:
+                    case FIELD_TYPE.FIELD_TYPE_ALIGNMENT:
                         break;
-                    case FIELD_TYPE.COLOR:
+                    case FIELD_TYPE.FIELD_TYPE_NONE:
                         break;
                     default:break;
                 }
@@ -745,7 +745,7 @@ namespace TemplateEditor
 
                 string szTerminatedData = "";
                 // Only escaped text output needs the justified, terminated string for its token.
-                if (RecordType == RECORD_TYPE.MACTEXTOUTESC)
+                if (RecordType == RECORD_TYPE.RECORD_TYPE_LITERAL_STRING)
                 {
                     szTerminatedData = GetJustifiedString(Justification, sData, RecordLength, bLeadZero);
                 }
@@ -808,7 +808,7 @@ namespace TemplateEditor
                     dtrow["ShuffleIndex"] = MyDataNumber19;
                     m_ClipboardDataTable.Rows.Add(dtrow);
                     TemplateTree.AddChildNode(TreeHead.MULTISELECT, MyDataName, IconName,
-                        new ToolboxDropDetail(RECORD_TYPE.MYDATA, MyDataNumber19), szTooltip, true, true);
+                        new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_CLIPBOARD, MyDataNumber19), szTooltip, true, true);
                 }
                 else
                 {
@@ -852,7 +852,7 @@ namespace TemplateEditor
 
                             TemplateTree.SetChildNodeInfo(TreeHead.MULTISELECT, i, (string)dr["Name"],
                                 (string)dr["TipText"], true, true);
-                            TemplateTree.SetChildNodeTag(TreeHead.MULTISELECT, i, new ToolboxDropDetail(RECORD_TYPE.MYDATA,
+                            TemplateTree.SetChildNodeTag(TreeHead.MULTISELECT, i, new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_CLIPBOARD,
                                 System.Convert.ToInt32(dr["ShuffleIndex"])));
                         }
                         dr = m_ClipboardDataTable.Rows[9];
@@ -875,7 +875,7 @@ namespace TemplateEditor
                     {
                         TemplateTree.SetChildNodeInfo(TreeHead.MULTISELECT, (nIlen - i), (string)m_ClipboardDataTable.Rows[i]["Name"],
                             (string)m_ClipboardDataTable.Rows[i]["TipText"], true, true);
-                        TemplateTree.SetChildNodeTag(TreeHead.MULTISELECT, (nIlen - i), new ToolboxDropDetail(RECORD_TYPE.MYDATA,
+                        TemplateTree.SetChildNodeTag(TreeHead.MULTISELECT, (nIlen - i), new ToolboxDropDetail(RECORD_TYPE.RECORD_TYPE_CLIPBOARD,
                             nIlen - i));
                     }
                 }

@@ -10,7 +10,6 @@ namespace TemplateEditor
     using System.Windows.Forms;
     using System.Security.Permissions;
     using Blade;
-    using AxTemplateParserInterface;
 
     public partial class TemplateEditorForm : System.Windows.Forms.Form
     {
@@ -24,7 +23,7 @@ namespace TemplateEditor
                 if ((TemplateLayout.SelectedList.Count <= 0) ||
                     (m_dtDataTable.Rows.Count == 0) ||
                     ((TemplateLayout.SelectedList.Count == 1) &&
-                    (Convert.ToInt32(m_dtDataTable.Rows[0]["Type"]) == (int)RECORD_TYPE.COMM_RECORD)))
+                    (Convert.ToInt32(m_dtDataTable.Rows[0]["Type"]) == (int)RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE)))
                 {
                     return false;
                 }
@@ -38,15 +37,15 @@ namespace TemplateEditor
                 nTableID = AddMYDATA_to_tree(ref szTipText, szTooltip);
 
                 DataRow dr;
-                RECORD_TYPE nRecordType = RECORD_TYPE.NONE;
+                RECORD_TYPE nRecordType = RECORD_TYPE.RECORD_TYPE_NONE;
 
                 foreach (int nMyDataIndex in TemplateLayout.SelectedList)
                 {
                     nRecordType = (RECORD_TYPE)(Convert.ToInt32(m_dtDataTable.Rows[nMyDataIndex]["Type"]));
 
                     // COMM_RECORD and CLEAR_DISPLAY records are never put on the clipboard.
-                    if ((nRecordType != RECORD_TYPE.COMM_RECORD) &&
-                        (nRecordType != RECORD_TYPE.CLEAR_DISPLAY))
+                    if ((nRecordType != RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE) &&
+                        (nRecordType != RECORD_TYPE.RECORD_TYPE_NONE))
                     {
                         dr = m_ClipboardRecordsTable.NewRow();
                         // TableID ties each child row to the clipboard entry created above.
@@ -106,16 +105,16 @@ namespace TemplateEditor
                 {
                     int nCutCount = 0;
 
-                    if (m_nActionCode == ACTION_CODE.CUT)
+                    if (m_nActionCode == ACTION_CODE.ACTION_CODE_CUT)
                     {
                         // For a cut, the undo snapshot is taken before CutSelectedList removes the
                         // selection, and usage drops by the cut length. m_nActiveIndex becomes the
                         // index that CutSelectedList returns, and the paste goes there.
-                        Copy_Record_State(UNDO_ACTION_CODE.Replace);
+                        Copy_Record_State(UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE);
                         m_nActiveIndex = TemplateLayout.CutSelectedList(ref nCutCount);
                         m_nUsage -= nCutCount;
                     }
-                    else if (m_nActionCode == ACTION_CODE.COPY)
+                    else if (m_nActionCode == ACTION_CODE.ACTION_CODE_COPY)
                     {
                         TemplateLayout.ClearHighlight();
                     }
@@ -195,8 +194,8 @@ namespace TemplateEditor
 
                             RECORD_TYPE nRecordType = (RECORD_TYPE)Convert.ToInt32(drMyDataSource["Type"]);
                             string szPrefix = (string)drMyDataSource["Data"];
-                            if ((nRecordType == RECORD_TYPE.START_CONDITIONAL_BLOCK) ||
-                                (nRecordType == RECORD_TYPE.START_DEFAULT_BLOCK))
+                            if ((nRecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE) ||
+                                (nRecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE))
                             {
                                 // For a block start, characters 4 to 5 of Data are read as a
                                 // template number and linked both ways with the active template. A
@@ -215,13 +214,13 @@ namespace TemplateEditor
                     // For a cut, the pasted records are appended to the snapshot taken before the
                     // cut, without clearing it. For a copy, the undo table is replaced by a
                     // snapshot of the new selection.
-                    if (m_nActionCode == ACTION_CODE.CUT)
+                    if (m_nActionCode == ACTION_CODE.ACTION_CODE_CUT)
                     {
-                        Add_Record_State(UNDO_ACTION_CODE.Replace, nMyDataSourceCount);
+                        Add_Record_State(UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE, nMyDataSourceCount);
                     }
                     else
                     {
-                        Copy_Record_State(UNDO_ACTION_CODE.Replace);
+                        Copy_Record_State(UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE);
                     }
 
                     // Usage is updated once, with the total of the records actually inserted.
@@ -552,15 +551,15 @@ namespace TemplateEditor
             Clear_Undo_Table();
 
             DataRow dr;
-            RECORD_TYPE nRecordType = RECORD_TYPE.NONE;
+            RECORD_TYPE nRecordType = RECORD_TYPE.RECORD_TYPE_NONE;
 
             switch (UndoActionCode)
             {
-                case UNDO_ACTION_CODE.Single_Record:
-                case UNDO_ACTION_CODE.Insert:
+                case UNDO_ACTION_CODE.UNDO_ACTION_CODE_EDIT:
+                case UNDO_ACTION_CODE.UNDO_ACTION_CODE_INSERT:
                 {
                     // An Insert into a record already marked CodeInserted takes no snapshot.
-                    if ((UndoActionCode == UNDO_ACTION_CODE.Insert) &&
+                    if ((UndoActionCode == UNDO_ACTION_CODE.UNDO_ACTION_CODE_INSERT) &&
                         (Convert.ToBoolean(m_dtDataTable.Rows[m_nActiveIndex]["CodeInserted"]) == true))
                     {
                         return;
@@ -589,18 +588,18 @@ namespace TemplateEditor
                 }
                 break;
 
-                case UNDO_ACTION_CODE.Copy:
-                case UNDO_ACTION_CODE.Replace:
+                case UNDO_ACTION_CODE.UNDO_ACTION_CODE_DELETE:
+                case UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE:
                     foreach (int nIndex in TemplateLayout.SelectedList)
                     {
                         nRecordType = (RECORD_TYPE)Convert.ToInt32(m_dtDataTable.Rows[nIndex]["Type"]);
 
-                        if (nRecordType != RECORD_TYPE.COMM_RECORD)
+                        if (nRecordType != RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE)
                         {
                             // COMM_RECORD is never saved. CLEAR_DISPLAY is saved for Copy but not
                             // for Replace.
-                            if ( !((nRecordType == RECORD_TYPE.CLEAR_DISPLAY) &&
-                                (UndoActionCode == UNDO_ACTION_CODE.Replace)))
+                            if ( !((nRecordType == RECORD_TYPE.RECORD_TYPE_NONE) &&
+                                (UndoActionCode == UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE)))
                             {
                                 dr = m_dtUndoTable.NewRow();
                                 // Position is the record's row index at the time of the snapshot.
@@ -635,7 +634,7 @@ namespace TemplateEditor
 
         /// <summary>
         /// Appends the selected records after the existing snapshot without clearing it. These rows
-        /// are tagged ACTION_CODE.NONE, which sets them apart from the rows saved before the cut.
+        /// are tagged ACTION_CODE.ACTION_CODE_NONE, which sets them apart from the rows saved before the cut.
         /// Unlike Copy_Records_for_Undo, every selected type is included, and CodeInserted is not
         /// copied.
         /// </summary>
@@ -649,7 +648,7 @@ namespace TemplateEditor
                 nIndex = nArrayIndex;
                 dr = m_dtUndoTable.NewRow();
                 dr["Position"] = nIndex.ToString();
-                dr["UndoActionCode"] = ((int)ACTION_CODE.NONE).ToString();
+                dr["UndoActionCode"] = ((int)ACTION_CODE.ACTION_CODE_NONE).ToString();
                 dr["TemplateID"] = m_dtDataTable.Rows[nArrayIndex]["TemplateID"];
                 dr["Type"] = m_dtDataTable.Rows[nArrayIndex]["Type"];
                 dr["Data"] = m_dtDataTable.Rows[nArrayIndex]["Data"];

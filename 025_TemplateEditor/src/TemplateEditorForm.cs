@@ -14,17 +14,10 @@ using System.Globalization;
 using System.Resources;
 
 using Blade;
-using BTModel;
-using CodeMan;
-using AxTemplateProc;
 using AxTEMPLATEPARSERLib;
-using LayoutControls;
-using PropertiesControl;
 using RenreVex.Windows.FlickerFreeControls;
 using RenreVex.Windows.Forms;
-using TemplateCodeEmitter;
 using InsiteSecurity;
-using InsiteSecurity.QALib;
 
 
 namespace TemplateEditor
@@ -38,17 +31,6 @@ namespace TemplateEditor
 		/// the command line in Main uses the same 0 to 4 range.
 		/// </summary>
 		private const int MAX_LANGUAGES			=	5;		
-
-		// The following enums give indices into the array of language MENUS
-		public enum enumLanguages : int
-		{
-			Dutch			=	0,
-			English			=	1,
-			French			=	2,
-			German			=	3,
-			Italian			=	4,
-			Spanish			=	5
-		};
 
 		// Define some more message numbers from the message file
 		private const int			MSG_PRODUCT						=	146;	// Product
@@ -426,7 +408,7 @@ namespace TemplateEditor
 		private bool								m_bSaveAllTemplates =		false;
 
 		/// <summary>
-		/// 0 is enumLanguages.Dutch. A language passed on the command line is held separately by
+		/// 0 is enumLanguages.LNG_ENGLISH. A language passed on the command line is held separately by
 		/// Main in m_nCmdLanguage.
 		/// </summary>
 		private enumLanguages						m_CurLanguage		=		0;
@@ -452,7 +434,7 @@ namespace TemplateEditor
 		private int									m_nUsage = 0;
 		private ACTION_CODE							m_nActionCode = 0;
 
-		private TemplateCodeEmitter.TemplateCodeEmitter		m_CodeEmitter;
+		private TemplateCodeEmitter		m_CodeEmitter;
 
 		private FileHeader							m_FileHeader;
 		private int									m_nTemplateIndex;
@@ -830,9 +812,8 @@ namespace TemplateEditor
 					// OverflowException beyond the int range; an empty string is skipped by the
 					// length test above.
 					int nLangIndex =  Convert.ToInt32(paraMeters[3]);	
-					// Only 0 to 4 are accepted, which maps to Dutch, English, French, German and
-					// Italian. The value 5 (Spanish) and any other number are ignored, and the
-					// default language stays in force.
+					// Only 0 to 4 are accepted, which maps to English, French, German, Italian and
+					// Spanish. Any other number is ignored, and the default language stays in force.
 					if(0 <= nLangIndex && 5 > nLangIndex)	//Index between 0 to 4
 					{
 						m_nCmdLanguage	=	(enumLanguages)nLangIndex;

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Resources;
-using PropertiesEditor;
-using BladeToolBoxControl;
 
 namespace TemplateEditor
 {
