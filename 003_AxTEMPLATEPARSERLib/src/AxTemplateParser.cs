@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Blade;
-using TEMPLATEPARSERLib;
 
 namespace AxTEMPLATEPARSERLib
 {
@@ -163,6 +162,12 @@ namespace AxTEMPLATEPARSERLib
 		{
 			if (!ActiveXStandIn.OnMono)
 				base.OnHandleCreated(e);
+		}
+
+		// Mono's AxHost throws here, and the form asks every control on each key typed.
+		protected override bool ProcessMnemonic(char charCode)
+		{
+			return !ActiveXStandIn.OnMono && base.ProcessMnemonic(charCode);
 		}
 
 		internal void RaiseOnWriteElement(object sender, _DTemplateParserEvents_WriteElementEvent e)

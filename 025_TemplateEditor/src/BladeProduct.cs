@@ -5,6 +5,9 @@ using System.IO;
 using System.Data;
 using InsiteSecurity;
 using Blade;
+using IND780 = Blade.TableValueStore;
+using IND310 = Blade.TerminalDataManager;
+using IND560 = Blade.InSiteTerminal;
 
 namespace TemplateEditor
 {

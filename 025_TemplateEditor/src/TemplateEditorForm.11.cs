@@ -514,13 +514,13 @@ namespace TemplateEditor
 			TemplateNameLabel.m_ProductCombo.Items.Clear();
 			for (int nIndex = 0; nIndex < m_clProduct.ProductCount; nIndex++)
 			{
-				// Only products with a positive template count are listed. The combo index is used
-				// directly as the AvailableProducts index here and in OnProductSelectionChanged.
+				// Only products with a positive template count are listed, so a combo index is not an
+				// AvailableProducts index; the product is known by its name.
 				if (m_clProduct.TemplateProducts[nIndex] > 0)
 				{
 					TemplateNameLabel.m_ProductCombo.Items.Add(m_clProduct.AvailableProducts[nIndex]);
 					if (m_clProduct.CurrentProduct == m_clProduct.AvailableProducts[nIndex])
-						TemplateNameLabel.m_ProductCombo.SelectedIndex = nIndex;
+						TemplateNameLabel.m_ProductCombo.SelectedIndex = TemplateNameLabel.m_ProductCombo.Items.Count - 1;
 				}
 			}
 		}
@@ -542,7 +542,7 @@ namespace TemplateEditor
 			// told its maximum.
 			m_nMaxTemplates = GetMaxTemplates(TemplateNameLabel.m_ProductCombo.Items[TemplateNameLabel.m_ProductCombo.SelectedIndex].ToString());//LM-IND-301
 			PropertiesLayout.MaxTemplates = m_nMaxTemplates;
-			m_clProduct.CurrentProduct = m_clProduct.AvailableProducts[TemplateNameLabel.m_ProductCombo.SelectedIndex];
+			m_clProduct.CurrentProduct = TemplateNameLabel.m_ProductCombo.Items[TemplateNameLabel.m_ProductCombo.SelectedIndex].ToString();
 			
 			if (m_FileHeader != null)
 			{

@@ -11,6 +11,7 @@ using System.Resources;
 using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Windows.Forms;
+using Blade;
 
 
 

@@ -452,7 +452,7 @@ namespace TemplateEditor
 		private Color								m_ActiveTemplateColor;
 		private Color								m_NestTemplateColor;
 		private int									m_nMaxTemplates			=	5;
-		private int									m_nActiveProductIndex	=	0;
+		private int									m_nActiveProductIndex	=	-1;
 		private bool								m_bAskUsertoWrite		=	false;	
 
 		// Timers
@@ -523,7 +523,7 @@ namespace TemplateEditor
 			// executable's folder.
 			String sDirectory = m_sCurrentDir;
 			//Create template dir
-			m_szTemplatesDir = sDirectory + "\\Templates";
+			m_szTemplatesDir = Path.Combine(sDirectory, "Templates");
 			// Creating the folder up front means later saves into Templates do not have to check
 			// for it.
 			System.IO.DirectoryInfo _dir = new DirectoryInfo(m_szTemplatesDir);
@@ -547,7 +547,7 @@ namespace TemplateEditor
 			// Get the initial blade directory.  Default is that the editor is in the blade directory.
 			m_sBladeDir = m_sCurrentDir;
 
-			m_szIconsDir = m_sCurrentDir + "\\Icons\\";
+			m_szIconsDir = Path.Combine(m_sCurrentDir, "Icons") + Path.DirectorySeparatorChar;
 
 			// This has to be done first to get the correct blade folder.
 			OpenBladeInfo();
@@ -557,9 +557,9 @@ namespace TemplateEditor
 
 
 			// Set the files to be used in this session
-			m_szOutputFileName =	sDirectory + "\\NewTemplate.xml";
+			m_szOutputFileName =	Path.Combine(sDirectory, "NewTemplate.xml");
 			m_szErrorFileName =		sDirectory + "\\Errors.xml";
-			m_szSettingsFileName =	sDirectory + "\\TemplateEditor.xml";
+			m_szSettingsFileName =	Path.Combine(sDirectory, "TemplateEditor.xml");
 
 			// Template color states
 			m_ActiveTemplateColor = Color.White;
@@ -786,8 +786,8 @@ namespace TemplateEditor
                 }
                 // The bitmap is loaded from the Icons folder next to the executable.
                 // Image.FromFile throws FileNotFoundException if the file is absent.
-                sSplashIcondir = m_sCurrentDir + "\\Icons";
-                Blade.SplashScreen.ShowSplashScreen("1.04",System.Drawing.Image.FromFile(sSplashIcondir + "\\TemplateEd_Splash.bmp"));
+                sSplashIcondir = Path.Combine(m_sCurrentDir, "Icons");
+                Blade.SplashScreen.ShowSplashScreen("1.04",System.Drawing.Image.FromFile(Path.Combine(sSplashIcondir, "TemplateEd_Splash.bmp")));
                 // DoEvents lets the splash window paint before the thread sleeps. Otherwise it
                 // would stay blank for the two seconds it is held on screen.
                 Application.DoEvents();
