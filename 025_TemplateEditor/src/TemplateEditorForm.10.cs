@@ -198,7 +198,7 @@ namespace TemplateEditor
 
 						// This starts above any valid Position, so that after the loop it holds
 						// the lowest Position in the queue, where the redraw starts.
-						int nLocal_ActiveIndex = iRecordCount;
+						int nLocal_ActiveIndex = m_dtDataTable.Rows.Count;
 						// Queued actions are undone from the last entry to the first. A DELETE
 						// entry is undone by reinserting the saved row, and any other entry by
 						// deleting the row at its Position.

@@ -279,6 +279,7 @@ namespace Stubs
 				case 'A':
 				{
 					int nCode;
+					p = nPos;
 					if (!ReadSpecial(szText, ref p, out nCode))
 						return null;
 					element.Type = RECORD_TYPE.RECORD_TYPE_SPECIAL_CHAR;
