@@ -7,6 +7,9 @@ using System.Resources;
 using System.Windows.Forms;
 using System.IO.Ports;
 using Microsoft.Win32;
+using LookupCaches = HashtableRegistry;
+namespace Blade
+{
 
 public partial class InSiteTerminal
 {
@@ -996,7 +999,8 @@ public partial class InSiteTerminal
                     if (i == nArrayIndex - 1)
                     {
                         // Get the replaced string
-                        string sReplace = sData.Substring(0, nEndPos + 1) + sValue + sData.Substring(nEndPos + sValue.Length + 1);
+                        Int32 nNextPos = sData.IndexOf(@" ", nEndPos + 1);
+                        string sReplace = sData.Substring(0, nEndPos + 1) + sValue + (nNextPos < 0 ? "" : sData.Substring(nNextPos));
                         return SetVariable(sVariableID, sReplace);
                     }
                     nStartPos = nEndPos + 1;
@@ -1029,4 +1033,5 @@ public partial class InSiteTerminal
         string chval = i.ToString();
         return InSiteEncoding.GetBytes(chval);
     }
+}
 }
