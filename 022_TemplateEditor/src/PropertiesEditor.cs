@@ -663,7 +663,7 @@ namespace TemplateEditor
 
 					break;
 
-				//Repeat Literal String, SLASH_REPEAT_LITERAL_STRING
+				//Repeat Literal String, RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING
 				case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_STRING:
 						case RECORD_TYPE.RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING:
 					TextLabel.Text = GetMessageString(MSG_STRING);
@@ -998,7 +998,7 @@ namespace TemplateEditor
 					EndofLineButton.Enabled = !m_bReadOnly;
 					JUSTIFICATION_TYPE Justification = (JUSTIFICATION_TYPE)Convert.ToInt32(Table.Rows[m_nActiveIndex]["Justification"]);
 					LeadZeroButton.Enabled = !m_bReadOnly;
-					// Lead zero stays disabled unless the stored justification is ZERO_FILL, even
+					// Lead zero stays disabled unless the stored justification is JUSTIFICATION_RIGHT, even
 					// in edit mode.
 					if ( Justification != JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT)
 					{
@@ -1255,7 +1255,7 @@ namespace TemplateEditor
 					break;
 			}
 
-			// Update record no on the container. Note if selected record is END_OF_TEMPLATE
+			// Update record no on the container. Note if selected record is RECORD_TYPE_END_OF_TEMPLATE
 			// there is no need to show the record number
 			if (RecordType == RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE )
 				Clear_Record_Status();
@@ -1286,7 +1286,7 @@ namespace TemplateEditor
 				LeadZeroButton.Checked = false;
 				// Lead zero starts unchecked and disabled. Assigning AlignmentCombo.SelectedIndex
 				// below raises AlignmentCombo_SelectedValueChanged when the index changes, and
-				// that handler re-enables it for ZERO_FILL in edit mode.
+				// that handler re-enables it for JUSTIFICATION_RIGHT in edit mode.
 				LeadZeroButton.Enabled = false;
 				
 				switch(RecordType)
@@ -1589,7 +1589,7 @@ namespace TemplateEditor
 						break;
 				}
 
-				// The lead-zero flag is kept only with ZERO_FILL justification. Any other
+				// The lead-zero flag is kept only with JUSTIFICATION_RIGHT justification. Any other
 				// alignment stores false whatever the box shows.
 				if (Justification == JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT)
 					bLeadZero = LeadZeroButton.Checked;
@@ -2017,7 +2017,7 @@ namespace TemplateEditor
 			{
 				JUSTIFICATION_TYPE Justification = 0;
 				Justification = (JUSTIFICATION_TYPE)AlignmentCombo.SelectedIndex;
-				// Lead zero is enabled only for ZERO_FILL while editing. A SelectedIndex of -1
+				// Lead zero is enabled only for JUSTIFICATION_RIGHT while editing. A SelectedIndex of -1
 				// matches nothing and disables it.
 				if ( Justification == JUSTIFICATION_TYPE.JUSTIFICATION_RIGHT && m_bReadOnly == false) 
 				{

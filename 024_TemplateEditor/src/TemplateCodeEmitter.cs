@@ -55,7 +55,7 @@ namespace TemplateEditor
         private string GetJustificationToken(JUSTIFICATION_TYPE JustificationType, int RecordLength)
         {
             string JustificationToken = "";
-            // NO_JUST and any unlisted value give an empty string, which callers test by Length
+            // JUSTIFICATION_DEFAULT and any unlisted value give an empty string, which callers test by Length
             // before appending.
             switch (JustificationType)
             {

@@ -29,7 +29,7 @@ using TEMPLATEPARSERLib;
             {
                 RecordStatus = TEMPLATE_STATUS.TEMPLATE_OPERATION_SUCCESSFUL;
                 // If either conversion throws, RecordType keeps the previous row's value (NONE on
-                // the first row). RecordStatus stays TS_OK because it is reset before the
+                // the first row). RecordStatus stays TEMPLATE_OPERATION_SUCCESSFUL because it is reset before the
                 // conversions.
                 RecordType = (RECORD_TYPE)Convert.ToInt32(m_dtDataTable.Rows[index]["Type"]);
                 RecordStatus = (TEMPLATE_STATUS)Convert.ToInt32(m_dtDataTable.Rows[index]["RecordStatus"]);
@@ -105,7 +105,7 @@ using TEMPLATEPARSERLib;
           }
         }
 
-        // Statuses other than TS_NULL_TYPE and TS_ERROR_RECORD show no message and return false.
+        // Statuses other than TEMPLATE_RECORD_TYPE_NOTSPECIFIED and TEMPLATE_HAS_ERROR_RECORD show no message and return false.
         return false;
      }
 
@@ -669,7 +669,7 @@ using TEMPLATEPARSERLib;
                     
                   sData = szRecordString;
                   szRecordString = "";
-                  // The mapped text is repeated DataLength times. Only WAIT_FOR_KEY is then
+                  // The mapped text is repeated DataLength times. Only RECORD_TYPE_REPEAT_LITERAL_FORMAT_STRING is then
                   // justified to RecordLength.
                   for(int Index = 0;Index < DataLength;Index++)
                      szRecordString +=  sData;

@@ -19,7 +19,7 @@ namespace TemplateEditor
             {
                 // Nothing is copied, and false is returned, when the selection or the table is
                 // empty. The same happens when exactly one record is selected and row 0 is a
-                // COMM_RECORD.
+                // RECORD_TYPE_END_OF_TEMPLATE.
                 if ((TemplateLayout.SelectedList.Count <= 0) ||
                     (m_dtDataTable.Rows.Count == 0) ||
                     ((TemplateLayout.SelectedList.Count == 1) &&
@@ -32,7 +32,7 @@ namespace TemplateEditor
                 string szTipText = "";
 
                 // The clipboard entry is created before the records are scanned. If every selected
-                // record is COMM_RECORD or CLEAR_DISPLAY, the entry has no child rows, and
+                // record is RECORD_TYPE_END_OF_TEMPLATE or RECORD_TYPE_NONE, the entry has no child rows, and
                 // PasteSelection then does nothing with it.
                 nTableID = AddMYDATA_to_tree(ref szTipText, szTooltip);
 
@@ -43,7 +43,7 @@ namespace TemplateEditor
                 {
                     nRecordType = (RECORD_TYPE)(Convert.ToInt32(m_dtDataTable.Rows[nMyDataIndex]["Type"]));
 
-                    // COMM_RECORD and CLEAR_DISPLAY records are never put on the clipboard.
+                    // RECORD_TYPE_END_OF_TEMPLATE and RECORD_TYPE_NONE records are never put on the clipboard.
                     if ((nRecordType != RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE) &&
                         (nRecordType != RECORD_TYPE.RECORD_TYPE_NONE))
                     {
@@ -596,8 +596,8 @@ namespace TemplateEditor
 
                         if (nRecordType != RECORD_TYPE.RECORD_TYPE_END_OF_TEMPLATE)
                         {
-                            // COMM_RECORD is never saved. CLEAR_DISPLAY is saved for Copy but not
-                            // for Replace.
+                            // RECORD_TYPE_END_OF_TEMPLATE is never saved. RECORD_TYPE_NONE is saved for
+                            // UNDO_ACTION_CODE_DELETE but not for UNDO_ACTION_CODE_PASTE.
                             if ( !((nRecordType == RECORD_TYPE.RECORD_TYPE_NONE) &&
                                 (UndoActionCode == UNDO_ACTION_CODE.UNDO_ACTION_CODE_PASTE)))
                             {
