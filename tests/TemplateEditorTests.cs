@@ -139,12 +139,12 @@ namespace Tests
 			Process editor = null;
 			try
 			{
-				// The program with the test's data beside it.
+				// The program with the data it ships with (data/ at the root) beside it.
 				Directory.CreateDirectory(dir);
 				foreach (string pattern in new string[] { "*.exe", "*.dll" })
 					foreach (string file in Directory.GetFiles(Base, pattern))
 						File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-				string data = Path.Combine(Base, "data", "templateeditor");
+				string data = Path.GetFullPath(Path.Combine(Base, "..", "..", "..", "data"));
 				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
 				{
 					string target = Path.Combine(dir, file.Substring(data.Length + 1));
