@@ -14,17 +14,10 @@ using System.Globalization;
 using System.Resources;
 
 using Blade;
-using BTModel;
-using CodeMan;
-using AxTemplateProc;
 using AxTEMPLATEPARSERLib;
-using LayoutControls;
-using PropertiesControl;
 using RenreVex.Windows.FlickerFreeControls;
 using RenreVex.Windows.Forms;
-using TemplateCodeEmitter;
 using InsiteSecurity;
-using InsiteSecurity.QALib;
 
 
 namespace TemplateEditor
@@ -38,17 +31,6 @@ namespace TemplateEditor
 		/// the command line in Main uses the same 0 to 4 range.
 		/// </summary>
 		private const int MAX_LANGUAGES			=	5;		
-
-		// The following enums give indices into the array of language MENUS
-		public enum enumLanguages : int
-		{
-			Dutch			=	0,
-			English			=	1,
-			French			=	2,
-			German			=	3,
-			Italian			=	4,
-			Spanish			=	5
-		};
 
 		// Define some more message numbers from the message file
 		private const int			MSG_PRODUCT						=	146;	// Product
@@ -426,7 +408,7 @@ namespace TemplateEditor
 		private bool								m_bSaveAllTemplates =		false;
 
 		/// <summary>
-		/// 0 is enumLanguages.Dutch. A language passed on the command line is held separately by
+		/// 0 is enumLanguages.LNG_ENGLISH. A language passed on the command line is held separately by
 		/// Main in m_nCmdLanguage.
 		/// </summary>
 		private enumLanguages						m_CurLanguage		=		0;
@@ -452,7 +434,7 @@ namespace TemplateEditor
 		private int									m_nUsage = 0;
 		private ACTION_CODE							m_nActionCode = 0;
 
-		private TemplateCodeEmitter.TemplateCodeEmitter		m_CodeEmitter;
+		private TemplateCodeEmitter		m_CodeEmitter;
 
 		private FileHeader							m_FileHeader;
 		private int									m_nTemplateIndex;
@@ -470,7 +452,7 @@ namespace TemplateEditor
 		private Color								m_ActiveTemplateColor;
 		private Color								m_NestTemplateColor;
 		private int									m_nMaxTemplates			=	5;
-		private int									m_nActiveProductIndex	=	0;
+		private int									m_nActiveProductIndex	=	-1;
 		private bool								m_bAskUsertoWrite		=	false;	
 
 		// Timers
@@ -541,7 +523,7 @@ namespace TemplateEditor
 			// executable's folder.
 			String sDirectory = m_sCurrentDir;
 			//Create template dir
-			m_szTemplatesDir = sDirectory + "\\Templates";
+			m_szTemplatesDir = Path.Combine(sDirectory, "Templates");
 			// Creating the folder up front means later saves into Templates do not have to check
 			// for it.
 			System.IO.DirectoryInfo _dir = new DirectoryInfo(m_szTemplatesDir);
@@ -565,7 +547,7 @@ namespace TemplateEditor
 			// Get the initial blade directory.  Default is that the editor is in the blade directory.
 			m_sBladeDir = m_sCurrentDir;
 
-			m_szIconsDir = m_sCurrentDir + "\\Icons\\";
+			m_szIconsDir = Path.Combine(m_sCurrentDir, "Icons") + Path.DirectorySeparatorChar;
 
 			// This has to be done first to get the correct blade folder.
 			OpenBladeInfo();
@@ -575,9 +557,9 @@ namespace TemplateEditor
 
 
 			// Set the files to be used in this session
-			m_szOutputFileName =	sDirectory + "\\NewTemplate.xml";
+			m_szOutputFileName =	Path.Combine(sDirectory, "NewTemplate.xml");
 			m_szErrorFileName =		sDirectory + "\\Errors.xml";
-			m_szSettingsFileName =	sDirectory + "\\TemplateEditor.xml";
+			m_szSettingsFileName =	Path.Combine(sDirectory, "TemplateEditor.xml");
 
 			// Template color states
 			m_ActiveTemplateColor = Color.White;
@@ -804,8 +786,8 @@ namespace TemplateEditor
                 }
                 // The bitmap is loaded from the Icons folder next to the executable.
                 // Image.FromFile throws FileNotFoundException if the file is absent.
-                sSplashIcondir = m_sCurrentDir + "\\Icons";
-                Blade.SplashScreen.ShowSplashScreen("1.04",System.Drawing.Image.FromFile(sSplashIcondir + "\\TemplateEd_Splash.bmp"));
+                sSplashIcondir = Path.Combine(m_sCurrentDir, "Icons");
+                Blade.SplashScreen.ShowSplashScreen("1.04",System.Drawing.Image.FromFile(Path.Combine(sSplashIcondir, "TemplateEd_Splash.bmp")));
                 // DoEvents lets the splash window paint before the thread sleeps. Otherwise it
                 // would stay blank for the two seconds it is held on screen.
                 Application.DoEvents();
@@ -830,9 +812,8 @@ namespace TemplateEditor
 					// OverflowException beyond the int range; an empty string is skipped by the
 					// length test above.
 					int nLangIndex =  Convert.ToInt32(paraMeters[3]);	
-					// Only 0 to 4 are accepted, which maps to Dutch, English, French, German and
-					// Italian. The value 5 (Spanish) and any other number are ignored, and the
-					// default language stays in force.
+					// Only 0 to 4 are accepted, which maps to English, French, German, Italian and
+					// Spanish. Any other number is ignored, and the default language stays in force.
 					if(0 <= nLangIndex && 5 > nLangIndex)	//Index between 0 to 4
 					{
 						m_nCmdLanguage	=	(enumLanguages)nLangIndex;
