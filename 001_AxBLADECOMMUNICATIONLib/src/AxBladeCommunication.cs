@@ -18,7 +18,7 @@ namespace AxBLADECOMMUNICATIONLib
 	[AxHost.Clsid("{79b6d0ae-fb7a-4ff3-b693-d702b2c820d8}")]
     	[DefaultEvent("OnComm")]
     	[DesignTimeVisible(true)]
-	public class AxBladeCommunication : AxHost
+	public class AxBladeCommunication : ActiveXStandIn.Wrapper
 	{
 		/// <summary>
 		/// Null until AttachInterfaces succeeds (on Mono the constructor sets the stand-in). Every
@@ -45,25 +45,6 @@ namespace AxBLADECOMMUNICATIONLib
 			}
 		}
 
-		// On Mono AxHost cannot create a window for the control; these run only on Windows.
-		protected override void CreateHandle()
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.CreateHandle();
-		}
-
-		protected override void SetVisibleCore(bool value)
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.SetVisibleCore(value);
-		}
-
-		protected override void OnHandleCreated(EventArgs e)
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.OnHandleCreated(e);
-		}
-	
 		/// <summary>
 		/// Dispatch ids must match the control's interface. They are not in declaration order, so
 		/// never renumber them by position.

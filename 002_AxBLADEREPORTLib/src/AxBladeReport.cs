@@ -8,7 +8,7 @@ namespace AxBLADEREPORTLib
     
     [DesignTimeVisibleAttribute(true)]
     [AxHost.ClsidAttribute("{07f1dc30-10cc-48e7-aa85-d8a440fb1415}")]
-    public class AxBladeReport : AxHost
+    public class AxBladeReport : Blade.ActiveXStandIn.Wrapper
     {
         
         private BLADEREPORTLib._DBladeReport ocx;
@@ -215,24 +215,6 @@ namespace AxBLADEREPORTLib
             }
         }
         
-        /// <summary>
-        /// On Mono there is no COM: the control has no window of its own.
-        /// </summary>
-        protected override void CreateHandle()
-        {
-            if (!Blade.ActiveXStandIn.OnMono) base.CreateHandle();
-        }
-
-        protected override void SetVisibleCore(bool value)
-        {
-            if (!Blade.ActiveXStandIn.OnMono) base.SetVisibleCore(value);
-        }
-
-        protected override void OnHandleCreated(System.EventArgs e)
-        {
-            if (!Blade.ActiveXStandIn.OnMono) base.OnHandleCreated(e);
-        }
-
         /// <summary>
         /// Runs once the control is created and is the only place ocx is set off Mono. If the cast fails,
         /// ocx stays null and every member below throws InvalidActiveXStateException.

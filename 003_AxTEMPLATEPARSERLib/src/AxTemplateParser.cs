@@ -15,7 +15,7 @@ namespace AxTEMPLATEPARSERLib
 	[AxHost.Clsid("{c73ad95f-0882-4050-b122-2271858317fb}")]
 	[DesignTimeVisible(true)]
 	[DefaultEvent("GetSDElement")]
-	public class AxTemplateParser : AxHost
+	public class AxTemplateParser : ActiveXStandIn.Wrapper
 	{
 		private TEMPLATEPARSERLib._DTemplateParser ocx;
 		private AxTemplateParserEventMulticaster eventMulticaster;
@@ -143,31 +143,6 @@ namespace AxTEMPLATEPARSERLib
 			{
 				Debug.Fail("Unable to attach to ActiveX control interfaces: " + exception.ToString());
 			}
-		}
-
-		// No COM under Mono: the control has no window there (GUIDE §3).
-		protected override void CreateHandle()
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.CreateHandle();
-		}
-
-		protected override void SetVisibleCore(bool value)
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.SetVisibleCore(value);
-		}
-
-		protected override void OnHandleCreated(EventArgs e)
-		{
-			if (!ActiveXStandIn.OnMono)
-				base.OnHandleCreated(e);
-		}
-
-		// Mono's AxHost throws here, and the form asks every control on each key typed.
-		protected override bool ProcessMnemonic(char charCode)
-		{
-			return !ActiveXStandIn.OnMono && base.ProcessMnemonic(charCode);
 		}
 
 		internal void RaiseOnWriteElement(object sender, _DTemplateParserEvents_WriteElementEvent e)

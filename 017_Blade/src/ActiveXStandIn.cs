@@ -23,6 +23,41 @@ namespace Blade
 		}
 
 		/// <summary>
+		/// The base of the ActiveX wrappers. On Mono the control has no window of its own (an
+		/// AxHost window there hangs a shown form) and answers no mnemonics (Mono's AxHost throws
+		/// there, and the form asks every control on each key typed).
+		/// </summary>
+		public class Wrapper : AxHost
+		{
+			protected Wrapper(string clsid) : base(clsid)
+			{
+			}
+
+			protected override void CreateHandle()
+			{
+				if (!OnMono)
+					base.CreateHandle();
+			}
+
+			protected override void SetVisibleCore(bool value)
+			{
+				if (!OnMono)
+					base.SetVisibleCore(value);
+			}
+
+			protected override void OnHandleCreated(EventArgs e)
+			{
+				if (!OnMono)
+					base.OnHandleCreated(e);
+			}
+
+			protected override bool ProcessMnemonic(char charCode)
+			{
+				return !OnMono && base.ProcessMnemonic(charCode);
+			}
+		}
+
+		/// <summary>
 		/// The stand-in for the control that the wrapper type names in its Clsid attribute.
 		/// </summary>
 		public static object Create(Type wrapperType)
