@@ -2297,7 +2297,7 @@ namespace Blade
 		{
 
 			// Runs on the worker thread. It builds its own status form and pumps messages until
-			// the UI thread sets m_bReadNecData after AfterTerminalConnect.
+			// the UI thread sets m_bReadNecData after AfterTerminalConnect, then closes the form.
 			frmMessage = new Form();
 			frmMessage.FormBorderStyle = FormBorderStyle.None;
 			frmMessage.ControlBox = false;
@@ -2331,6 +2331,7 @@ namespace Blade
 			{
 				Application.DoEvents();
 			}
+			CloseStatusDlg();
 		}
 
 		private void CloseStatusDlg()

@@ -3,8 +3,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml;
 
 namespace Terminal
 {
@@ -41,6 +43,16 @@ namespace Terminal
 					Store.Default("xu0201", "anonymous");
 					Store.Default("xu0202", "");
 					Store.Default("xu0203", "1");
+					// The product name, and every other terminal variable of the model's product
+					// definition (embedded in the library beside this program) at its default.
+					Store.Default("bd0102", Model);
+					XmlDocument definition = new XmlDocument();
+					definition.Load(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Blade.Library.dll")).GetManifestResourceStream("Blade." + Model + "Data.xml"));
+					foreach (XmlElement variable in definition.SelectNodes("//Variable[not(contains(@ID, '['))]"))
+					{
+						if (Char.IsLetter(variable.GetAttribute("ID")[0]))
+							Store.Default(variable.GetAttribute("ID"), ((XmlElement)variable.SelectSingleNode("Form")).GetAttribute("DefaultValue"));
+					}
 					break;
 				case "IND310":
 					Store.Default("xu0101", "Admin");

@@ -1097,7 +1097,7 @@ namespace Blade
 			m_sAccessLevel = "";
 			string sID,tempName,haLevel,hsLevel;
 			int index = 1;
-			sID = String.Format(sLevel,index.ToString("D2"));
+			sID = String.Format(sLimit,index.ToString("D2"));
 			// Gets the full value list for the level variable, used to turn the raw level number
 			// into its display text.
 			string sTableText = GetAllValues(sID);
