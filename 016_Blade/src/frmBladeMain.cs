@@ -2519,6 +2519,7 @@ namespace Blade
 			{
 				Console.WriteLine("Read all fail" + e.Message);
 			}
+			CloseStatusDlg();
 
 		}
 
@@ -2630,6 +2631,7 @@ namespace Blade
 			{
 				Console.WriteLine("Write all failed");
 			}
+			CloseStatusDlg();
 		}
 
 		// Event function handler to invoke the modal dialog for selecting settings.
