@@ -439,7 +439,8 @@ namespace TemplateEditor
         {
             // A response stops the wait timer started by SendToTerminal.
             StopWgtTimer();
-            RX.Icon = m_inRXOn;
+            // The reply comes on the link's own thread: the icon is set on the form's thread.
+            BeginInvoke((MethodInvoker)delegate { RX.Icon = m_inRXOn; });
             // With a period of 0, the timer fires once after 100 ms and RxCheckStatus turns the RX
             // icon off.
             m_RxTimer.Change(100, 0);
