@@ -1,5 +1,6 @@
 // The terminal stand-in's listener and the four models' protocols (see Program.cs).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -60,6 +61,15 @@ namespace Terminal
 					Store.Default("xu0103", "4");
 					// The setup switch.
 					Store.Default("SWITCH", "SWITCH_ON");
+					// Every terminal variable of the model's product definition at its default.
+					XmlDocument definition310 = new XmlDocument();
+					definition310.Load(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Blade.Library.dll")).GetManifestResourceStream("Blade.IND310Data.xml"));
+					foreach (XmlElement variable in definition310.SelectNodes("//Variable[not(contains(ID, '['))]"))
+					{
+						if (variable["Terminal"]["Type"].InnerText == "BY")
+							m_Bytes310.Add(variable["ID"].InnerText);
+						Store.Default(variable["ID"].InnerText, Byte310(variable["ID"].InnerText, variable["Form"]["DefaultValue"].InnerText));
+					}
 					break;
 				case "IND130":
 					// The non-volatile memory (hex, 256 bytes), the service switch (bit 0 closed), the
@@ -271,11 +281,22 @@ namespace Terminal
 				string sData = Latin1.GetString(body, 2, nLen - 2);
 				string sId = (sData.Length > 6) ? sData.Substring(0, 6) : sData;
 				if (body[1] == 2)
-					Store.Set(sId, (sData.Length > 6) ? sData.Substring(6) : "");
+					Store.Set(sId, Byte310(sId, (sData.Length > 6) ? sData.Substring(6) : ""));
 				string sValue = Store.Get(sId);
 				// An id the terminal doesn't have is answered as "000000".
 				Send310(stream, (sValue == null) ? "000000" : sId + sValue);
 			}
+		}
+
+		// A byte variable (type BY) holds one byte, written as a number or as one character, and
+		// read back as its decimal number: "A" is kept as "65".
+		private readonly HashSet<string> m_Bytes310 = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+		private string Byte310(string sId, string sValue)
+		{
+			if (m_Bytes310.Contains(sId) && sValue.Length == 1 && !Char.IsDigit(sValue[0]))
+				return ((int)sValue[0]).ToString();
+			return sValue;
 		}
 
 		// Reply: FF FF FF FF FF STX len dest(0, the host) status(1) data checksum; the checksum is
