@@ -906,9 +906,9 @@ namespace Blade
 
 		/// <summary>
 		/// Records an edited value in the update table. It adds a row if the ID is new, then writes
-		/// the value to the terminal when it differs from the last change and the group allows
-		/// writes. sVariableID is compared against upper-cased IDs, so it must already be upper
-		/// case to match an existing row.
+		/// the value to the terminal when it differs from the last change (or a write-all runs) and
+		/// the group allows writes. sVariableID is compared against upper-cased IDs, so it must
+		/// already be upper case to match an existing row.
 		/// </summary>
 		private void UpdateValue(string sVariableID, string sValue)
 		{
@@ -953,7 +953,7 @@ namespace Blade
 			m_dtUpdate.AcceptChanges();
 			m_dsUpdateXML.AcceptChanges();
 
-			if (bTerminalChanged == true && m_bConnectedToTerminal == true
+			if ((bTerminalChanged == true || m_bWriteAllInProgress) && m_bConnectedToTerminal == true
 				&& TerminalWriteAllowed(sVariableID.Substring(0,2).ToUpper()))
 			{
 				m_sTxVariableID = sVariableID;

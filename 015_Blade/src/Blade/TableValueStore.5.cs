@@ -828,6 +828,7 @@ namespace Blade
 
 				int groups = dGroupTable.Rows.Count;
 				String sGroupName = "";
+				m_bWriteAllInProgress = true;
 
 				for(int i=0; i<groups; i++)
 				{
@@ -886,6 +887,7 @@ namespace Blade
 			{
 				Console.WriteLine("IND780 ReadAll"+e.Message);
 			}
+			m_bWriteAllInProgress = false;
 		}
 
 		//

@@ -386,6 +386,9 @@ namespace Blade
 		/// </summary>
 		private DataSet m_dsUpdateXML;
 		private DataTable m_dtUpdate;
+		// True while WriteAllToTerminal sends the file's values, which ReadFromDataXML has
+		// already stored as current, so UpdateValue sends them even though they are unchanged.
+		private bool m_bWriteAllInProgress = false;
 
         /// <summary>
         /// Product Path.        
