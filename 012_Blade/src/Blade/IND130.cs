@@ -1185,15 +1185,16 @@ namespace Blade
                         string sbinValue="";
 						
 
+                        // Remove weight unit from sValue
+                        if (sUIType == "WEIGHT" || sUIType == "WEIGHTPU")
+                        {
+                            int nSpaceIndex = sValue.IndexOf(' ');
+                            if (nSpaceIndex > 0)
+                                sValue = sValue.Substring(0, nSpaceIndex);
+                        }
+
 						if (sTermType == "ENUM")
 						{
-                            // Remove weight unit from sValue
-                            if (sUIType == "WEIGHT" || sUIType == "WEIGHTPU")
-                            {
-                                int nSpaceIndex = sValue.IndexOf(' ');
-                                if (nSpaceIndex > 0)
-                                    sValue = sValue.Substring(0, nSpaceIndex);
-                            }
 
                             // An empty value leaves the field as it was.
                             if (sValue.Length > 0)
