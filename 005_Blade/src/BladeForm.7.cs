@@ -460,7 +460,9 @@ namespace Blade
                     return;
 
                 ButtonEventArgs menuEventArg = bladeListCtrl.MenuEvents[mnuItem.Index];
-                HandleMenuEvent(menuEventArg, bladeListCtrl);
+                // Run after the list's own mouse handling (Mono raises Click inside it), since a
+                // menu that loads a form disposes the list.
+                bladeListCtrl.BeginInvoke(new MethodInvoker(delegate { HandleMenuEvent(menuEventArg, bladeListCtrl); }));
                 System.Console.WriteLine(mnuItem.Index.ToString());
 
             }
