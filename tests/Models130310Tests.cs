@@ -23,7 +23,7 @@ namespace Tests
 			return new IND130(Data("IND130.xml"), Data("IND130Data.xml"), Data("IND130.bcf"), Data("IND130Reset.xml"));
 		}
 
-		static TerminalDataManager New310()
+		internal static TerminalDataManager New310()
 		{
 			return new TerminalDataManager(Data("IND310.xml"), Data("IND310Data.xml"), Data("IND310.bcf"), Data("IND310Reset.xml"));
 		}
@@ -127,7 +127,7 @@ namespace Tests
 		/// The IND310 behind OnSendBytes: answers reads from its store, stores writes, and answers
 		/// SWITCH with SWITCH_ON, in the reply frame ProcessDataFromTerminal reads.
 		/// </summary>
-		class Terminal310
+		internal class Terminal310
 		{
 			public readonly List<byte[]> Packets = new List<byte[]>();
 			public readonly Dictionary<string, string> Store = new Dictionary<string, string>();
@@ -164,7 +164,7 @@ namespace Tests
 			}
 		}
 
-		static void LoginAs(string password)
+		internal static void LoginAs(string password)
 		{
 			WhenDialogOpens(form =>
 			{
