@@ -86,6 +86,37 @@ namespace Tests
 			Assert.True(notFound);
 		}
 
+		// A wrong password: the terminal answers 52 and closes the link, which ends the connect
+		// through OnEthServerNotFound. A link the program closes raises nothing.
+		[Fact]
+		public void TerminalClosingTheLinkRaisesServerNotFound()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			ucCommServer comm = Comm(((IPEndPoint)listener.LocalEndpoint).Port, ucCommServer.enumStringFrame.ieEx780Frame);
+			Replies replies = new Replies(comm);
+			ManualResetEvent closed = new ManualResetEvent(false);
+			comm.OnEthServerNotFound += delegate { closed.Set(); };
+			try
+			{
+				Assert.True(comm.OpenPort(true));
+				using (TcpClient peer = listener.AcceptTcpClient())
+				{
+					byte[] reply = Latin1.GetBytes("52 Login failed\r\n");
+					peer.GetStream().Write(reply, 0, reply.Length);
+				}
+				Assert.Equal("52 Login failed\r\n", replies.Next());
+				Assert.True(closed.WaitOne(5000), "no OnEthServerNotFound");
+
+				closed.Reset();
+				Assert.True(comm.OpenPort(true));
+				using (TcpClient peer = listener.AcceptTcpClient())
+					Assert.True(comm.ClosePort());
+				Assert.False(closed.WaitOne(500));
+			}
+			finally { listener.Stop(); }
+		}
+
 		// ieEx780Frame (MTHardwareStringMode takes the same path): a line with CR LF. ieEx310Frame:
 		// the model's packet as it is; replies are whole packets. ieEx680Frame: STX..ETX; a lone
 		// ACK is a reply.

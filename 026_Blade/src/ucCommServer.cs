@@ -250,9 +250,9 @@ namespace Blade
 			{
 				if (m_tcpClient != null)
 				{
+					m_tcpStream = null;
 					m_tcpClient.Close();
 					m_tcpClient = null;
-					m_tcpStream = null;
 				}
 				if (m_axComm.PortOpen)
 					m_axComm.PortOpen = false;
@@ -322,7 +322,8 @@ namespace Blade
 		#endregion
 
 		#region Receive
-		// The Ethernet reader thread: ends when the link is closed.
+		// The Ethernet reader thread: ends when the link is closed. A link the terminal closed (not
+		// ClosePort, which clears m_tcpStream first) raises OnEthServerNotFound.
 		private void ReadEthernet(object stream)
 		{
 			byte[] buffer = new byte[4096];
@@ -335,12 +336,14 @@ namespace Blade
 				}
 				catch (Exception)
 				{
-					return;
+					n = 0;
 				}
 				if (n <= 0)
-					return;
+					break;
 				Received(buffer, n);
 			}
+			if (stream == m_tcpStream && OnEthServerNotFound != null)
+				OnEthServerNotFound();
 		}
 
 		// The serial control's thread: a receive event takes the bytes waiting.
