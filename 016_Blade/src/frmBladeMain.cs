@@ -3595,9 +3595,10 @@ namespace Blade
 					m_clProduct.TerminalConnected = true;
 
 					// Pumps messages on this thread until IsTerminalReady is true. A missed reply
-					// sets it through WgtTimerOnTick, and an Ethernet server not found starts that
-					// timer with 1 ms.
-					while(!m_clProduct.IsTerminalReady)
+					// sets it through WgtTimerOnTick, and an Ethernet server not found (or a link
+					// the terminal closed) starts that timer with 1 ms. A failed login (52) clears
+					// TerminalConnected, which WgtTimerOnTick ignores, so that ends the wait too.
+					while(!m_clProduct.IsTerminalReady && m_clProduct.TerminalConnected)
 					{
 						System.Windows.Forms.Application.DoEvents();
 					}

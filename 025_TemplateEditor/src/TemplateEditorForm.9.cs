@@ -536,9 +536,9 @@ namespace TemplateEditor
                 PortStatus.Text = GetMessage(159);
             }
 
-            // Returns only once the terminal reports ready. DoEvents keeps the form responsive and
-            // lets terminal responses be handled meanwhile.
-            while (m_clProduct.IsTerminalReady == false)
+            // Returns once the terminal reports ready, or drops the connection (a failed login).
+            // DoEvents keeps the form responsive and lets terminal responses be handled meanwhile.
+            while (m_clProduct.IsTerminalReady == false && m_clProduct.TerminalConnected)
             {
                 Application.DoEvents();
 
