@@ -3386,7 +3386,9 @@ namespace Blade
 				// Every send re-arms the 10 s reply timeout, and evtCommCtrlOnTerminalResponse
 				// disarms it on any reply.
 				StartWgtTimer(WAIT_TIME_MILLI_SEC);
-				this.m_sbpMisc2.Icon =  m_inTXOn;
+				// Sends and replies come on other threads too (connect, the link's reader): the
+				// status icons are set on the form's thread, without waiting for it.
+				BeginInvoke((MethodInvoker)delegate { this.m_sbpMisc2.Icon =  m_inTXOn; });
 				// TxCheckStatus switches the TX icon back off 100 ms later.
 				m_TxTimer.Change(100, 0);
 				return (m_clCommCtrl.SendDataToTerminal(byData));
@@ -3399,12 +3401,14 @@ namespace Blade
 			// One-shot timer: it disarms itself and shows the off icon. It also fires 100 ms after
 			// creation, so the icon starts in the off state.
 			m_TxTimer.Change(Timeout.Infinite, Timeout.Infinite);
-			this.m_sbpMisc2.Icon =  m_inTXOff;
+			if(IsHandleCreated)
+				BeginInvoke((MethodInvoker)delegate { this.m_sbpMisc2.Icon =  m_inTXOff; });
 		}
 		private void RxCheckStatus(Object state)
 		{
 			m_RxTimer.Change(Timeout.Infinite, Timeout.Infinite);
-			this.m_sbpMisc3.Icon =  m_inRXOff;
+			if(IsHandleCreated)
+				BeginInvoke((MethodInvoker)delegate { this.m_sbpMisc3.Icon =  m_inRXOff; });
 		}
 
 		// UserControl invokes this method for getting a range of numeric values.
@@ -3524,7 +3528,7 @@ namespace Blade
 		// Callback function invoked when terminal response happens.
 		private void evtCommCtrlOnTerminalResponse(int iEvent,byte[] byData,int iLen)
 		{
-			m_sbpMisc3.Icon = m_inRXOn;
+			BeginInvoke((MethodInvoker)delegate { m_sbpMisc3.Icon = m_inRXOn; });
 			// Any incoming data counts as a reply, so even a partial frame stops the timeout.
 			StopWgtTimer();
 			m_RxTimer.Change(100, 0);

@@ -460,7 +460,9 @@ namespace TemplateEditor
         {
             // The wait timer runs until a terminal response stops it.
             StartWgtTimer(WAIT_TIME_MILLI_SEC);
-            TX.Icon = m_inTXOn;
+            // Sends come from the link's thread too (the login replies): the icons are set on the
+            // form's thread.
+            BeginInvoke((MethodInvoker)delegate { TX.Icon = m_inTXOn; });
             m_TxTimer.Change(100, 0);
             return (m_clCommCtrl.SendDataToTerminal(byData));
         }
@@ -469,13 +471,16 @@ namespace TemplateEditor
         {
             // Disarm the timer so the icon is reset only once per send.
             m_TxTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            TX.Icon = m_inTXOff;
+            // A timer thread: the first tick may come before the form has a handle.
+            if (IsHandleCreated)
+                BeginInvoke((MethodInvoker)delegate { TX.Icon = m_inTXOff; });
         }
 
         void RxCheckStatus(object state)
         {
             m_RxTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            RX.Icon = m_inRXOff;
+            if (IsHandleCreated)
+                BeginInvoke((MethodInvoker)delegate { RX.Icon = m_inRXOff; });
         }
 
         private void ConnectToTerminal()
