@@ -65,5 +65,21 @@ namespace Tests
 			Assert.Contains("WRITE CE0103 150", m_Sent);
 			Assert.Contains("WRITE CE0104 0.02", m_Sent);
 		}
+
+		[Fact]
+		public void Ind780_WriteAllSendsAWeightWithoutItsUnit()
+		{
+			string sFile = Path.Combine(m_sDir, "setup.xml");
+			TableValueStore m = New780();
+			// The capacity form's weight control hands its value over with the unit.
+			Assert.True(m.SetVariable("ce0103", "999 kg"));
+			Assert.Equal("999", m.GetCurrentValue("ce0103", true));
+			Assert.True(m.WriteToDataXML(sFile));
+
+			TableValueStore m2 = New780();
+			m2.TerminalConnected = true;
+			m2.WriteAllToTerminal(sFile);
+			Assert.Contains("WRITE CE0103 999", m_Sent);
+		}
 	}
 }

@@ -166,6 +166,13 @@ public partial class TableValueStore
                     return false; // couldn't identify the variable
                 }
 
+                // Remove weight unit from sValue: a weight control hands its value over as
+                // "value unit", and a terminal variable holds the number only (the 99 settings
+                // split their unit themselves).
+                string sFormType = m_dtFormType.Rows[idpos]["Type"].ToString().ToUpper();
+                if (slot != "99" && (sFormType == "WEIGHTL" || sFormType == "WEIGHTC") && sValue.Trim().IndexOf(' ') > 0)
+                    sValue = sValue.Trim().Substring(0, sValue.Trim().IndexOf(' '));
+
                 if (!ValidateData("", sVariableID, sValue))
                 {
                     return false;
