@@ -968,6 +968,9 @@ namespace Blade
 				{
 					m_dtChangeTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_CHANGE;
+					// UpdateTable sends the log file of the working folder, which the download
+					// deleted after reading: the emptied log is written there first.
+					System.IO.File.WriteAllText(WorkingDir + "\\Change.csv", "");
 					UpdateTable ("");
 				}
 			}
@@ -983,6 +986,7 @@ namespace Blade
 				{
 					m_dtErrorTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_ERROR;
+					System.IO.File.WriteAllText(WorkingDir + "\\Error.csv", "");
 					UpdateTable ("");
 				}
 			}
@@ -998,6 +1002,7 @@ namespace Blade
 				{
 					m_dtMaintenanceTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_MAINTENANCE;
+					System.IO.File.WriteAllText(WorkingDir + "\\Maintenance.csv", "");
 					UpdateTable ("");
 				}
 			}
