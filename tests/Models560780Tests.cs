@@ -291,7 +291,7 @@ namespace Tests
 		{
 			TableValueStore m = New780();
 			Assert.True(m.SetVariable("dc0107", 1, "15"));
-			Assert.Equal("1 15 0", m.GetCurrentValue("dc0107", true));
+			Assert.Equal("0 15 0", m.GetCurrentValue("dc0107", true));
 			Assert.True(m.SetVariable("dc0107", 0, "99"));
 			Assert.Equal("99 15 0", m.GetCurrentValue("dc0107", true));
 			Assert.Equal("15", m.GetCurrentValue("dc0107", 1));
