@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
-using System.Text;
+using System.Linq;
+using System.Windows.Forms;
 using Blade;
 using Xunit;
 
@@ -43,6 +44,36 @@ namespace Tests
 			return m;
 		}
 
+		// The user answers the code's Yes/No question.
+		static Timer AnswerYes()
+		{
+			Timer t = new Timer();
+			t.Interval = 50;
+			t.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms)
+				{
+					if (f.GetType().Name != "MessageBoxForm")
+						continue;
+					t.Stop();
+					Stack<Control> todo = new Stack<Control>(f.Controls.Cast<Control>());
+					while (todo.Count > 0)
+					{
+						Control c = todo.Pop();
+						if (c is Button && c.Text == "Yes")
+						{
+							((Button)c).PerformClick();
+							return;
+						}
+						foreach (Control d in c.Controls)
+							todo.Push(d);
+					}
+				}
+			};
+			t.Start();
+			return t;
+		}
+
 		static StringCollection Args(params string[] args)
 		{
 			StringCollection c = new StringCollection();
@@ -67,6 +98,113 @@ namespace Tests
 			Assert.Equal("1^T^Tare^SoftKey.bmp", m2.GetCurrentValue("kh0105", true));
 			Assert.True(m2.InvokeFunction("loaddefaultsoftkeys", Args("kh01##")));
 			Assert.Equal("", m2.GetCurrentValue("kh0105", true));
+		}
+		/// <summary>
+		/// User N's Apply (verifyuserinfo: slot, name, password, confirmation, access level) and
+		/// the list's Clear (clearvalues); the FTP user's Apply (verifyftpuserinfo).
+		/// </summary>
+		[Fact]
+		public void Ind780_UserFunctionsKeepTheAdministratorAndMatchThePasswords()
+		{
+			TableValueStore m = New780();
+			Assert.False(m.InvokeFunction("verifyuserinfo", Args("1", "boss", "", "", "4")));
+			Assert.False(m.InvokeFunction("verifyuserinfo", Args("1", "admin", "", "", "3")));
+			Assert.True(m.InvokeFunction("verifyuserinfo", Args("1", "ADMIN", "", "", "4")));
+			Assert.False(m.InvokeFunction("verifyuserinfo", Args("3", " ", "a", "a", "1")));
+			Assert.False(m.InvokeFunction("verifyuserinfo", Args("3", "bob", "pw", "PW", "2")));
+			Assert.True(m.InvokeFunction("verifyuserinfo", Args("3", "bob", "pw", "pw", "2")));
+			Assert.False(m.InvokeFunction("verifyftpuserinfo", Args("1", "", "a", "a", "")));
+			Assert.Equal(new string[] { "2:1781", "2:1800", "2:1782", "1:1780", "2:1782" }, m_Talk.ToArray());
+
+			// Clear resets a slot to its defaults, but never the administrator's.
+			Assert.True(m.SetVariable("xu0301", "bob"));
+			Assert.True(m.InvokeFunction("clearvalues", Args("xu0301", "xu0302", "xu0303")));
+			Assert.Equal("", m.GetCurrentValue("xu0301", true));
+			Assert.False(m.InvokeFunction("clearvalues", Args("xu0101", "xu0102", "xu0103")));
+			Assert.Equal("1:1783", m_Talk[m_Talk.Count - 1]);
+			Assert.Equal("Admin", m.GetCurrentValue("xu0101", true));
+		}
+
+		/// <summary>
+		/// The tare list's Add (addnewrecord with ID, tare, unit, description, N, total) and the
+		/// Reset form's log reset against the terminal's FTP folder: the emptied log is what is sent.
+		/// </summary>
+		[Fact]
+		public void Ind780_TareAddChecksItsFieldsAndALogResetSendsTheEmptiedLog()
+		{
+			TableValueStore m = New780();
+			System.Data.DataTable list = null;
+			Assert.True(m.LoadDataTable("taretablelist", "", ref list));
+			Assert.False(m.InvokeFunction("addnewrecord", Args("", "3", "kg", "Box", "0", "0")));
+			Assert.False(m.InvokeFunction("addnewrecord", Args("2", "", "kg", "Box", "0", "0")));
+			Assert.True(m.InvokeFunction("addnewrecord", Args("2", "3", "kg", "Box", "0", "0")));
+			Assert.False(m.InvokeFunction("addnewrecord", Args("2", "4", "kg", "Crate", "0", "0")));
+			Assert.Equal(new string[] { "1:1827", "1:1828", "1:1829" }, m_Talk.ToArray());
+			Assert.Equal(1, list.Rows.Count);
+
+			// Connected: the change log comes from the terminal (31) and goes back to it (32).
+			TableValueStore t = New780();
+			string sSent = null;
+			t.OnProductTalk += new TableValueStore.OnProductTalkHandler((id, s) =>
+			{
+				string[] f = s.Split(',');
+				if (id == 31)
+					File.WriteAllText(Path.Combine(f[2], f[3]), "\"2026-12-01\",\"admin\",\"ce0103\",\"60\",\"50\",\"ok\"\r\n");
+				if (id == 32)
+					sSent = File.Exists(Path.Combine(f[0], f[1])) ? File.ReadAllText(Path.Combine(f[0], f[1])) : null;
+				return true;
+			});
+			t.TerminalConnected = true;
+			Timer yes = AnswerYes();
+			Assert.True(t.InvokeFunction("resetchangelog", Args()));
+			yes.Stop();
+			Assert.Equal("", sSent);
+		}
+
+		/// <summary>
+		/// Connection N's Check (validatecommconnections) and Clear (clearcommvalues): a port may be
+		/// shared only as the connection types allow.
+		/// </summary>
+		[Fact]
+		public void Ind780_ConnectionCheckAndClear()
+		{
+			TableValueStore m = New780();
+			// Connection 1 "Down" (10) on port 1, connection 2 "Up" (5) on the same port.
+			Assert.True(m.SetVariable("99DC01", "10"));
+			Assert.True(m.SetVariable("dc0107", 0, "1"));
+			Assert.True(m.SetVariable("99DC02", "5"));
+			Assert.True(m.SetVariable("dc0207", 0, "1"));
+			Assert.False(m.InvokeFunction("validatecommconnections", Args("2")));
+			// Types 0, 5 and 7 may not share with each other.
+			Assert.True(m.SetVariable("99DC01", "7"));
+			Assert.False(m.InvokeFunction("validatecommconnections", Args("2")));
+			Assert.Equal(new string[] { "1:1848", "1:1849" }, m_Talk.ToArray());
+
+			Assert.True(m.InvokeFunction("clearcommvalues", Args("02", "dc0207:00")));
+			Assert.Equal("0 0 0", m.GetCurrentValue("dc0207", true));
+			Assert.Equal("0", m.GetCurrentValue("dc0202", true));
+			Assert.True(m.InvokeFunction("validatecommconnections", Args("2")));
+		}
+
+		/// <summary>
+		/// Load cells' Update rated cell output (the mean of the non-zero outputs) and Minimum
+		/// weigh's Calculate (weight / (factor * MWV)), both stored in the setup.
+		/// </summary>
+		[Fact]
+		public void Ind780_CalibrationValuesComputedFromTheForms()
+		{
+			TableValueStore m = New780();
+			System.Data.DataTable list = null;
+			Assert.True(m.LoadDataTable("calfreecalculatelist1", "", ref list));
+			// The cell edit form writes the rows through 90<row>_celloutput.
+			Assert.True(m.SetVariable("900_celloutput", "2.0"));
+			Assert.True(m.SetVariable("902_celloutput", "2.5"));
+			Assert.True(m.InvokeFunction("updateratedcelloutput", Args("1")));
+			Assert.Equal("2.250", m.GetCurrentValue("ce0144", true));
+
+			Assert.True(m.InvokeFunction("calculateandupdateminweigh", Args("01", "500 kg", "4", "1")));
+			Assert.Equal("125", m.GetCurrentValue("wk0119", true));
+			Assert.Equal("13:VALUE,wk0119,125", m_Talk[m_Talk.Count - 1]);
 		}
 	}
 }
