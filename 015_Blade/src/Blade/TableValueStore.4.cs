@@ -1220,9 +1220,12 @@ namespace Blade
 		{
 			try
 			{
-				// sCol[0] is the program to run. sCol[1] and sCol[2] are joined with a space to
-				// form its arguments.
-				Process p=Process.Start(sCol[0], sCol[1] + " " + sCol[2] );
+				// sCol[0] is the program to run, beside InSite and in its folder whatever folder
+				// InSite was started from. sCol[1] and sCol[2] are joined with a space to form its
+				// arguments.
+				ProcessStartInfo psi = new ProcessStartInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sCol[0]), sCol[1] + " " + sCol[2]);
+				psi.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+				Process p=Process.Start(psi);
 				if ( p == null )
 				{
 					productTalkHandler(1, "1807");
