@@ -968,6 +968,9 @@ namespace Blade
 				{
 					m_dtChangeTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_CHANGE;
+					// UpdateTable sends the log file of the working folder, which the download
+					// deleted after reading: the emptied log is written there first.
+					System.IO.File.WriteAllText(WorkingDir + "\\Change.csv", "");
 					UpdateTable ("");
 				}
 			}
@@ -983,6 +986,7 @@ namespace Blade
 				{
 					m_dtErrorTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_ERROR;
+					System.IO.File.WriteAllText(WorkingDir + "\\Error.csv", "");
 					UpdateTable ("");
 				}
 			}
@@ -998,6 +1002,7 @@ namespace Blade
 				{
 					m_dtMaintenanceTable.Rows.Clear();
 					m_nLoadedTable = EXCALTABLES.TABLE_MAINTENANCE;
+					System.IO.File.WriteAllText(WorkingDir + "\\Maintenance.csv", "");
 					UpdateTable ("");
 				}
 			}
@@ -1215,9 +1220,12 @@ namespace Blade
 		{
 			try
 			{
-				// sCol[0] is the program to run. sCol[1] and sCol[2] are joined with a space to
-				// form its arguments.
-				Process p=Process.Start(sCol[0], sCol[1] + " " + sCol[2] );
+				// sCol[0] is the program to run, beside InSite and in its folder whatever folder
+				// InSite was started from. sCol[1] and sCol[2] are joined with a space to form its
+				// arguments.
+				ProcessStartInfo psi = new ProcessStartInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sCol[0]), sCol[1] + " " + sCol[2]);
+				psi.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+				Process p=Process.Start(psi);
 				if ( p == null )
 				{
 					productTalkHandler(1, "1807");
