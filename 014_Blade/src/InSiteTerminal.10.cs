@@ -423,8 +423,8 @@ public partial class InSiteTerminal
     #region Template
 
     /// <summary>
-    /// The editor is not opened here. The user only gets one of two messages, chosen by whether a
-    /// terminal is connected, and the call always reports success.
+    /// sCol[0] is the program beside InSite; sCol[1] and sCol[2] are joined with a space to form
+    /// its arguments. While a terminal is connected the editor is not started.
     /// </summary>
     private bool InvokeTemplateEditor(StringCollection sCol)
     {
@@ -434,6 +434,15 @@ public partial class InSiteTerminal
         }
         else
         {
+            try
+            {
+                System.Diagnostics.Process.Start(WorkingDir + "\\" + sCol[0], sCol[1] + " " + sCol[2]);
+            }
+            catch (Exception)
+            {
+                productTalkHandler(1, "1807");
+                return false;
+            }
             productTalkHandler(2, "1963");
         }
         return true;
