@@ -436,7 +436,11 @@ public partial class InSiteTerminal
         {
             try
             {
-                System.Diagnostics.Process.Start(WorkingDir + "\\" + sCol[0], sCol[1] + " " + sCol[2]);
+                // The program and its session files are in InSite's folder, whatever the current
+                // directory.
+                System.Diagnostics.ProcessStartInfo psEditor = new System.Diagnostics.ProcessStartInfo(System.IO.Path.Combine(WorkingDir, sCol[0]), sCol[1] + " " + sCol[2]);
+                psEditor.WorkingDirectory = WorkingDir;
+                System.Diagnostics.Process.Start(psEditor);
             }
             catch (Exception)
             {

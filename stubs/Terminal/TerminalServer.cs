@@ -49,10 +49,13 @@ namespace Terminal
 					Store.Default("bd0102", Model);
 					XmlDocument definition = new XmlDocument();
 					definition.Load(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Blade.Library.dll")).GetManifestResourceStream("Blade." + Model + "Data.xml"));
-					foreach (XmlElement variable in definition.SelectNodes("//Variable[not(contains(@ID, '['))]"))
+					// A variable of several instances (ID with "[XX]") is there once per instance of its group.
+					foreach (XmlElement variable in definition.SelectNodes("//Variable"))
 					{
-						if (Char.IsLetter(variable.GetAttribute("ID")[0]))
-							Store.Default(variable.GetAttribute("ID"), ((XmlElement)variable.SelectSingleNode("Form")).GetAttribute("DefaultValue"));
+						string sId = variable.GetAttribute("ID");
+						int nInstances = sId.Contains("[XX]") ? Convert.ToInt32(((XmlElement)variable.ParentNode).GetAttribute("Instance")) : 1;
+						for (int i = 1; i <= nInstances && Char.IsLetter(sId[0]); i++)
+							Store.Default(sId.Replace("[XX]", i.ToString("D2")), ((XmlElement)variable.SelectSingleNode("Form")).GetAttribute("DefaultValue"));
 					}
 					break;
 				case "IND310":
