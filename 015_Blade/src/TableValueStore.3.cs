@@ -529,6 +529,7 @@ public partial class TableValueStore
     {
         // Each table that exists is cleared, disposed and set to null so it can be created again
         // on the next load. Update rows are only emptied, because the table itself is kept.
+        Notes = "";
         m_dtUpdate.Rows.Clear();
 
         if (m_dtTareTable != null)

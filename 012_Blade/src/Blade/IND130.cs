@@ -1639,6 +1639,7 @@ namespace Blade
                 CreatedDate = "";
                 ModifiedDate = "";
                 User = "";
+                Notes = "";
                 m_bIsModified = false;
             }
             catch(Exception Err)

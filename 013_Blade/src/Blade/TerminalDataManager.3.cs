@@ -444,6 +444,7 @@ namespace Blade
         {
             // The update table keeps its columns and only loses its rows, because it is still used
             // by later saves. The other tables are disposed and set to null.
+            Notes = "";
             m_dtUpdate.Rows.Clear();
     
             if (m_CalTest1Table != null)
