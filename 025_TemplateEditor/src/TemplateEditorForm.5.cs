@@ -17,6 +17,7 @@ namespace TemplateEditor
         private void UpdateMenu()
         {
             CreateMenu();
+            Refresh_Recent_List();
             m_ctrlMenu = new BladeMenus(this.components);
 
             m_ctrlMenu.ImageList = ImageList;
