@@ -27,7 +27,8 @@ namespace Blade
 		/// ieEx780Frame (IND780, IND560) and MTHardwareStringMode (the Template Editor): text lines
 		/// ending in CR LF, replies cut after each LF. ieEx310Frame (IND310): the model's own binary
 		/// packets pass unchanged, replies are cut into whole packets (FF.. STX len, len bytes,
-		/// checksum). ieEx680Frame (IND130): STX text ETX; replies are cut after ETX or CR, and a
+		/// checksum); MTHardwareStringMode, the one frame the Template Editor sets for every model,
+		/// does so too for a message or reply that starts as such a packet. ieEx680Frame (IND130): STX text ETX; replies are cut after ETX or CR, and a
 		/// lone ACK or NAK is a reply of its own.
 		/// </summary>
 		public enum enumStringFrame
@@ -278,6 +279,10 @@ namespace Blade
 					return Send(byData);
 				case enumStringFrame.ieEx680Frame:
 					return Send(Join(new byte[] { STX }, byData, new byte[] { ETX }));
+				case enumStringFrame.MTHardwareStringMode:
+					if (byData.Length > 0 && byData[0] == FF)
+						goto case enumStringFrame.ieEx310Frame;
+					goto default;
 				default:
 					return Send(Join(new byte[0], byData, new byte[] { CR, LF }));
 			}
@@ -411,6 +416,10 @@ namespace Blade
 					int nEnd = nStx + 3 + m_RxBuffer[nStx + 1];
 					return (nEnd <= nCount) ? nEnd : 0;
 				}
+				case enumStringFrame.MTHardwareStringMode:
+					if (m_RxBuffer[0] == FF || m_RxBuffer[0] == STX)
+						goto case enumStringFrame.ieEx310Frame;
+					goto default;
 				case enumStringFrame.ieEx680Frame:
 				{
 					if (m_RxBuffer[0] == ACK || m_RxBuffer[0] == NAK)
