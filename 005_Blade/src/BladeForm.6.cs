@@ -688,10 +688,12 @@ namespace Blade
 										{
 											// For a weight combo, the units are loaded before the
 											// text is set, so the unit list is present before the
-											// value and unit are applied.
+											// value and unit are applied. The unit variable's list
+											// is "code=display", and the unit is later selected by
+											// its display text, so the box lists the display texts.
 											if (bWeightCtrl.WeightCombo)
 											{
-												bWeightCtrl.LoadUnits(this.GetAllValues( bWeightCtrl.UnitSharedVariable) );
+												bWeightCtrl.LoadUnits(System.Text.RegularExpressions.Regex.Replace(this.GetAllValues( bWeightCtrl.UnitSharedVariable), "[^,=]*=", "") );
 											}
 											bWeightCtrl.Text = sValue;
 											// The unit is not refreshed when the trimmed value
