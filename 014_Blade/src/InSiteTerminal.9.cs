@@ -562,15 +562,13 @@ public partial class InSiteTerminal
             return false;
         }
 
-        // The raw argument text is used in the name without padding, so "3" gives "xu301", while
-        // DeleteFTPUser pads its number.
-        string sValue = "xu" + sCol[0] + "01";
+        string sValue = "xu" + nUserNumber.ToString("D2") + "01";
         SetVariable(sValue, " ");
 
-        sValue = "xu" + sCol[0] + "02";
+        sValue = "xu" + nUserNumber.ToString("D2") + "02";
         SetVariable(sValue, " ");
 
-        sValue = "xu" + sCol[0] + "03";
+        sValue = "xu" + nUserNumber.ToString("D2") + "03";
         SetVariable(sValue, " ");
 
         return true;
