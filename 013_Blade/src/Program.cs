@@ -969,8 +969,8 @@ public partial class TerminalDataManager
 
         
 
-        //if value has changed and if connected do transmit to terminal
-        if (bUploadToTerminal && m_bConnectedToTerminal && TerminalWriteAllowed(sVariableID.Substring(0, 2).ToUpper()))
+        //if value has changed (or a write-all runs) and if connected do transmit to terminal
+        if ((bUploadToTerminal || m_bWriteAllInProgress) && m_bConnectedToTerminal && TerminalWriteAllowed(sVariableID.Substring(0, 2).ToUpper()))
         {
             m_sTxVariableID = sVariableID;
             // The frame is the ID immediately followed by the value, with no separator.

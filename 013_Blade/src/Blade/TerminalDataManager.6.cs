@@ -574,6 +574,7 @@ namespace Blade {
 				DataTable tblVariable = tempDS.Tables["Variable"];
 
 				int nRowCount = tblGroup.Rows.Count;
+				m_bWriteAllInProgress = true;
 				string sGroupName;
 				for( int nCount = 0; nCount < nRowCount; nCount++ )
 					{
@@ -637,6 +638,7 @@ namespace Blade {
 				{
 				System.Console.WriteLine( "IND780 ReadAll" + e.Message );
 				}
+			m_bWriteAllInProgress = false;
 			}//WriteAllToTerminal
 
 		public bool ClearValues( StringCollection VariableCollect )

@@ -184,6 +184,9 @@ namespace Blade
 		private DataTable m_dtTEXType;
 		private DataSet m_dsUpdateXML;
 		private DataTable m_dtUpdate;
+		// True while WriteAllToTerminal sends the file's values, which ReadFromDataXML has
+		// already stored as current, so UpdateValue sends them even though they are unchanged.
+		private bool m_bWriteAllInProgress = false;
 		private bool m_bConnectedToTerminal;
 		private bool m_bWaitForResponse;
 		private string m_sTxVariableID;
