@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -226,6 +227,92 @@ namespace Tests
 			Assert.Equal(10 + 6 + sDefault.Length, terminal.Packets[0].Length);
 			Assert.True(terminal.Packets[0].Length <= 50);
 			Assert.Equal(Convert.ToInt32(model.GetDefaultValue("CE0102", 0)), sDefault.Split(' ').Length);
+		}
+			static IND130 New130(List<string> messages)
+		{
+			string dir = Beside("IND130");
+			IND130 model = new IND130(Path.Combine(dir, "IND130.xml"), Path.Combine(dir, "IND130Data.xml"), Path.Combine(dir, "IND130.bcf"), Path.Combine(dir, "IND130Reset.xml"));
+			model.OnProductTalk += (iID, sData) => { messages.Add(iID + ":" + sData); return true; };
+			return model;
+		}
+
+		[Fact]
+		public void Ind130SmartCalibrationOfflineSetsFineZeroAndSpanAndRefusesAPreloadAboveTheCell()
+		{
+			List<string> messages = new List<string>();
+			IND130 model = New130(messages);
+			// Cell 1000, build 100 (the scale's 5000 x 0.02), 2 mV/V measured of 2 rated, preload 50.
+			Assert.True(model.InvokeFunction("startsmartcalibration", new StringCollection { "1000 kg", "100 kg", "2", "2", "50 kg" }));
+			Assert.Equal("50000", model.GetCurrentValue("XFINE01", true));     // 50 / 1000 in ppm
+			Assert.Contains("13:VALUE,Status,1586", messages);
+			string sSpan = model.GetCurrentValue("XFSPAN1", true);
+
+			messages.Clear();
+			model.InvokeFunction("startsmartcalibration", new StringCollection { "100 kg", "100 kg", "2", "2", "50 kg" });
+			Assert.Equal(new[] { "1:1776" }, messages);
+			Assert.Equal(sSpan, model.GetCurrentValue("XFSPAN1", true));
+
+			// Clear sets the listed variables back to the definition's defaults.
+			Assert.True(model.InvokeFunction("clearvalues", new StringCollection { "XFINE01", "XUNIT1" }));
+			Assert.Equal("0", model.GetCurrentValue("XFINE01", true));
+		}
+
+		[Fact]
+		public void Ind310ClearValuesSendsTheDefaultsOfTheListedVariables()
+		{
+			Models130310Tests.Terminal310 terminal;
+			TerminalDataManager model = Connected310(out terminal);
+			model.SetVariable("CE0102", "1");
+			Assert.True(model.InvokeFunction("clearvalues", new StringCollection { "CE0102", "CX0101" }));
+			Assert.Equal("2", terminal.Store["CE0102"]);
+			Assert.Equal("16777216 16777216", terminal.Store["CX0101"]);
+		}
+
+		[Fact]
+		public void Ind310VerifyUserInfoHoldsTheAdministratorAndThePasswordConfirmation()
+		{
+			List<string> messages = new List<string>();
+			Models130310Tests.Terminal310 terminal;
+			TerminalDataManager model = New310(out terminal);
+			model.OnProductTalk += (iID, sData) => { messages.Add(iID + ":" + sData); return true; };
+			Assert.False(model.InvokeFunction("verifyuserinfo", new StringCollection { "1", "clerk", "a", "a", "4" }));
+			Assert.False(model.InvokeFunction("verifyuserinfo", new StringCollection { "1", "admin", "a", "a", "3" }));
+			Assert.False(model.InvokeFunction("verifyuserinfo", new StringCollection { "1", "Admin", "abc", "ABC", "4" }));
+			Assert.Equal(new[] { "2:1781", "2:1800", "1:1780" }, messages);
+			Assert.True(model.InvokeFunction("verifyuserinfo", new StringCollection { "1", "Admin", "abc", "abc", "4" }));
+		}
+
+		[Fact]
+		public void Ind310CalTestRowsInsertedAreWrittenToFcaltestAndReadBackThroughCaltest()
+		{
+			TerminalDataManager model = Models130310Tests.New310();
+			new Models130310Tests.Terminal310(model);
+			Models130310Tests.LoginAs("SECRET");
+			model.TerminalConnected = true;
+			model.AfterTerminalConnect();
+			DataTable table = null;
+			Assert.True(model.LoadDataTable("CalTest2", "", ref table));
+			int id = 1;
+			foreach (DataRow row in table.Rows)
+				id = Math.Max(id, Convert.ToInt32(row["id"]) + 1);
+			Assert.True(model.InvokeFunction("AddNewRecord", new StringCollection { id.ToString(), "50", "0.5" }));
+			Assert.True(model.InvokeFunction("InsertAtRecord", new StringCollection { (id + 1).ToString(), "20", "0.2" }));
+			model.UpdateTable("CalTest2");
+			model.DisconnectFromTerminal();
+
+			TerminalDataManager back = Models130310Tests.New310();
+			new Models130310Tests.Terminal310(back);
+			Models130310Tests.LoginAs("SECRET");
+			back.TerminalConnected = true;
+			back.AfterTerminalConnect();
+			DataTable loaded = null;
+			Assert.True(back.LoadDataTable("CalTest2", "", ref loaded));
+			Assert.Equal(20.0, Convert.ToDouble(loaded.Select("id = " + (id + 1))[0]["testload"]));
+			Assert.Equal(2, Convert.ToInt32(loaded.Select("id = " + id)[0]["scale"]));
+			foreach (DataRow row in loaded.Select("id >= " + id))
+				row.Delete();
+			back.UpdateTable("CalTest2");
+			back.DisconnectFromTerminal();
 		}
 	}
 }

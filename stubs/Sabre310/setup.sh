@@ -8,8 +8,10 @@ psql_() { su postgres -c "psql -q -v ON_ERROR_STOP=1 $*"; }
 psql_ "-tc \"SELECT 1 FROM pg_roles WHERE rolname='root'\"" | grep -q 1 || psql_ "-c \"CREATE ROLE root LOGIN PASSWORD 'YOUR_PASSWORD'\""
 psql_ "-tc \"SELECT 1 FROM pg_database WHERE datname='Sabre'\"" | grep -q 1 || psql_ "-c 'CREATE DATABASE \"Sabre\" OWNER root'"
 PGPASSWORD=YOUR_PASSWORD psql -q -h 127.0.0.1 -U root -d Sabre -v ON_ERROR_STOP=1 <<'SQL'
-CREATE TABLE IF NOT EXISTS caltest (id integer PRIMARY KEY, testload double precision, tolerance double precision, scale integer);
 CREATE TABLE IF NOT EXISTS fcaltest (id integer PRIMARY KEY, testload double precision, tolerance double precision, scale integer);
+-- The cal-test rows are read as CALTEST and written to fcaltest: caltest is a view of fcaltest.
+DO $$ BEGIN IF EXISTS (SELECT 1 FROM pg_tables WHERE tablename = 'caltest') THEN DROP TABLE caltest; END IF; END $$;
+CREATE OR REPLACE VIEW caltest AS SELECT id, testload, tolerance, scale FROM fcaltest;
 CREATE TABLE IF NOT EXISTS a1 (id integer PRIMARY KEY, customerid varchar(20), description1 varchar(50), total varchar(12));
 CREATE TABLE IF NOT EXISTS a2 (id integer PRIMARY KEY, destinationid varchar(20), description1 varchar(50), total varchar(12));
 CREATE TABLE IF NOT EXISTS a3 (id integer PRIMARY KEY, productid varchar(20), description1 varchar(50), total varchar(12));
