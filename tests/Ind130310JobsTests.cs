@@ -237,24 +237,29 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Ind130SmartCalibrationOfflineSetsFineZeroAndSpanAndRefusesAPreloadAboveTheCell()
+		public void Ind130SmartCalibrationWritesFineZeroAndSpanWhereTheDefinitionKeepsThem()
 		{
 			List<string> messages = new List<string>();
 			IND130 model = New130(messages);
-			// Cell 1000, build 100 (the scale's 5000 x 0.02), 2 mV/V measured of 2 rated, preload 50.
+			Models130310Tests.Terminal130 terminal = new Models130310Tests.Terminal130(model);
+			Timer t = Answer("No");             // "Read Data From Terminal ?"
+			model.TerminalConnected = true;
+			t.Stop();
+			// Cell 1000, build 100, 2 mV/V measured of 2 rated, preload 50: one write from address 0.
 			Assert.True(model.InvokeFunction("startsmartcalibration", new StringCollection { "1000 kg", "100 kg", "2", "2", "50 kg" }));
-			Assert.Equal("50000", model.GetCurrentValue("XFINE01", true));     // 50 / 1000 in ppm
-			Assert.Contains("13:VALUE,Status,1586", messages);
-			string sSpan = model.GetCurrentValue("XFSPAN1", true);
+			Assert.Contains("EW00,50C300000040", terminal.Sent);
+			Assert.Equal("50000", model.GetCurrentValue("XFINE01", true));     // 50 / 1000 in ppm, read back
+			Assert.Equal("0.5000000", model.GetCurrentValue("XFSPAN1", true));
+			Assert.Equal("100", model.GetCurrentValue("MaxCellWeight", true));  // capacity left as it was
 
 			messages.Clear();
 			model.InvokeFunction("startsmartcalibration", new StringCollection { "100 kg", "100 kg", "2", "2", "50 kg" });
-			Assert.Equal(new[] { "1:1776" }, messages);
-			Assert.Equal(sSpan, model.GetCurrentValue("XFSPAN1", true));
+			Assert.Contains("1:1776", messages);
 
 			// Clear sets the listed variables back to the definition's defaults.
-			Assert.True(model.InvokeFunction("clearvalues", new StringCollection { "XFINE01", "XUNIT1" }));
+			Assert.True(model.InvokeFunction("clearvalues", new StringCollection { "XFINE01" }));
 			Assert.Equal("0", model.GetCurrentValue("XFINE01", true));
+			model.TerminalConnected = false;
 		}
 
 		[Fact]

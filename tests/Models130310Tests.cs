@@ -71,7 +71,7 @@ namespace Tests
 		/// The IND130 behind OnProductTalk(21): acknowledges TE, TX and (twice) EW, answers RI with
 		/// the service switch and ER with its memory as hex, all framed STX ... ETX.
 		/// </summary>
-		class Terminal130
+		internal class Terminal130
 		{
 			public readonly List<string> Sent = new List<string>();
 			public readonly byte[] Memory;
