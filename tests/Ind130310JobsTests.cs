@@ -274,6 +274,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Ind310DefaultSoftKeysSetsTheKeysToTheDefinitionsDefaults()
+		{
+			Models130310Tests.Terminal310 terminal;
+			TerminalDataManager model = Connected310(out terminal);
+			model.SetVariable("kh0105", "2^Z^Zero^SoftKey.bmp");
+			model.SetVariable("kh0119", "3^P^Print^SoftKey.bmp");
+			Assert.True(model.InvokeFunction("loaddefaultsoftkeys", null));
+			Assert.Equal("1^T^Tare^SoftKey.bmp", model.GetCurrentValue("kh0105", true));
+			Assert.Equal("", model.GetCurrentValue("kh0119", true));
+			Assert.Equal("1^T^Tare^SoftKey.bmp", terminal.Store["KH0105"]);
+		}
+
+		[Fact]
 		public void Ind310VerifyUserInfoHoldsTheAdministratorAndThePasswordConfirmation()
 		{
 			List<string> messages = new List<string>();
