@@ -211,6 +211,7 @@ namespace Tests
 				model.WriteAllToTerminal(file);
 				Assert.Equal("999", terminal.Store["CS0102"]);
 				Assert.Equal("55", terminal.Store["SU0138"]);
+				Assert.Equal("Admin", terminal.Store["XU0101"]);     // the terminal keeps a user to log in with
 			}
 			finally { File.Delete(file); }
 		}
