@@ -309,11 +309,15 @@ namespace Tests
 			Models130310Tests.LoginAs("SECRET");
 			model.TerminalConnected = true;
 			model.AfterTerminalConnect();
-			DataTable table = null;
-			Assert.True(model.LoadDataTable("CalTest2", "", ref table));
+			// The ids are unique over both scales' rows.
 			int id = 1;
-			foreach (DataRow row in table.Rows)
-				id = Math.Max(id, Convert.ToInt32(row["id"]) + 1);
+			DataTable table = null;
+			foreach (string sTable in new[] { "CalTest1", "CalTest2" })
+			{
+				Assert.True(model.LoadDataTable(sTable, "", ref table));
+				foreach (DataRow row in table.Rows)
+					id = Math.Max(id, Convert.ToInt32(row["id"]) + 1);
+			}
 			Assert.True(model.InvokeFunction("AddNewRecord", new StringCollection { id.ToString(), "50", "0.5" }));
 			Assert.True(model.InvokeFunction("InsertAtRecord", new StringCollection { (id + 1).ToString(), "20", "0.2" }));
 			model.UpdateTable("CalTest2");
