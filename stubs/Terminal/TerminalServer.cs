@@ -14,13 +14,16 @@ namespace Terminal
 	/// <summary>
 	/// Serves each connection on its own thread. IND560/IND780: text lines USER, PASS, READ, WRITE,
 	/// QUIT answered with a two-digit code. IND310: binary read/write packets. IND130: STX..ETX
-	/// commands on its memory, calibration and weight, answered with ACK/NAK or STX..ETX.
+	/// commands on its memory, calibration and weight, answered with ACK/NAK or STX..ETX; out of
+	/// service mode it sends its weight as continuous output and takes T, C and Z unframed.
 	/// </summary>
 	public class TerminalServer
 	{
 		// A new session is greeted this long after the connect: the program sets its connection
 		// state once its connect has returned, and only then expects the terminal's first line.
 		public const int GREETING_DELAY = 500;
+		// The IND130's continuous output sends its weight this often.
+		public const int CONTINUOUS_PERIOD = 500;
 		private const byte STX = 0x02, ETX = 0x03, ACK = 0x06, LF = 0x0A, CR = 0x0D, NAK = 0x15;
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
@@ -82,6 +85,7 @@ namespace Terminal
 					Store.Default("count", "0");
 					Store.Default("zero", "0");
 					Store.Default("span", "1");
+					Store.Default("tare", "0");
 					m_sFactoryMemory = Store.Get("memory");
 					break;
 				default:
@@ -155,7 +159,9 @@ namespace Terminal
 
 		private static void Write(Stream stream, byte[] data)
 		{
-			stream.Write(data, 0, data.Length);
+			// A reply and the IND130's continuous output are not mixed.
+			lock (stream)
+				stream.Write(data, 0, data.Length);
 		}
 
 		#region IND560, IND780
@@ -327,6 +333,22 @@ namespace Terminal
 			bool bServiceMode = false;
 			int nCalState = 0;
 			string sCommand;
+			// Continuous output runs out of service mode, until the connection is closed. The
+			// program takes a frame as a command's reply while one is pending: all but TE and
+			// TX are sent in service mode, and those two look for ACK/NAK only.
+			Timer output = null;
+			output = new Timer(delegate
+			{
+				try
+				{
+					if (!bServiceMode)
+						Continuous(stream);
+				}
+				catch (Exception)
+				{
+					output.Dispose();
+				}
+			}, null, CONTINUOUS_PERIOD, CONTINUOUS_PERIOD);
 			while ((sCommand = ReadFrame(stream)) != null)
 			{
 				string sCode = (sCommand.Length >= 2) ? sCommand.Substring(0, 2).ToUpper() : sCommand;
@@ -426,6 +448,17 @@ namespace Terminal
 							Frame(stream, sWeight.Substring(sWeight.Length - 6) + nCount.ToString("X6"));
 							break;
 						}
+						// The keys of the program's weight display, unanswered: tare the weight,
+						// clear the tare, zero the scale.
+						case "T":
+							Store.Set("tare", Weight().ToString());
+							break;
+						case "C":
+							Store.Set("tare", "0");
+							break;
+						case "Z":
+							Store.Set("zero", Store.Get("count"));
+							break;
 						default:
 							Write(stream, new byte[] { NAK });
 							break;
@@ -437,6 +470,20 @@ namespace Terminal
 					Write(stream, new byte[] { NAK });
 				}
 			}
+			output.Dispose();
+		}
+
+		// One frame of continuous output: STX, status bytes A (x1 increment, no decimals), B (kg;
+		// net, sign, over/under range) and C, the net weight and the tare in 6 digits, CR; the
+		// program keeps the 15 characters before CR (IND130.ProcessDataFromTerminal).
+		private void Continuous(Stream stream)
+		{
+			long nTare = Convert.ToInt64(Store.Get("tare"));
+			long nNet = Weight() - nTare;
+			int nStatusB = 0x30 | (nTare != 0 ? 0x01 : 0) | (nNet < 0 ? 0x02 : 0) | (Math.Abs(nNet) > 999999 ? 0x04 : 0);
+			string sNet = Math.Min(Math.Abs(nNet), 999999).ToString().PadLeft(6);
+			string sTare = Math.Min(Math.Abs(nTare), 999999).ToString().PadLeft(6);
+			Write(stream, Latin1.GetBytes((char)STX + "*" + (char)nStatusB + " " + sNet + sTare + (char)CR));
 		}
 
 		private byte[] Memory()
@@ -455,7 +502,8 @@ namespace Terminal
 			return (long)Math.Round(nNet * Convert.ToDouble(Store.Get("span"), System.Globalization.CultureInfo.InvariantCulture));
 		}
 
-		// The text between STX and ETX, or null at the end of the connection.
+		// The text between STX and ETX, a key (T, C, Z) sent unframed, or null at the end of the
+		// connection.
 		private static string ReadFrame(Stream stream)
 		{
 			int b;
@@ -463,6 +511,8 @@ namespace Terminal
 			{
 				if (b < 0)
 					return null;
+				if (b == 'T' || b == 'C' || b == 'Z')
+					return ((char)b).ToString();
 			}
 			StringBuilder frame = new StringBuilder();
 			while ((b = stream.ReadByte()) != ETX)
