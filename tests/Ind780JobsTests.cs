@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Blade;
 using Xunit;
@@ -10,9 +11,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// IND780 (TableValueStore) jobs of its forms: soft keys kept in the setup file, and the form
-	/// functions (users, table resets and adds, communication, calibration values) as InvokeFunction
-	/// runs them for the program.
+	/// IND780 (TableValueStore) jobs of its forms: soft keys kept in the setup file, Write all, and
+	/// the form functions (users, table resets and adds, communication, calibration values) as
+	/// InvokeFunction runs them for the program.
 	/// </summary>
 	public class Ind780JobsTests : IDisposable
 	{
@@ -30,17 +31,46 @@ namespace Tests
 			Directory.Delete(m_sDir, true);
 		}
 
-		TableValueStore New780()
+		TableValueStore Open780()
 		{
 			string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "writeall780") + @"\";
 			TableValueStore m = new TableValueStore(sPath + "IND780.xml", sPath + "IND780Data.xml", sPath + "IND780Setup.xml", sPath + "IND780Reset.xml");
 			m.WorkingDir = m_sDir;
+			return m;
+		}
+
+		TableValueStore New780()
+		{
+			TableValueStore m = Open780();
 			m.OnProductTalk += new TableValueStore.OnProductTalkHandler((id, s) =>
 			{
 				m_Talk.Add(id + ":" + s);
 				return true;
 			});
 			m.OnSendString += new TableValueStore.OnSendStringToTerminal(s => m_Sent.Add(s));
+			return m;
+		}
+
+		// Write all, as BladeProduct drives it: the setup file goes to a connected terminal through
+		// the product folder's reset list.
+		TableValueStore New780Acknowledging()
+		{
+			TableValueStore m = Open780();
+			// The terminal's tare and target tables, fetched by FTP (31), are empty.
+			m.OnProductTalk += new TableValueStore.OnProductTalkHandler((id, s) =>
+			{
+				string[] f = s.Split(',');
+				if (id == 31)
+					File.WriteAllText(Path.Combine(f[2], f[3]), "");
+				return true;
+			});
+			m.OnSendString += new TableValueStore.OnSendStringToTerminal(s =>
+			{
+				m_Sent.Add(s);
+				// The terminal acknowledges each write.
+				byte[] b = Encoding.ASCII.GetBytes("00W~~\r\n");
+				m.ProcessDataFromTerminal(b, b.Length);
+			});
 			return m;
 		}
 
@@ -99,6 +129,40 @@ namespace Tests
 			Assert.True(m2.InvokeFunction("loaddefaultsoftkeys", Args("kh01##")));
 			Assert.Equal("", m2.GetCurrentValue("kh0105", true));
 		}
+
+		[Fact]
+		public void Ind780_WriteAllSendsTheFilesValues()
+		{
+			string sFile = Path.Combine(m_sDir, "setup.xml");
+			TableValueStore m = New780Acknowledging();
+			Assert.True(m.SetVariable("ce0103", "150"));
+			Assert.True(m.WriteToDataXML(sFile));
+
+			TableValueStore m2 = New780Acknowledging();
+			m2.TerminalConnected = true;
+			m2.WriteAllToTerminal(sFile);
+			// The file's value is sent although reading the file already stored it; a variable the
+			// file lacks is sent at its default.
+			Assert.Contains("WRITE CE0103 150", m_Sent);
+			Assert.Contains("WRITE CE0104 0.02", m_Sent);
+		}
+
+		[Fact]
+		public void Ind780_WriteAllSendsAWeightWithoutItsUnit()
+		{
+			string sFile = Path.Combine(m_sDir, "setup.xml");
+			TableValueStore m = New780Acknowledging();
+			// The capacity form's weight control hands its value over with the unit.
+			Assert.True(m.SetVariable("ce0103", "999 kg"));
+			Assert.Equal("999", m.GetCurrentValue("ce0103", true));
+			Assert.True(m.WriteToDataXML(sFile));
+
+			TableValueStore m2 = New780Acknowledging();
+			m2.TerminalConnected = true;
+			m2.WriteAllToTerminal(sFile);
+			Assert.Contains("WRITE CE0103 999", m_Sent);
+		}
+
 		/// <summary>
 		/// User N's Apply (verifyuserinfo: slot, name, password, confirmation, access level) and
 		/// the list's Clear (clearvalues); the FTP user's Apply (verifyftpuserinfo).
