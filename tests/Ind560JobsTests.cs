@@ -49,16 +49,7 @@ namespace Tests
 			string[] f = sData.Split(',');
 			if (iID == 3)
 				return m_bAnswerYes;
-			if (iID == 31)
-			{
-				string sSource = Path.Combine(Terminal, f[1].Substring(f[1].LastIndexOf('\\') + 1));
-				if (!File.Exists(sSource))
-					return false;
-				File.Copy(sSource, Path.Combine(f[2], f[3]), true);
-			}
-			else if (iID == 32)
-				File.Copy(Path.Combine(f[0], f[1]), Path.Combine(Terminal, f[3].Substring(f[3].LastIndexOf('\\') + 1)), true);
-			return true;
+			return Models560780Tests.TerminalFiles(Terminal, iID, f);
 		}
 
 		// The terminal answers READ from its variables and acknowledges WRITE, at once, as the

@@ -48,15 +48,22 @@ namespace Tests
 			string[] f = sData.Split(',');
 			if ((iID == 31 || iID == 32) && f.Length != 5)
 				return false;
+			return TerminalFiles(Terminal, iID, f);
+		}
+
+		// 31 copies the named file from the folder standing for the terminal (false when it has
+		// none), 32 copies one there; f holds the five fields of OnProductTalk.
+		internal static bool TerminalFiles(string sTerminal, int iID, string[] f)
+		{
 			if (iID == 31)
 			{
-				string sSource = Path.Combine(Terminal, f[1].Substring(f[1].LastIndexOf('\\') + 1));
+				string sSource = Path.Combine(sTerminal, f[1].Substring(f[1].LastIndexOf('\\') + 1));
 				if (!File.Exists(sSource))
 					return false;
 				File.Copy(sSource, Path.Combine(f[2], f[3]), true);
 			}
 			else if (iID == 32)
-				File.Copy(Path.Combine(f[0], f[1]), Path.Combine(Terminal, f[3].Substring(f[3].LastIndexOf('\\') + 1)), true);
+				File.Copy(Path.Combine(f[0], f[1]), Path.Combine(sTerminal, f[3].Substring(f[3].LastIndexOf('\\') + 1)), true);
 			return true;
 		}
 
