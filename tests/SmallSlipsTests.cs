@@ -87,25 +87,10 @@ static class Drive
 			string dir = Path.Combine(Path.GetTempPath(), "SmallSlips" + Guid.NewGuid().ToString("N"));
 			try
 			{
-				Directory.CreateDirectory(dir);
-				foreach (string pattern in new string[] { "*.exe", "*.dll" })
-					foreach (string file in Directory.GetFiles(Base, pattern))
-						File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-				string data = Path.GetFullPath(Path.Combine(Base, "..", "..", "..", "data"));
-				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-				{
-					string target = Path.Combine(dir, file.Substring(data.Length + 1));
-					Directory.CreateDirectory(Path.GetDirectoryName(target));
-					File.Copy(file, target);
-				}
-				FileHeader header = new FileHeader(5);
-				"IND560".CopyTo(0, header.m_szProduct, 0, 6);
+				TemplateEditorTests.CopyProgramsWithData(dir);
+				FileHeader header = TemplateEditorTests.Header("IND560");
 				for (int i = 0; i < 5; i++)
-				{
-					string text = (i == 0) ? "\"AAA\"\"BBB\"\"CCC\"!/E0" : "!/E0";
-					text.CopyTo(0, (char[])header.Templates[i], 0, text.Length);
-					header.m_TemplateSize[i] = text.Length;
-				}
+					TemplateEditorTests.SetTemplate(header, i, (i == 0) ? "\"AAA\"\"BBB\"\"CCC\"!/E0" : "!/E0");
 				Assert.True(header.WriteTemplate(Path.Combine(dir, "ABC.tpr")));
 
 				CompilerParameters build = new CompilerParameters(new string[] { "System.dll", "System.Core.dll", "System.Data.dll", "System.Xml.dll", "System.Windows.Forms.dll", Path.Combine(dir, "TemplateEditor.exe") }, Path.Combine(dir, "Drive.exe"));

@@ -16,17 +16,33 @@ namespace Tests
 	{
 		static string Base { get { return AppDomain.CurrentDomain.BaseDirectory; } }
 
-		static FileHeader Header(string product)
+		internal static FileHeader Header(string product)
 		{
 			FileHeader header = new FileHeader(5);
 			product.CopyTo(0, header.m_szProduct, 0, product.Length);
 			return header;
 		}
 
-		static void SetTemplate(FileHeader header, int index, string text)
+		internal static void SetTemplate(FileHeader header, int index, string text)
 		{
 			text.CopyTo(0, (char[])header.Templates[index], 0, text.Length);
 			header.m_TemplateSize[index] = text.Length;
+		}
+
+		// The built programs in a new folder dir with the data they ship with (data/ at the root).
+		internal static void CopyProgramsWithData(string dir)
+		{
+			Directory.CreateDirectory(dir);
+			foreach (string pattern in new string[] { "*.exe", "*.dll" })
+				foreach (string file in Directory.GetFiles(Base, pattern))
+					File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+			string data = Path.GetFullPath(Path.Combine(Base, "..", "..", "..", "data"));
+			foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(dir, file.Substring(data.Length + 1));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
 		}
 
 		[Fact]
@@ -140,17 +156,7 @@ namespace Tests
 			try
 			{
 				// The program with the data it ships with (data/ at the root) beside it.
-				Directory.CreateDirectory(dir);
-				foreach (string pattern in new string[] { "*.exe", "*.dll" })
-					foreach (string file in Directory.GetFiles(Base, pattern))
-						File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-				string data = Path.GetFullPath(Path.Combine(Base, "..", "..", "..", "data"));
-				foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-				{
-					string target = Path.Combine(dir, file.Substring(data.Length + 1));
-					Directory.CreateDirectory(Path.GetDirectoryName(target));
-					File.Copy(file, target);
-				}
+				CopyProgramsWithData(dir);
 
 				// Template 1 holds a string, a shared-data field and a call of template 2.
 				FileHeader header = Header("IND560");
