@@ -68,7 +68,7 @@ namespace Tests
 			}
 		}
 
-		static Timer Answer(string sButton)
+		internal static Timer Answer(string sButton)
 		{
 			Timer t = new Timer();
 			t.Interval = 50;
@@ -304,11 +304,7 @@ namespace Tests
 		[Fact]
 		public void Ind310CalTestRowsInsertedAreWrittenToFcaltestAndReadBackThroughCaltest()
 		{
-			TerminalDataManager model = Models130310Tests.New310();
-			new Models130310Tests.Terminal310(model);
-			Models130310Tests.LoginAs("SECRET");
-			model.TerminalConnected = true;
-			model.AfterTerminalConnect();
+			TerminalDataManager model = Ind310OdbcTests.Connect();
 			// The ids are unique over both scales' rows.
 			int id = 1;
 			DataTable table = null;

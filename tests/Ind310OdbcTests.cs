@@ -12,7 +12,7 @@ namespace Tests
 	/// </summary>
 	public class Ind310OdbcTests
 	{
-		static TerminalDataManager Connect()
+		internal static TerminalDataManager Connect()
 		{
 			TerminalDataManager model = Models130310Tests.New310();
 			new Models130310Tests.Terminal310(model);

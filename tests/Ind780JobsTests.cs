@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Blade;
@@ -72,36 +71,6 @@ namespace Tests
 				m.ProcessDataFromTerminal(b, b.Length);
 			});
 			return m;
-		}
-
-		// The user answers the code's Yes/No question.
-		static Timer AnswerYes()
-		{
-			Timer t = new Timer();
-			t.Interval = 50;
-			t.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms)
-				{
-					if (f.GetType().Name != "MessageBoxForm")
-						continue;
-					t.Stop();
-					Stack<Control> todo = new Stack<Control>(f.Controls.Cast<Control>());
-					while (todo.Count > 0)
-					{
-						Control c = todo.Pop();
-						if (c is Button && c.Text == "Yes")
-						{
-							((Button)c).PerformClick();
-							return;
-						}
-						foreach (Control d in c.Controls)
-							todo.Push(d);
-					}
-				}
-			};
-			t.Start();
-			return t;
 		}
 
 		static StringCollection Args(params string[] args)
@@ -219,7 +188,8 @@ namespace Tests
 				return true;
 			});
 			t.TerminalConnected = true;
-			Timer yes = AnswerYes();
+			// The user answers the code's Yes/No question.
+			Timer yes = Ind130310JobsTests.Answer("Yes");
 			Assert.True(t.InvokeFunction("resetchangelog", Args()));
 			yes.Stop();
 			Assert.Equal("", sSent);
