@@ -193,6 +193,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Ind560_EveryListValueReadsBackFromTheTerminal()
+		{
+			// A value of a list (combo) read from the terminal is shown as it came; a type the
+			// model turns into "" (BL) leaves the form's box empty and refresh rules unmatched.
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.Load(typeof(InSiteTerminal).Assembly.GetManifestResourceStream("Blade.IND560Data.xml"));
+			List<string> ids = new List<string>();
+			foreach (System.Xml.XmlElement v in doc.SelectNodes("//Variable[Form/@Type='COMBO']"))
+				if (Char.IsLetter(v.GetAttribute("ID")[0]))
+					ids.Add(v.GetAttribute("ID").Replace("[XX]", "01"));
+			InSiteTerminal m = New560();
+			m.TerminalConnected = true;
+			Feed("12 Access OK\r\n");
+			foreach (string id in ids)
+				m_Terminal[id] = "1";
+			Assert.Equal("", string.Join(",", ids.Where(id => m.GetCurrentValue(id, true) == "")));
+		}
+
+		[Fact]
 		public void Ind560_UsersAreVerifiedAndDeletedByTheirRules()
 		{
 			InSiteTerminal m = New560();
