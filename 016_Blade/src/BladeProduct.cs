@@ -1777,12 +1777,15 @@ namespace Blade
 					MessageBox.Show(sData, AppGlobals.APPTITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					break;
 				// 11 shows raw text in the status bar. 12 looks up the text from a message ID
-				// first.
+				// first. The terminal's replies come on the link's thread: the text is set on the
+				// form's thread, without waiting for it.
 				case 11:
-					m_fBladeMain.m_sbpMessage.Text = sData;
-					break;
 				case 12:
-					m_fBladeMain.m_sbpMessage.Text = m_fBladeMain.GetMessageString(Convert.ToInt32(sData, 10));
+					string sText = (iID == 11) ? sData : m_fBladeMain.GetMessageString(Convert.ToInt32(sData, 10));
+					if (m_fBladeMain.InvokeRequired)
+						m_fBladeMain.BeginInvoke((MethodInvoker)delegate { m_fBladeMain.m_sbpMessage.Text = sText; });
+					else
+						m_fBladeMain.m_sbpMessage.Text = sText;
 					break;
 				case 31:
 					return m_fBladeMain.GetFileToTerminal(sData);
