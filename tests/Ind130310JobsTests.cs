@@ -229,7 +229,7 @@ namespace Tests
 			Assert.True(terminal.Packets[0].Length <= 50);
 			Assert.Equal(Convert.ToInt32(model.GetDefaultValue("CE0102", 0)), sDefault.Split(' ').Length);
 		}
-			static IND130 New130(List<string> messages)
+		internal static IND130 New130(List<string> messages)
 		{
 			string dir = Beside("IND130");
 			IND130 model = new IND130(Path.Combine(dir, "IND130.xml"), Path.Combine(dir, "IND130Data.xml"), Path.Combine(dir, "IND130.bcf"), Path.Combine(dir, "IND130Reset.xml"));

@@ -389,6 +389,7 @@ namespace Terminal
 								break;
 							}
 							Write(stream, new byte[] { ACK });
+							Console.WriteLine("EW" + sArgs);
 							for (int i = 0; i < s[1].Length / 2; i++)
 								memory[nStart + i] = Convert.ToByte(s[1].Substring(2 * i, 2), 16);
 							Store.Set("memory", BitConverter.ToString(memory).Replace("-", ""));

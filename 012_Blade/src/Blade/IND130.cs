@@ -1809,36 +1809,60 @@ namespace Blade
             return true;
         }
 
+        // The IND130 has one scale, so the position is not used.
         public bool ResetScale(int nScalePos)
         {
-            return true;
+            return ResetNode("Scale");
         }
 
         public bool ResetApplication()
         {
-            return true;
+            return ResetNode("Application");
         }
 
         public bool ResetTerminal()
         {
-
-            return true;
+            return ResetNode("Terminal");
         }
 
         public bool ResetCommunication()
         {
-            return true;
+            return ResetNode("Communication");
         }
 
         public bool ResetMaintenance()
         {
-            return true;
+            return ResetNode("Maintenance");
         }
 
+        /// <summary>
+        /// Sets the variables of the named group of the reset file to their defaults through
+        /// ClearValues. A group missing from the file counts as success.
+        /// </summary>
         private bool ResetNode(string sNode)
         {
+            try
+            {
+                DataSet xmldataset = new DataSet();
+                SecurityUtils.DecryptFile(xmldataset, m_sResetXMLFile);
 
-            return true;
+                DataRow[] foundRows = xmldataset.Tables["Group"].Select("Name = '" + sNode + "'");
+                if(foundRows.Length <= 0)
+                    return true;
+
+                StringCollection VariableCollect = new StringCollection();
+                foreach(DataRow VarGroupRow in xmldataset.Tables["VarGroup"].Select("Group_Id = " + foundRows[0]["Group_Id"]))
+                {
+                    foreach(DataRow VariableRow in xmldataset.Tables["Variable"].Select("VarGroup_Id = " + VarGroupRow["VarGroup_Id"]))
+                        VariableCollect.Add(VariableRow["Variable_Text"].ToString());
+                }
+                return ClearValues(VariableCollect);
+            }
+            catch(Exception Err)
+            {
+                Console.WriteLine("IND130 ResetNode " + Err.Message);
+                return false;
+            }
         }
 
         public bool InvokeFunction(string sFunc, StringCollection sCol)
@@ -3452,7 +3476,10 @@ namespace Blade
             }
         }
         /// <summary>
-        /// Each listed variable is reset to its default and written through SetVariable.
+        /// Each listed variable is reset to its default and written through SetVariable. The
+        /// definition holds a default as the field's bits (LoadDefaultValues), which SetVariable
+        /// takes for an ENUM only: the bits go into the image and SetVariable gets the value read
+        /// back from there.
         /// </summary>
         public bool ClearValues(StringCollection VariableCollect)
         {
@@ -3461,6 +3488,18 @@ namespace Blade
             foreach(string sVariableID in VariableCollect)
             {
                 string sValue = GetDefaultValue(sVariableID, 0);
+                for(int i=0; i < m_dtVariables.Rows.Count; i++)
+                {
+                    if(m_dtVariables.Rows[i]["Label"].ToString() == sVariableID)
+                    {
+                        int iStart = Convert.ToInt32(m_dtVariables.Rows[i]["Start"].ToString(), 16);
+                        BitArray baData;
+                        StringToBits(sValue, out baData);
+                        for(int j=0; j < baData.Length; j++)
+                            m_bitaData[iStart + j] = baData[j];
+                        sValue = GetCurrentValue(sVariableID, true);
+                    }
+                }
                 SetVariable(sVariableID, sValue);
             }
             return true;
