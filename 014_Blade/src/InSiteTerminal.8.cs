@@ -808,7 +808,7 @@ public partial class InSiteTerminal
             }
             if (string.Compare(sAccL, "4", true) != 0)
             {
-                productTalkHandler(2, "1800"); //"Access Level A is not allowed for HMI Connection"
+                productTalkHandler(2, "1800"); //"This user must have the Administrator access level."
                 return false;
             }
         }
@@ -881,7 +881,7 @@ public partial class InSiteTerminal
             }
             if (string.Compare(sAccL, "4", true) != 0)
             {
-                productTalkHandler(2, "1800"); //"Access Level A is not allowed for HMI Connection"
+                productTalkHandler(2, "1800"); //"This user must have the Administrator access level."
                 return false;
             }
         }
