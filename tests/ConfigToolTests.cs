@@ -57,7 +57,7 @@ namespace Tests
 
 				// A form of each model's first tab, and one of its values: the model's default.
 				string[,] expected = { { "Capacity.xml", "XUNIT1", "00" }, { "Scales.xml", "CS0102", "60" },
-				                       { "Capacity.xml", "ce0104", "0.02" }, { "Capacity.xml", "ce0103", "60 kg" } };
+				                       { "Capacity.xml", "99ce0105", "0.02" }, { "Capacity.xml", "ce0103", "60 kg" } };
 				for (int i = 0; i < products.Items.Count; i++)
 				{
 					products.SelectedIndex = i;
