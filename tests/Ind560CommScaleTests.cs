@@ -18,7 +18,7 @@ namespace Tests
 
 		static readonly string Product = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "models560780");
 
-		InSiteTerminal New560()
+		internal InSiteTerminal New560()
 		{
 			string sPath = Product + @"\";
 			InSiteTerminal m = new InSiteTerminal(sPath + "IND560.xml", sPath + "IND560Data.xml", sPath + "IND560Setup.xml", sPath + "IND560Reset.xml");
@@ -30,7 +30,7 @@ namespace Tests
 			return m;
 		}
 
-		static StringCollection Col(params string[] sValues)
+		internal static StringCollection Col(params string[] sValues)
 		{
 			StringCollection sCol = new StringCollection();
 			sCol.AddRange(sValues);
