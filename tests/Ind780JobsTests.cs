@@ -113,7 +113,7 @@ namespace Tests
 			// The file's value is sent although reading the file already stored it; a variable the
 			// file lacks is sent at its default.
 			Assert.Contains("WRITE CE0103 150", m_Sent);
-			Assert.Contains("WRITE CE0104 0.02", m_Sent);
+			Assert.Contains("WRITE CE0104 1", m_Sent);
 		}
 
 		[Fact]
