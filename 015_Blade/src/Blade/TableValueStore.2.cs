@@ -107,8 +107,8 @@ namespace Blade
 		}
 
 		/// <summary>
-		/// Fixed fallbacks used only when not connected to a terminal and no cached or default path
-		/// has already produced a value.
+		/// Fixed values of user 1 (the administrator): its defaults, and the values shown when not
+		/// connected to a terminal and nothing is cached.
 		/// </summary>
 		private bool GetSpecialValue(string sVar, ref string sVal)
 		{

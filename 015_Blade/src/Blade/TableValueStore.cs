@@ -801,6 +801,10 @@ namespace Blade
                         {
                             return "";
                         }
+                        // User 1 (the administrator) defaults to its fixed values.
+                        string sSpecial = "";
+                        if (GetSpecialValue(sVariableID, ref sSpecial))
+                            return sSpecial;
                         return m_dtFormType.Rows[nIndex]["DefaultValue"].ToString();
                     }
                 }
