@@ -501,6 +501,8 @@ namespace Blade
 			SetVariable (sId, "0");
 			sId = "DC" + sValue + "04";
 			SetVariable (sId, "0");
+			// The connection type the form shows: 0 is Disabled.
+			SetVariable ("99DC" + sValue, "0");
 		}
 
 		private void SetIndexedVariable (string sVariableId, string sValue)
