@@ -327,6 +327,9 @@ namespace Blade
                 return sValue;
             case "WgtTestLoad":
                 return "1";
+            case "FineZero":
+                // The Smart calibration form shows the fine zero that XFINE01 holds.
+                return GetCurrentValue("XFINE01", false);
             case "WgtBuildCapacity":
                 double a,b;
                 dResult = GetMaxLoad(out a, out b);
@@ -1489,6 +1492,10 @@ namespace Blade
                 CreatedDate = dtTemp.Rows[0]["Created"].ToString();
                 ModifiedDate = dtTemp.Rows[0]["Modified"].ToString();
                 User = dtTemp.Rows[0]["User"].ToString();
+                // The note is written beside the header, so it is a column of the root's table.
+                DataTable dtNotes = ds.Tables["ProductData"];
+                if (dtNotes != null && dtNotes.Columns.Contains("Notes"))
+                    Notes = dtNotes.Rows[0]["Notes"].ToString();
 
                 DataTable dtVars = ds.Tables["Variable"];
 
