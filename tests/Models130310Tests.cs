@@ -18,7 +18,7 @@ namespace Tests
 	{
 		static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "models130310", name); }
 
-		static IND130 New130()
+		internal static IND130 New130()
 		{
 			return new IND130(Data("IND130.xml"), Data("IND130Data.xml"), Data("IND130.bcf"), Data("IND130Reset.xml"));
 		}
