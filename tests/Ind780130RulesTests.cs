@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 using Blade;
 using Xunit;
@@ -11,8 +13,9 @@ namespace Tests
 {
 	/// <summary>
 	/// IND780 and IND130 rules on the shipped data: Write all sends the file's users and keeps the
-	/// administrator, a cleared connection reads Disabled, the IND130's note is read back from its
-	/// file, and the Smart calibration form reads the cleared fine zero.
+	/// administrator, a cleared connection reads Disabled, the Users list shows a cleared user's
+	/// level, the IND130's note is read back from its file, and the Smart calibration form reads
+	/// the cleared fine zero.
 	/// </summary>
 	public class Ind780130RulesTests : IDisposable
 	{
@@ -88,6 +91,32 @@ namespace Tests
 			args.AddRange(new string[] { "02", "dc0207:00" });
 			Assert.True(m.InvokeFunction("clearcommvalues", args));
 			Assert.Equal("Disabled", m.GetCurrentValue("99DC02", false));
+		}
+
+		/// <summary>
+		/// The Users list's Clear (clearvalues on the selected row) shows the cleared user's level,
+		/// Operator, as the model holds it.
+		/// </summary>
+		[Fact]
+		public void Ind780_UsersListShowsTheClearedUsersLevel()
+		{
+			Ind130310JobsTests.WithInSite("IND780", main =>
+			{
+				TableValueStore model = (TableValueStore)Ind130310JobsTests.Field(main.m_clProduct, "m_clIND780");
+				Assert.True(model.SetVariable("xu0301", "bob"));
+				Assert.True(model.SetVariable("xu0303", "3"));
+				Assert.True(main.m_ctrlForm.LoadForm("Users.xml", ""));
+				Application.DoEvents();
+				BladeListCtrl list = Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<BladeListCtrl>().Single();
+				Assert.Equal("Maintenance", list.Items[2].SubItems[2].Text);
+				list.Items[2].Selected = true;
+				main.m_ctrlForm.HandleMenuEvent(list.MenuEvents[1], list);
+				Application.DoEvents();
+				Assert.Equal("1", model.GetCurrentValue("xu0303", true));
+				list = Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<BladeListCtrl>().Single();
+				Assert.Equal("", list.Items[2].SubItems[1].Text);
+				Assert.Equal("Operator", list.Items[2].SubItems[2].Text);
+			});
 		}
 
 		[Fact]
