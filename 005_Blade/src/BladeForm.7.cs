@@ -562,6 +562,8 @@ namespace Blade
                 {
                     OnButtonEvent(mEventArgs);
                 }
+                // A refused call loads no form, so its edit mode ends here too.
+                m_bIsEditMode = false;
 
             }
 
