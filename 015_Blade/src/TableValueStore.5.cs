@@ -1138,7 +1138,7 @@ public partial class TableValueStore
             m_dtTargetTable.Columns.Add("Description", Type.GetType("System.String"));
             m_dtTargetTable.Columns.Add(TARGET_TARGET, Type.GetType("System.String"));
             m_dtTargetTable.Columns.Add("Units", Type.GetType("System.String"));
-            m_dtTargetTable.Columns.Add(TARGET_SPILL, Type.GetType("System.Int32"));
+            m_dtTargetTable.Columns.Add(TARGET_SPILL, Type.GetType("System.String"));
             m_dtTargetTable.Columns.Add(TARGET_PTOL, Type.GetType("System.String"));
             m_dtTargetTable.Columns.Add(TARGET_MTOL, Type.GetType("System.String"));
             m_dtTargetTable.Columns.Add(TARGET_FINE, Type.GetType("System.String"));

@@ -371,8 +371,8 @@ namespace Blade
 
 		/// <summary>
 		/// Pushes the table currently marked as loaded to the terminal. The sTable argument is not
-		/// used to choose the table; it is overwritten and used as a select filter. Any exception
-		/// is logged and swallowed.
+		/// used to choose the table; it is overwritten and used as a select filter, and an empty
+		/// one marks a log reset. Any exception is logged and swallowed.
 		/// </summary>
 		public void UpdateTable(string sTable)
 		{
@@ -525,7 +525,9 @@ namespace Blade
 	
 					// change
 					case EXCALTABLES.TABLE_CHANGE:
-						if(TerminalConnected == true)
+						// Only a reset (empty sTable) sends the emptied log, as on the IND560;
+						// leaving the log's form sends nothing.
+						if(TerminalConnected == true && sTable.Trim().Length <= 0)
 						{
 							cmd = WorkingDir + ",Change.csv" + ",\\Terminal\\his,Change.csv" + ",False";
 							// Command 32 copies the local file to the terminal path. On failure
@@ -541,7 +543,7 @@ namespace Blade
 
 					// error
 					case EXCALTABLES.TABLE_ERROR:
-						if(TerminalConnected == true)
+						if(TerminalConnected == true && sTable.Trim().Length <= 0)
 						{
 							cmd = WorkingDir + ",Error.csv" + ",\\Terminal\\his,Error.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
@@ -553,7 +555,7 @@ namespace Blade
 
 					// maintenance table
 					case EXCALTABLES.TABLE_MAINTENANCE:
-						if(TerminalConnected == true)
+						if(TerminalConnected == true && sTable.Trim().Length <= 0)
 						{
 							cmd = WorkingDir + ",Maintenance.csv" + ",\\Terminal\\his,Maintenance.csv" + ",False";
 							bSuccess = productTalkHandler(32, cmd);
