@@ -20,12 +20,12 @@ namespace Tests
 	{
 		static string Beside(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name); }
 
-		static object Field(object o, string name)
+		internal static object Field(object o, string name)
 		{
 			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
-		static IEnumerable<Control> Descendants(Control c)
+		internal static IEnumerable<Control> Descendants(Control c)
 		{
 			foreach (Control child in c.Controls)
 			{
@@ -37,7 +37,7 @@ namespace Tests
 
 		/// <summary>InSite started on the shipped data with the product chosen; the files it
 		/// rewrites on exit are restored.</summary>
-		static void WithInSite(string sProduct, Action<frmBladeMain> act)
+		internal static void WithInSite(string sProduct, Action<frmBladeMain> act)
 		{
 			Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
 			kept[Beside("BLADE.XML")] = File.ReadAllBytes(Beside("BLADE.XML"));

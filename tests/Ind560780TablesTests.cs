@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Blade;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The IND560/IND780 table and log forms in InSite on the shipped data: a list shows the rows
+	/// of the terminal's file, and a row added with the values typed on its Add form reaches the
+	/// file sent back to the terminal. The model's file transfers (31 fetch, 32 send) go to a
+	/// folder standing for the terminal.
+	/// </summary>
+	public class Ind560780TablesTests : IDisposable
+	{
+		readonly string m_sDir = Path.Combine(Path.GetTempPath(), "ind560780tables-" + Guid.NewGuid().ToString("N"));
+		readonly List<string> m_Talk = new List<string>();
+
+		public Ind560780TablesTests()
+		{
+			Directory.CreateDirectory(Work);
+			Directory.CreateDirectory(Terminal);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(m_sDir, true);
+		}
+
+		string Work { get { return Path.Combine(m_sDir, "work"); } }
+
+		string Terminal { get { return Path.Combine(m_sDir, "terminal"); } }
+
+		// The model of the chosen product, its transfers and messages taken over by the test.
+		T Model<T>(frmBladeMain main, string sField)
+		{
+			T m = (T)Ind130310JobsTests.Field(main.m_clProduct, sField);
+			Delegate talk = Delegate.CreateDelegate(typeof(T).GetNestedType("OnProductTalkHandler"), this, GetType().GetMethod("OnTalk", BindingFlags.Instance | BindingFlags.NonPublic));
+			typeof(T).GetField("productTalkHandler", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, talk);
+			typeof(T).GetProperty("WorkingDir").SetValue(m, Work);
+			return m;
+		}
+
+		bool OnTalk(int iID, string sData)
+		{
+			m_Talk.Add(iID + ":" + sData);
+			return Models560780Tests.TerminalFiles(Terminal, iID, sData.Split(','));
+		}
+
+		// A form the program would load (a missing one stops it with a message box).
+		static bool Shipped(string sModel, string sForm)
+		{
+			return File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sModel, sForm));
+		}
+
+		static Control Find(frmBladeMain main, string sId)
+		{
+			return Ind130310JobsTests.Descendants(main).First(c =>
+			{
+				PropertyInfo p = c.GetType().GetProperty("ControlId");
+				return p != null && (string)p.GetValue(c) == sId;
+			});
+		}
+
+		// The rows the form's list shows, without its closing <End> row.
+		static List<string> Rows(frmBladeMain main, string sList)
+		{
+			ListView list = (ListView)Find(main, sList);
+			return list.Items.Cast<ListViewItem>().Take(list.Items.Count - 1)
+				.Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToList();
+		}
+
+		static byte[] TargetRecord(int nId, int nUnit, double[] weights, string sDesc)
+		{
+			MemoryStream ms = new MemoryStream();
+			BinaryWriter w = new BinaryWriter(ms);
+			w.Write(nId);
+			w.Write(nUnit);
+			foreach (double d in weights)
+				w.Write(d);
+			w.Write(Encoding.ASCII.GetBytes(sDesc.PadRight(24, '\0')));
+			return ms.ToArray();
+		}
+
+		[Fact]
+		public void Ind560780_ListsShowTheRowsOfTheTerminalFiles()
+		{
+			// IND560 target table: ID, unit 2 (kg), target, spill, +tol, -tol, fine, description;
+			// the list ends with an all-zero record.
+			File.WriteAllBytes(Path.Combine(Terminal, "Target.bin"),
+				TargetRecord(7, 2, new double[] { 100, 2, 1, 1, 5 }, "Flour 100").Concat(new byte[72]).ToArray());
+			Ind130310JobsTests.WithInSite("IND560", main =>
+			{
+				InSiteTerminal m = Model<InSiteTerminal>(main, "m_clIND560");
+				m.TerminalConnected = true;
+				Assert.True(Shipped("IND560", "TargetTable.xml"));
+				Assert.True(main.m_ctrlForm.LoadForm("TargetTable.xml", ""));
+				Assert.Equal(new string[] { "7|Flour 100|100|kg|2|1|1|5" }, Rows(main, "targettablelist"));
+				main.m_ctrlForm.UnLoadForm(false);
+			});
+
+			// IND780 error log; leaving its form sends nothing back (only a reset does).
+			File.WriteAllText(Path.Combine(Terminal, "Error.csv"), "\"2026-12-01 09:00\",\"Scale 1\",\"x\",\"Overload\"\r\n");
+			m_Talk.Clear();
+			Ind130310JobsTests.WithInSite("IND780", main =>
+			{
+				TableValueStore m = Model<TableValueStore>(main, "m_clIND780");
+				m.TerminalConnected = true;
+				Assert.True(Shipped("IND780", "ErrorLog.xml"));
+				Assert.True(main.m_ctrlForm.LoadForm("ErrorLog.xml", ""));
+				Assert.Equal(new string[] { "2026-12-01 09:00|Scale 1|Overload" }, Rows(main, "errorlist"));
+				main.m_ctrlForm.UnLoadForm(false);
+			});
+			Assert.Contains(m_Talk, s => s.StartsWith("31:") && s.Contains("Error.csv"));
+			Assert.DoesNotContain(m_Talk, s => s.StartsWith("32:"));
+		}
+
+		[Fact]
+		public void Ind560780_RowAddedWithTypedValuesReachesTheUploadedFile()
+		{
+			File.WriteAllText(Path.Combine(Terminal, "Standard_a2.csv"), "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"\r\n");
+			Ind130310JobsTests.WithInSite("IND780", main =>
+			{
+				TableValueStore m = Model<TableValueStore>(main, "m_clIND780");
+				m.TerminalConnected = true;
+				Assert.True(Shipped("IND780", "TargetTable.xml") && Shipped("IND780", "TargetAdd.xml"));
+				Assert.True(main.m_ctrlForm.LoadForm("TargetTable.xml", ""));
+
+				// The list's Add opens the Add form; the values are typed and Add is clicked.
+				ListView list = (ListView)Find(main, "targettablelist");
+				ButtonEventArgs[] menu = (ButtonEventArgs[])list.GetType().GetProperty("MenuEvents").GetValue(list);
+				main.m_ctrlForm.HandleMenuEvent(menu.Single(e => e.ID == "addnew"), (BladeListCtrl)list);
+				string[] typed = { "TgtID=9", "TgtDesc=Rice", "TgtWt=25", "TgtUnit=kg", "TgtSpill=0.5", "TgtPTol=0.3", "TgtMTol=0.2", "TgtFine=1.5" };
+				foreach (string t in typed)
+					Find(main, t.Split('=')[0]).Text = t.Split('=')[1];
+				((Button)Find(main, "btnAdd")).PerformClick();
+
+				// Back on the list, which leaving sends to the terminal.
+				Assert.Equal(new string[] { "7|Flour 100|100|kg|2|1|1|5", "9|Rice|25|kg|0.5|0.3|0.2|1.5" }, Rows(main, "targettablelist"));
+				main.m_ctrlForm.UnLoadForm(false);
+			});
+			Assert.Equal(new string[] { "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"", "\"9\",\"Rice\",\"25\",\"kg\",\"0.2\",\"0.3\",\"1.5\",\"0.5\",\"\"" },
+				File.ReadAllLines(Path.Combine(Terminal, "Standard_a2.csv")));
+		}
+	}
+}
