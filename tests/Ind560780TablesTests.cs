@@ -143,9 +143,25 @@ namespace Tests
 				// Back on the list, which leaving sends to the terminal.
 				Assert.Equal(new string[] { "7|Flour 100|100|kg|2|1|1|5", "9|Rice|25|kg|0.5|0.3|0.2|1.5" }, Rows(main, "targettablelist"));
 				main.m_ctrlForm.UnLoadForm(false);
+				Assert.Equal(new string[] { "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"", "\"9\",\"Rice\",\"25\",\"kg\",\"0.2\",\"0.3\",\"1.5\",\"0.5\",\"\"" },
+					File.ReadAllLines(Path.Combine(Terminal, "Standard_a2.csv")));
+
+				// Offline, leaving the list keeps its rows; a row deleted afterwards is gone from
+				// the setup file.
+				m.TerminalConnected = false;
+				main.m_ctrlForm.LoadForm("TargetTable.xml", "");
+				main.m_ctrlForm.UnLoadForm(false);
+				main.m_ctrlForm.LoadForm("TargetTable.xml", "");
+				list = (ListView)Find(main, "targettablelist");
+				list.Items[0].Selected = true;
+				menu = (ButtonEventArgs[])list.GetType().GetProperty("MenuEvents").GetValue(list);
+				main.m_ctrlForm.HandleMenuEvent(menu.Single(e => e.ID == "delete"), (BladeListCtrl)list);
+				Assert.Equal(new string[] { "9|Rice|25|kg|0.5|0.3|0.2|1.5" }, Rows(main, "targettablelist"));
+				string sFile = Path.Combine(m_sDir, "setup.xml");
+				Assert.True(m.WriteToDataXML(sFile));
+				Assert.DoesNotContain("Flour", File.ReadAllText(sFile));
+				main.m_ctrlForm.UnLoadForm(false);
 			});
-			Assert.Equal(new string[] { "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"", "\"9\",\"Rice\",\"25\",\"kg\",\"0.2\",\"0.3\",\"1.5\",\"0.5\",\"\"" },
-				File.ReadAllLines(Path.Combine(Terminal, "Standard_a2.csv")));
 		}
 	}
 }

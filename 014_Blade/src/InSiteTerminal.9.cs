@@ -892,19 +892,20 @@ public partial class InSiteTerminal
             int nRowNum = Convert.ToInt32(strParams[0]);
             switch (m_nLoadedTable)
             {
-                // For these tables Delete only marks the row deleted, so it stays in Rows until
-                // changes are accepted.
+                // The row is taken out of Rows: a row only marked deleted (one accepted before,
+                // e.g. when the table was left offline) could no longer be read by the upload or
+                // the setup file.
                 case EXCALTABLES.TABLE_TARETABLE:
                     if (m_dtTareTable != null)
-                        m_dtTareTable.Rows[nRowNum].Delete();
+                        m_dtTareTable.Rows.RemoveAt(nRowNum);
                     break;
                 case EXCALTABLES.TABLE_CONTAINERTABLE:
                     if (m_dtContainerTable != null)
-                        m_dtContainerTable.Rows[nRowNum].Delete();
+                        m_dtContainerTable.Rows.RemoveAt(nRowNum);
                     break;
                 case EXCALTABLES.TABLE_TARGETTABLE:
                     if (m_dtTargetTable != null)
-                        m_dtTargetTable.Rows[nRowNum].Delete();
+                        m_dtTargetTable.Rows.RemoveAt(nRowNum);
                     break;
                 case EXCALTABLES.TABLE_DISCRETE_INPUT:
                     if (m_dtDIOInputTable != null)
