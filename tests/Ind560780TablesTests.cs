@@ -120,6 +120,21 @@ namespace Tests
 			Assert.DoesNotContain(m_Talk, s => s.StartsWith("32:"));
 		}
 
+		// The list's menu item (addnew, delete) on its selected row; an Add form gets the typed
+		// "control=value" pairs and its Add is clicked.
+		static void Menu(frmBladeMain main, string sList, string sItem, int nRow, params string[] typed)
+		{
+			ListView list = (ListView)Find(main, sList);
+			if (nRow >= 0)
+				list.Items[nRow].Selected = true;
+			ButtonEventArgs[] menu = (ButtonEventArgs[])list.GetType().GetProperty("MenuEvents").GetValue(list);
+			main.m_ctrlForm.HandleMenuEvent(menu.Single(e => e.ID == sItem), (BladeListCtrl)list);
+			foreach (string t in typed)
+				Find(main, t.Split('=')[0]).Text = t.Split('=')[1];
+			if (typed.Length > 0)
+				((Button)Find(main, "btnAdd")).PerformClick();
+		}
+
 		[Fact]
 		public void Ind560780_RowAddedWithTypedValuesReachesTheUploadedFile()
 		{
@@ -130,38 +145,32 @@ namespace Tests
 				m.TerminalConnected = true;
 				Assert.True(Shipped("IND780", "TargetTable.xml") && Shipped("IND780", "TargetAdd.xml"));
 				Assert.True(main.m_ctrlForm.LoadForm("TargetTable.xml", ""));
-
-				// The list's Add opens the Add form; the values are typed and Add is clicked.
-				ListView list = (ListView)Find(main, "targettablelist");
-				ButtonEventArgs[] menu = (ButtonEventArgs[])list.GetType().GetProperty("MenuEvents").GetValue(list);
-				main.m_ctrlForm.HandleMenuEvent(menu.Single(e => e.ID == "addnew"), (BladeListCtrl)list);
-				string[] typed = { "TgtID=9", "TgtDesc=Rice", "TgtWt=25", "TgtUnit=kg", "TgtSpill=0.5", "TgtPTol=0.3", "TgtMTol=0.2", "TgtFine=1.5" };
-				foreach (string t in typed)
-					Find(main, t.Split('=')[0]).Text = t.Split('=')[1];
-				((Button)Find(main, "btnAdd")).PerformClick();
+				Menu(main, "targettablelist", "addnew", -1, "TgtID=9", "TgtDesc=Rice", "TgtWt=25", "TgtUnit=kg", "TgtSpill=0.5", "TgtPTol=0.3", "TgtMTol=0.2", "TgtFine=1.5");
 
 				// Back on the list, which leaving sends to the terminal.
 				Assert.Equal(new string[] { "7|Flour 100|100|kg|2|1|1|5", "9|Rice|25|kg|0.5|0.3|0.2|1.5" }, Rows(main, "targettablelist"));
 				main.m_ctrlForm.UnLoadForm(false);
-				Assert.Equal(new string[] { "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"", "\"9\",\"Rice\",\"25\",\"kg\",\"0.2\",\"0.3\",\"1.5\",\"0.5\",\"\"" },
-					File.ReadAllLines(Path.Combine(Terminal, "Standard_a2.csv")));
+			});
+			Assert.Equal(new string[] { "\"7\",\"Flour 100\",\"100\",\"kg\",\"1\",\"1\",\"5\",\"2\",\"\"", "\"9\",\"Rice\",\"25\",\"kg\",\"0.2\",\"0.3\",\"1.5\",\"0.5\",\"\"" },
+				File.ReadAllLines(Path.Combine(Terminal, "Standard_a2.csv")));
 
-				// Offline, leaving the list keeps its rows; a row deleted afterwards is gone from
-				// the setup file.
-				m.TerminalConnected = false;
-				main.m_ctrlForm.LoadForm("TargetTable.xml", "");
+			// IND560 offline: leaving the tare list keeps its rows; a row is deleted and another
+			// added.
+			Ind130310JobsTests.WithInSite("IND560", main =>
+			{
+				Model<InSiteTerminal>(main, "m_clIND560");
+				Assert.True(Shipped("IND560", "TareAdd.xml"));
+				Assert.True(main.m_ctrlForm.LoadForm("TareTable.xml", ""));
+				Menu(main, "taretablelist", "addnew", -1, "TareID=1", "TareWt=2", "TareDesc=A");
+				Menu(main, "taretablelist", "addnew", -1, "TareID=2", "TareWt=3", "TareDesc=B");
 				main.m_ctrlForm.UnLoadForm(false);
-				main.m_ctrlForm.LoadForm("TargetTable.xml", "");
-				list = (ListView)Find(main, "targettablelist");
-				list.Items[0].Selected = true;
-				menu = (ButtonEventArgs[])list.GetType().GetProperty("MenuEvents").GetValue(list);
-				main.m_ctrlForm.HandleMenuEvent(menu.Single(e => e.ID == "delete"), (BladeListCtrl)list);
-				Assert.Equal(new string[] { "9|Rice|25|kg|0.5|0.3|0.2|1.5" }, Rows(main, "targettablelist"));
-				string sFile = Path.Combine(m_sDir, "setup.xml");
-				Assert.True(m.WriteToDataXML(sFile));
-				Assert.DoesNotContain("Flour", File.ReadAllText(sFile));
+				Assert.True(main.m_ctrlForm.LoadForm("TareTable.xml", ""));
+				Menu(main, "taretablelist", "delete", 0);
+				Menu(main, "taretablelist", "addnew", -1, "TareID=5", "TareWt=4", "TareDesc=C");
+				Assert.Equal(new string[] { "2|3|kg|B", "5|4|kg|C" }, Rows(main, "taretablelist"));
 				main.m_ctrlForm.UnLoadForm(false);
 			});
+			Assert.DoesNotContain("1:1852", m_Talk);
 		}
 	}
 }

@@ -1038,13 +1038,13 @@ namespace Blade
 					case EXCALTABLES.TABLE_TARETABLE:
 						if ( m_dtTareTable != null )
 						{
-							m_dtTareTable.Rows.RemoveAt(nPos);
+							m_dtTareTable.Rows[nPos].Delete();
 						}
 						break;
 					case EXCALTABLES.TABLE_TARGETTABLE:
 						if ( m_dtTargetTable != null )
 						{
-							m_dtTargetTable.Rows.RemoveAt(nPos);
+							m_dtTargetTable.Rows[nPos].Delete();
 						}
 						break;
 					case EXCALTABLES.TABLE_DISCRETE_INPUT:
