@@ -893,8 +893,8 @@ public partial class InSiteTerminal
             switch (m_nLoadedTable)
             {
                 // The row is taken out of Rows: a row only marked deleted (one accepted before,
-                // e.g. when the table was left offline) could no longer be read by the upload or
-                // the setup file.
+                // as when the list was left offline) stayed there, and the next Add's ordered
+                // insert could not read it.
                 case EXCALTABLES.TABLE_TARETABLE:
                     if (m_dtTareTable != null)
                         m_dtTareTable.Rows.RemoveAt(nRowNum);
