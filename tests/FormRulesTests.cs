@@ -17,7 +17,7 @@ namespace Tests
 	{
 		static TextBox Box(frmBladeMain main, string sId)
 		{
-			return Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<TextBox>()
+			return Ind130310JobsTests.FormControls(main).OfType<TextBox>()
 				.Single(b => b.GetType().GetProperty("ControlId") != null && (string)b.GetType().GetProperty("ControlId").GetValue(b, null) == sId);
 		}
 
@@ -32,7 +32,7 @@ namespace Tests
 		static void Click(frmBladeMain main, string sText)
 		{
 			Timer t = Ind130310JobsTests.Answer("OK");
-			Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<Button>().Single(b => b.Text == sText).PerformClick();
+			Ind130310JobsTests.FormControls(main).OfType<Button>().Single(b => b.Text == sText).PerformClick();
 			Application.DoEvents();
 			t.Stop();
 		}
@@ -88,7 +88,7 @@ namespace Tests
 			{
 				Assert.True(main.m_ctrlForm.LoadForm("Ranges.xml", ""));
 				Application.DoEvents();
-				ComboBox ranges = Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<ComboBox>().Single();
+				ComboBox ranges = Ind130310JobsTests.FormControls(main).OfType<ComboBox>().Single();
 				ranges.SelectedIndex = ranges.Items.IndexOf("2");
 				Application.DoEvents();
 				Type(main, "99ce0108", "30");

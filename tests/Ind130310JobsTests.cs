@@ -35,6 +35,12 @@ namespace Tests
 			}
 		}
 
+		// The controls of the form InSite shows.
+		internal static IEnumerable<Control> FormControls(frmBladeMain main)
+		{
+			return Descendants((Control)Field(main, "m_pnlUI"));
+		}
+
 		/// <summary>InSite started on the shipped data with the product chosen; the files it
 		/// rewrites on exit are restored.</summary>
 		internal static void WithInSite(string sProduct, Action<frmBladeMain> act)
@@ -142,7 +148,7 @@ namespace Tests
 
 				Assert.True(main.m_ctrlForm.LoadForm("Calibration.xml", ""));
 				Application.DoEvents();
-				Button span = Descendants((Control)Field(main, "m_pnlUI")).OfType<Button>().Single(b => b.Text == "Span adjust");
+				Button span = FormControls(main).OfType<Button>().Single(b => b.Text == "Span adjust");
 				main.m_ctrlForm.SetValue("WgtTestLoad", "25");
 				span.PerformClick();
 				Application.DoEvents();
@@ -167,7 +173,7 @@ namespace Tests
 				Assert.Contains("Calibration", TreeNodes(main));
 				Assert.True(main.m_ctrlForm.LoadForm("Scales.xml", ""));
 				Application.DoEvents();
-				ComboBox type = Descendants((Control)Field(main, "m_pnlUI")).OfType<ComboBox>().First();
+				ComboBox type = FormControls(main).OfType<ComboBox>().First();
 				type.SelectedIndex = type.Items.IndexOf("None");
 				Application.DoEvents();
 				Assert.Equal("N", main.m_clProduct.GetCurrentValue("CS0101", true));

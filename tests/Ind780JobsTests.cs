@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Blade;
@@ -30,9 +31,13 @@ namespace Tests
 			Directory.Delete(m_sDir, true);
 		}
 
-		TableValueStore Open780()
+		// The shipped product folder beside the program.
+		static readonly string Shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IND780");
+
+		// The IND780 on a product folder: the test's data/writeall780 unless one is named.
+		TableValueStore Open780(string sFolder = null)
 		{
-			string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "writeall780") + @"\";
+			string sPath = (sFolder ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "writeall780")) + @"\";
 			TableValueStore m = new TableValueStore(sPath + "IND780.xml", sPath + "IND780Data.xml", sPath + "IND780Setup.xml", sPath + "IND780Reset.xml");
 			m.WorkingDir = m_sDir;
 			return m;
@@ -52,9 +57,9 @@ namespace Tests
 
 		// Write all, as BladeProduct drives it: the setup file goes to a connected terminal through
 		// the product folder's reset list.
-		TableValueStore New780Acknowledging()
+		TableValueStore New780Acknowledging(string sFolder = null)
 		{
-			TableValueStore m = Open780();
+			TableValueStore m = Open780(sFolder);
 			// The terminal's tare and target tables, fetched by FTP (31), are empty.
 			m.OnProductTalk += new TableValueStore.OnProductTalkHandler((id, s) =>
 			{
@@ -239,6 +244,68 @@ namespace Tests
 			Assert.True(m.InvokeFunction("calculateandupdateminweigh", Args("01", "500 kg", "4", "1")));
 			Assert.Equal("125", m.GetCurrentValue("wk0119", true));
 			Assert.Equal("13:VALUE,wk0119,125", m_Talk[m_Talk.Count - 1]);
+		}
+
+		/// <summary>
+		/// User 2 set offline reaches the terminal by Write all; user 1, which the file does not
+		/// hold, is sent as the administrator (Admin, level 4), not blank.
+		/// </summary>
+		[Fact]
+		public void Ind780_WriteAllSendsTheFilesUsersAndKeepsTheAdministrator()
+		{
+			string sFile = Path.Combine(m_sDir, "users.xml");
+			TableValueStore m = New780Acknowledging(Shipped);
+			Assert.True(m.SetVariable("xu0201", "oper2"));
+			Assert.True(m.SetVariable("xu0202", "pw2"));
+			Assert.True(m.SetVariable("xu0203", "2"));
+			Assert.True(m.WriteToDataXML(sFile));
+
+			TableValueStore m2 = New780Acknowledging(Shipped);
+			m2.TerminalConnected = true;
+			m2.WriteAllToTerminal(sFile);
+			Assert.Contains("WRITE XU0201 oper2", m_Sent);
+			Assert.Contains("WRITE XU0202 pw2", m_Sent);
+			Assert.Contains("WRITE XU0101 Admin", m_Sent);
+			Assert.Contains("WRITE XU0103 4", m_Sent);
+		}
+
+		/// <summary>The connection form's Clear (clearcommvalues) leaves its type Disabled.</summary>
+		[Fact]
+		public void Ind780_ClearedConnectionReadsDisabled()
+		{
+			TableValueStore m = New780Acknowledging(Shipped);
+			Assert.True(m.SetVariable("99DC02", "5"));
+			Assert.Equal("Up", m.GetCurrentValue("99DC02", false));
+			StringCollection args = new StringCollection();
+			args.AddRange(new string[] { "02", "dc0207:00" });
+			Assert.True(m.InvokeFunction("clearcommvalues", args));
+			Assert.Equal("Disabled", m.GetCurrentValue("99DC02", false));
+		}
+
+		/// <summary>
+		/// The Users list's Clear (clearvalues on the selected row) shows the cleared user's level,
+		/// Operator, as the model holds it.
+		/// </summary>
+		[Fact]
+		public void Ind780_UsersListShowsTheClearedUsersLevel()
+		{
+			Ind130310JobsTests.WithInSite("IND780", main =>
+			{
+				TableValueStore model = (TableValueStore)Ind130310JobsTests.Field(main.m_clProduct, "m_clIND780");
+				Assert.True(model.SetVariable("xu0301", "bob"));
+				Assert.True(model.SetVariable("xu0303", "3"));
+				Assert.True(main.m_ctrlForm.LoadForm("Users.xml", ""));
+				Application.DoEvents();
+				BladeListCtrl list = Ind130310JobsTests.FormControls(main).OfType<BladeListCtrl>().Single();
+				Assert.Equal("Maintenance", list.Items[2].SubItems[2].Text);
+				list.Items[2].Selected = true;
+				main.m_ctrlForm.HandleMenuEvent(list.MenuEvents[1], list);
+				Application.DoEvents();
+				Assert.Equal("1", model.GetCurrentValue("xu0303", true));
+				list = Ind130310JobsTests.FormControls(main).OfType<BladeListCtrl>().Single();
+				Assert.Equal("", list.Items[2].SubItems[1].Text);
+				Assert.Equal("Operator", list.Items[2].SubItems[2].Text);
+			});
 		}
 	}
 }

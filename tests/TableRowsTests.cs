@@ -18,7 +18,7 @@ namespace Tests
 	{
 		static BladeListCtrl List(frmBladeMain main)
 		{
-			return Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<BladeListCtrl>().Single();
+			return Ind130310JobsTests.FormControls(main).OfType<BladeListCtrl>().Single();
 		}
 
 		// The list's menu item that names sCall (the first item, the list's double-click, for ""),
@@ -37,7 +37,7 @@ namespace Tests
 		{
 			for (int i = 0; i < idValues.Length; i += 2)
 				main.m_ctrlForm.SetValue(idValues[i], idValues[i + 1]);
-			Ind130310JobsTests.Descendants((Control)Ind130310JobsTests.Field(main, "m_pnlUI")).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+			Ind130310JobsTests.FormControls(main).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
 			Application.DoEvents();
 		}
 
