@@ -455,7 +455,7 @@ namespace Blade
 								sNumber = sSize.Replace("[xx]",length.ToString("D2"));
 							else
 								sNumber = sSize;
-							cmd = cmd + " " + sNumber;
+							cmd = cmd + "," + sNumber;
 							SetVariable(sVarName, cmd);
 							nChanIdx++;
 						}
@@ -498,7 +498,7 @@ namespace Blade
 								sNumber = sSize.Replace("[xx]", length.ToString("D2"));
 							else
 								sNumber = sSize;
-							cmd = cmd + " " + sNumber;
+							cmd = cmd + "," + sNumber;
 							SetVariable(sVarName, cmd);
 							nChanIdx++;
 						}
