@@ -172,5 +172,37 @@ namespace Tests
 			});
 			Assert.DoesNotContain("1:1852", m_Talk);
 		}
+
+		[Fact]
+		public void Ind780_DiscreteInputEditedIsWrittenAsARungTheListReadsBack()
+		{
+			Ind130310JobsTests.WithInSite("IND780", main =>
+			{
+				TableValueStore m = Model<TableValueStore>(main, "m_clIND780");
+				Assert.True(Shipped("IND780", "DiscreteInput.xml"));
+				Assert.True(main.m_ctrlForm.LoadForm("DiscreteInputs.xml", ""));
+				Assert.Equal("0.1.2|-|Tare", Rows(main, "discreteinputlist")[1]);
+
+				// The row's Edit form: a new location typed, then OK back to the list, which
+				// leaving writes to the rungs.
+				Menu(main, "discreteinputlist", "edit", 1);
+				TextBox box = Ind130310JobsTests.Descendants(main).OfType<TextBox>().Single(b =>
+				{
+					PropertyInfo p = b.GetType().GetProperty("ControlId");
+					return p != null && ((string)p.GetValue(b)).EndsWith("_location");
+				});
+				box.Text = "0.1.4";
+				typeof(Control).GetMethod("OnLostFocus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+				((Button)Find(main, "btnOk")).PerformClick();
+				Application.DoEvents();
+				main.m_ctrlForm.UnLoadForm(false);
+				Assert.Equal("RUNGMVNOT di0104,ta0101", m.GetCurrentValue("ll0103", true));
+
+				// Read again from the rungs, as after Read all.
+				typeof(TableValueStore).GetField("m_dtDIOTable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, null);
+				Assert.True(main.m_ctrlForm.LoadForm("DiscreteInputs.xml", ""));
+				Assert.Equal("0.1.4|-|Tare", Rows(main, "discreteinputlist")[1]);
+			});
+		}
 	}
 }
