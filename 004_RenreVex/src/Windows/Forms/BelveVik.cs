@@ -239,9 +239,13 @@ namespace RenreVex.Windows.Forms
 			Console.WriteLine(t.Text);
 			if(t.Text.Length == 3)
 			{
-				// Only digits reach the box and MaxLength is 3, so this conversion sees at most
-				// "999".
-				int i = Convert.ToInt32(t.Text);
+				// Typed keys are limited to digits and MaxLength is 3; pasted text that is not a
+				// number is left as it is without converting.
+				int i;
+				if(!int.TryParse(t.Text, out i))
+				{
+					return;
+				}
 				// A three-digit value over 255 is clamped; rewriting Text re-enters this handler
 				// with "255", and clearing m_bMoveNext first keeps focus in this part instead of
 				// jumping ahead.
@@ -253,7 +257,7 @@ namespace RenreVex.Windows.Forms
 				}
 
 				// Text4 is last, so a full entry there never moves focus.
-				if(m_bMoveNext && t != Text4 )
+				if(m_bMoveNext && t != Text4 && t.Focused)
 				{
 					panel1.SelectNextControl(t, true, true, true, true);
 				}
