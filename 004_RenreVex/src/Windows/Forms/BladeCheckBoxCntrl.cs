@@ -56,26 +56,26 @@ namespace RenreVex.Windows.Forms
 
 			Rectangle boxRect = new Rectangle
 				(
-					e.ClipRectangle.X,
-					e.ClipRectangle.Y,
+					ClientRectangle.X,
+					ClientRectangle.Y,
 					SystemInformation.SmallIconSize.Width,
-					e.ClipRectangle.Height
+					ClientRectangle.Height
 				);
 
 			Rectangle textRect = new Rectangle
 				(
-					e.ClipRectangle.X + SystemInformation.SmallIconSize.Width,
-					e.ClipRectangle.Y,
-					e.ClipRectangle.Width - SystemInformation.SmallIconSize.Width,
-					e.ClipRectangle.Height
+					ClientRectangle.X + SystemInformation.SmallIconSize.Width,
+					ClientRectangle.Y,
+					ClientRectangle.Width - SystemInformation.SmallIconSize.Width,
+					ClientRectangle.Height
 				);
 
 			if(rtl) 
 			{
 				// In right-to-left mode the box moves to the right edge and the text starts at the
 				// left.
-				boxRect.X = e.ClipRectangle.X + e.ClipRectangle.Width - SystemInformation.SmallIconSize.Width;
-				textRect.X = e.ClipRectangle.X;
+				boxRect.X = ClientRectangle.X + ClientRectangle.Width - SystemInformation.SmallIconSize.Width;
+				textRect.X = ClientRectangle.X;
 			}
 
 			Point mousePos = PointToClient(Control.MousePosition);
