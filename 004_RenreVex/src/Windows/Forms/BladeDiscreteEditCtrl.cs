@@ -182,7 +182,7 @@ namespace RenreVex.Windows.Forms
 
 			if( ctrl.Text.Length == 1)
 			{
-				if(m_bMoveNext == true && ctrl != this.Text3)
+				if(m_bMoveNext == true && ctrl != this.Text3 && ctrl.Focused)
 				{
 					// Wrap is on, so Text3 is excluded; otherwise its last digit would send focus
 					// back to Text1.
