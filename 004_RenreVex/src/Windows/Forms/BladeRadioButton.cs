@@ -72,18 +72,18 @@ namespace RenreVex.Windows.Forms
 			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 		
 
-			// Layout is taken from the clip rectangle: a column one small icon wide holds the
-			// circle, and the rest holds the text. With a clip 100 wide and 16-pixel icons, the
+			// Layout is taken from the client rectangle: a column one small icon wide holds the
+			// circle, and the rest holds the text. With a client area 100 wide and 16-pixel icons, the
 			// circle column is 16 wide at X and the text gets 84 starting at X+16.
-			Rectangle Rect1 = new Rectangle(e.ClipRectangle.X, e.ClipRectangle.Y, SystemInformation.SmallIconSize.Width, e.ClipRectangle.Height);
-			Rectangle Rect2 = new Rectangle(e.ClipRectangle.X + SystemInformation.SmallIconSize.Width, e.ClipRectangle.Y, e.ClipRectangle.Width - SystemInformation.SmallIconSize.Width, e.ClipRectangle.Height);
+			Rectangle Rect1 = new Rectangle(ClientRectangle.X, ClientRectangle.Y, SystemInformation.SmallIconSize.Width, ClientRectangle.Height);
+			Rectangle Rect2 = new Rectangle(ClientRectangle.X + SystemInformation.SmallIconSize.Width, ClientRectangle.Y, ClientRectangle.Width - SystemInformation.SmallIconSize.Width, ClientRectangle.Height);
 
 			// Right to left puts the circle column at the right edge and starts the text at the
 			// left.
 			if(rtl)
 			{
-				Rect1.X = e.ClipRectangle.X + e.ClipRectangle.Width - SystemInformation.SmallIconSize.Width;
-				Rect2.X = e.ClipRectangle.X;
+				Rect1.X = ClientRectangle.X + ClientRectangle.Width - SystemInformation.SmallIconSize.Width;
+				Rect2.X = ClientRectangle.X;
 			}
 			
 			// Hover is worked out from the cursor at paint time; the mouse enter and leave
