@@ -361,7 +361,7 @@ namespace Blade
                 strLength = dt.Rows[nControl]["enabled"].ToString();
 
                 if (strLength.Length > 0)
-                    bladeWeightDis.Enabled = !Convert.ToBoolean(strLength);
+                    bladeWeightDis.Enabled = Convert.ToBoolean(strLength);
 						
                 DataTable tableTimer = dataSet.Tables["refresh"];
                 string strCondition = "";
