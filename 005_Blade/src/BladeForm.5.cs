@@ -386,6 +386,8 @@ namespace Blade
 				int nTotButton = dtButtonEventTable.Rows.Count;
 				for(int nButton = 0; nButton < nTotButton; nButton++) 
 				{
+					try
+					{
 					sBtnID = dtButtonEventTable.Rows[nButton]["id"].ToString();
 					sText = dtButtonEventTable.Rows[nButton]["Text"].ToString();
 					sIconName = dtButtonEventTable.Rows[nButton][constColNameIcon].ToString();
@@ -446,6 +448,11 @@ namespace Blade
 							m_PanelBtnToolTip.SetToolTip(m_PanelButton[intId - 1], GetMultilingualText( Convert.ToInt32(sTooltip) ) );
 						}
 					} // if(intId > 0 && intId <= 5)
+					}
+					catch(Exception eX)
+					{
+						Console.WriteLine("BladeForm LoadPanelButtons " + eX.Message);
+					}
 				} // for(int nButton = 0; nButton < nTotButton; nButton++) 
 
 			} // try
@@ -943,6 +950,8 @@ namespace Blade
 				ArrayList	alParam = new ArrayList();
 				FormUtils.FillArrayList(sFuncParameters, ref alParam);
 
+				ArrayList alIds = new ArrayList();
+				ArrayList alValues = new ArrayList();
 				// get arglist (optional)
 				for(int nParam = 1; nParam < alParam.Count; nParam++)
 				{
@@ -951,11 +960,18 @@ namespace Blade
 					{	
 						// replace arg with control value
 						string sValue = GetControlValue(alParam[nParam].ToString());
-						// Replace swaps every occurrence of the id anywhere in the string,
-						// including inside longer ids or the function name, and a substituted
-						// value can itself be matched by a later argument.
-						sFuncParameters = sFuncParameters.Replace( alParam[nParam].ToString(), sValue);
+						// Each id is replaced only where it stands whole after the function
+						// name, and substituted values are not matched again.
+						alIds.Add(alParam[nParam].ToString());
+						alValues.Add(sValue);
 					}
+				}
+				if(alIds.Count > 0)
+				{
+					string sName = alParam[0].ToString();
+					int nStart = sFuncParameters.IndexOf(sName);
+					nStart = (nStart == -1) ? 0 : nStart + sName.Length;
+					sFuncParameters = ReplaceWholeIds(sFuncParameters, nStart, alIds, alValues);
 				}
 
 			}
@@ -963,6 +979,40 @@ namespace Blade
 			{
 				Console.WriteLine("BladeForm ReplaceFunctionParameters " + eX.Message);
 			}
+		}
+		private static string ReplaceWholeIds(string sText, int nStart, ArrayList alIds, ArrayList alValues)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder(sText.Substring(0, nStart));
+			int nPos = nStart;
+			while(nPos < sText.Length)
+			{
+				int nMatch = -1;
+				for(int nId = 0; nId < alIds.Count; nId++)
+				{
+					string sId = (string)alIds[nId];
+					if(sId.Length > 0 && nPos + sId.Length <= sText.Length
+						&& String.CompareOrdinal(sText, nPos, sId, 0, sId.Length) == 0
+						&& !IsIdChar(sText, nPos - 1) && !IsIdChar(sText, nPos + sId.Length)
+						&& (nMatch == -1 || sId.Length > ((string)alIds[nMatch]).Length))
+						nMatch = nId;
+				}
+				if(nMatch == -1)
+				{
+					sb.Append(sText[nPos]);
+					nPos++;
+				}
+				else
+				{
+					sb.Append((string)alValues[nMatch]);
+					nPos += ((string)alIds[nMatch]).Length;
+				}
+			}
+			return sb.ToString();
+		}
+
+		private static bool IsIdChar(string sText, int nPos)
+		{
+			return nPos >= 0 && nPos < sText.Length && (Char.IsLetterOrDigit(sText[nPos]) || sText[nPos] == '_');
 		}
 		#endregion Events
 	}
