@@ -200,12 +200,12 @@ namespace Blade
                     nRow = 0;
                     for (int j=0; j < bladeListCtrl.Columns.Count; j++)
                     {
-                        StringCollection scValue = scValues[nRow];
+                        StringCollection scValue = (nRow < scValues.Length) ? scValues[nRow] : null;
                         colHeader = (BladeColumnHeader)bladeListCtrl.Columns[j];
 						
                         if (colHeader.DisplayTag)
                         {
-                            dr[colHeader.SharedVariable] = (i + 1);
+                            dr[colHeader.Name] = (i + 1);
                         }
                         else
                         {
@@ -589,7 +589,7 @@ namespace Blade
                 }
                 else
                 {
-                    // Only the first bracket pair is handled, and only the single character after
+                    // Only the first bracket pair naming the parameter is handled, and only the single character after
                     // the comma is read as the pad width, so "[X,3]" with value "7" becomes "007"
                     // while "[X,12]" pads to width 1. Text without a comma makes Substring throw,
                     // which is caught and returns an empty string.
@@ -597,6 +597,16 @@ namespace Blade
                     string sLength = "";
                     int nPosSep = sReplacedVal.IndexOf(',');
                     string sVar = sReplacedVal.Substring(0, nPosSep);
+                    while (String.Compare(sVar.Substring(1), sParamName, true) != 0)
+                    {
+                        nPosStart = sOrigData.IndexOf('[', nPosEnd);
+                        if (nPosStart == -1)
+                            return sOrigData.Replace(sParamName, sParamValue);
+                        nPosEnd = sOrigData.IndexOf(']', nPosStart);
+                        sReplacedVal = sOrigData.Substring(nPosStart, nPosEnd-nPosStart+1);
+                        nPosSep = sReplacedVal.IndexOf(',');
+                        sVar = sReplacedVal.Substring(0, nPosSep);
+                    }
                     sLength = sReplacedVal.Substring(nPosSep+1, 1);
                     if (sLength.Length <= 0)
                         return "";
