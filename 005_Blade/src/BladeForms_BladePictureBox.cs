@@ -712,10 +712,11 @@ namespace Blade
 			for(int i=0;i<nCount; i++)
 			{
 				string formattedString = m_dtKeys.Rows[i]["Key_Text"].ToString();
-				// Blank key rows add no item and no image, so image positions after a blank row no
-				// longer line up with row numbers.
+				// Blank key rows add no item. A blank image is still added, so image positions keep
+				// lining up with row numbers.
 				if(formattedString.Trim().Length <=0 )
 				{
+					m_SourceImageList.Images.Add(new Bitmap(m_SourceImageList.ImageSize.Width, m_SourceImageList.ImageSize.Height));
 					continue;
 				}
 				string sFormattedString = formattedString;
@@ -731,7 +732,7 @@ namespace Blade
 				{
 					System.Console.WriteLine("BladeSoftKeyBox LoadSourceControl" + ex.Message);
 					// A key whose own image fails to load is still listed, showing the default
-					// image. If the default image fails too, img stays null.
+					// image. If the default image fails too, a blank image is used.
 					excludedKeys.Add(i);
 					try
 					{
@@ -747,6 +748,10 @@ namespace Blade
 				string sKeyText = sMsgId;
 				item.Text=sKeyText;
 				
+				if(img == null)
+				{
+					img = new Bitmap(m_SourceImageList.ImageSize.Width, m_SourceImageList.ImageSize.Height);
+				}
 				m_SourceImageList.Images.Add(img);
 				// The image index is the key table row, and the drop handler uses that index as
 				// the row to read.
