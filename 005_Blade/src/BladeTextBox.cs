@@ -189,9 +189,9 @@ namespace Blade
 					// handle only one ',' character
 					if(e.KeyChar == ',')
 					{
-						int nComma = Text.IndexOf(",");
+						int nComma = Text.IndexOf(".");
 						// Comma is always invalid if decimal point is not first comma
-						if(nComma != -1 && -1 == SelectedText.IndexOf(","))
+						if(nComma != -1 && -1 == SelectedText.Replace(',', '.').IndexOf("."))
 						{
 							e.Handled = true;
 							break;
