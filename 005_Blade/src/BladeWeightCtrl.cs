@@ -198,7 +198,7 @@ namespace Blade
 			get
 			{
 				if (m_bUnitCombo)
-					return m_cmbWtUnit.SelectedItem.ToString();
+					return (m_cmbWtUnit.SelectedItem != null) ? m_cmbWtUnit.SelectedItem.ToString() : "";
                 else
                     return m_lblWtUnit.Text;
                 
@@ -464,19 +464,18 @@ namespace Blade
                 }
                 else
                 {
-                    // A second '.' is refused unless the current selection contains the existing
-                    // one, because typing then replaces that selection. The ',' branch below
-                    // follows the same rule on its own.
+                    // A second separator, '.' or ',', is refused unless the current selection
+                    // contains the existing one, because typing then replaces that selection.
                     if (e.KeyChar == '.')
                     {
-                        int index = m_txtWtValue.Text.IndexOf(".");
-                        if ((index != -1) && (m_txtWtValue.SelectedText.IndexOf(".") == -1))
+                        int index = m_txtWtValue.Text.Replace(',', '.').IndexOf(".");
+                        if ((index != -1) && (m_txtWtValue.SelectedText.Replace(',', '.').IndexOf(".") == -1))
                             e.Handled = true;
                     }
                     else if (e.KeyChar == ',')
                     {
-                        int index = m_txtWtValue.Text.IndexOf(",");
-                        if ((index != -1) && (m_txtWtValue.SelectedText.IndexOf(",") == -1))
+                        int index = m_txtWtValue.Text.Replace('.', ',').IndexOf(",");
+                        if ((index != -1) && (m_txtWtValue.SelectedText.Replace('.', ',').IndexOf(",") == -1))
                             e.Handled = true;
                     }
                 }
