@@ -362,7 +362,7 @@ namespace Blade
 				}
 				else
 				{
-					string sSortData = "Tag";
+					string sSortData = m_DataTable.Columns.Contains("Tag") ? "Tag" : "";
 					m_dSelRows = m_DataTable.Select(m_sQuery, sSortData);
 				}
 			}
@@ -458,16 +458,17 @@ namespace Blade
 				// The parent form must be set first with SetParentForm, because the text for this
 				// row comes from it.
 				this.Items[nPos].SubItems.Add(m_bParentForm.GetMultilingualText(20074));
-				// The Tag is one past this item's index, so it cannot equal any row number that
-				// UpdateTagValue gives out (0..n-1).
-				this.Items[nPos].Tag = nPos+1; //Make sure it is not matching of current seq number
+				// The Tag is one past both this item's index and the table's row count, so it
+				// cannot equal any row number that UpdateTagValue gives out (0..n-1).
+				int nRows = (m_DataTable == null) ? 0 : m_DataTable.Rows.Count;
+				this.Items[nPos].Tag = Math.Max(nPos, nRows)+1; //Make sure it is not matching of current seq number
 			}
 		}
 
 		void RemoveEndItem()
 		{
 			int nPos = this.Items.Count;
-			if(nPos >= 1)
+			if(nPos >= 1 && this.Columns.Count >= 2)
 			{
 				this.Items.RemoveAt(nPos-1);
 			}
@@ -489,7 +490,7 @@ namespace Blade
 						colHeader = (BladeColumnHeader)this.Columns[j];
 						if(colHeader.Parameter != null && colHeader.Parameter.Length > 0)
 						{
-							// Selecting the trailing "add" row gives Tag = item count + 1, which
+							// Selecting the trailing "add" row gives a Tag past every row, which
 							// is never a real row number.
 							sValue = this.SelectedItems[0].Tag.ToString();
 							if(sValue != null && sValue.Length > 0)
