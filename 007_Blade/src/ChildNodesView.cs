@@ -22,8 +22,9 @@ namespace Blade
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Center;
             sf.Alignment = StringAlignment.Center;
-            g.DrawString(this.Items[e.Index].ToString(), this.Font,
-                Brushes.Green, e.Bounds, sf);
+            if (e.Index >= 0 && e.Index < this.Items.Count)
+                g.DrawString(this.Items[e.Index].ToString(), this.Font,
+                    Brushes.Green, e.Bounds, sf);
 
         }
     }
