@@ -149,6 +149,7 @@ namespace Blade
 						// handler is attached.
 						ImagesList.Images.Clear();
 						searchResultsList.Items.Clear();
+						m_ChildInfoList.Clear();
 						this.searchTextChanged(this.searchTextBox.Text);
 					}
 				}
