@@ -320,7 +320,7 @@ namespace Blade
         ImagesList.Images.Add(bm);
         g.Dispose();
         ListViewItem childToDB = 
-            new ListViewItem(NodeName, ChildsListView.Items.Count* 2);
+            new ListViewItem(NodeName, ImagesList.Images.Count - 2);
         childToDB.Tag = RecType;
         ChildsListView.Items.Add(childToDB);
         m_ChildInfoList.Add(new ChildNodeInfo(bEditable, bDeletable, TipText));
@@ -353,15 +353,15 @@ namespace Blade
                         info.Disable = option;
                         if(option)
                         {
-                            // Relies on the item's position still equalling its add order, so that
-                            // i*2+1 is its own greyed image.
-                            item.ImageIndex = i * 2 + 1;
+                            // The item's own pair starts at the even index below its current
+                            // image; the greyed image follows it.
+                            item.ImageIndex = (item.ImageIndex / 2) * 2 + 1;
                             item.Font = new Font(item.Font.FontFamily, item.Font.Size, 
                                                     FontStyle.Italic);
                         }
                         else
                         {
-                            item.ImageIndex = i * 2;
+                            item.ImageIndex = (item.ImageIndex / 2) * 2;
                             item.Font = new Font(item.Font.FontFamily, item.Font.Size, 
                                                     FontStyle.Regular);
                         }
