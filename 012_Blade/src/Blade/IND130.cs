@@ -2415,7 +2415,7 @@ namespace Blade
             try
             {
                 fwgt = Convert.ToDouble(sTempWgt);
-                sunit = swgt.Substring(iRun + 1);
+                sunit = (iRun < swgt.Length) ? swgt.Substring(iRun + 1) : "";
             }
             catch(Exception)
             {
@@ -3005,22 +3005,27 @@ namespace Blade
             // again at zero for every command.
             RxCount = 0;
             m_sCmdSent = str;
+            StartTxTimer(10000);
             OnProductTalk(21, m_sCmdSent);
             while(m_bWaitingForResponse == true)
             {
                 Application.DoEvents();
             }
+            StopTxTimer();
             return (!m_bErrorReading);
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread. If an exchange is still pending, the tick returns
-        /// without restarting, which leaves m_bRepeatTimerEnabled set.
+        /// This runs on a thread-pool thread. If an exchange is still pending, the tick clears
+        /// m_bRepeatTimerEnabled and, while polling, re-arms the timer without sending.
         /// </summary>
         private void m_RepeatTimerOnTick(Object state)
         {
             //This Timer Is Used To Repeatedly Send Request To IND130 For Weight
             if(m_bWaitingForResponse == true){
+                StopRepeatTimer();
+                if(m_bReadWeightAndCount == true)
+                    m_RepeatTimer.Change(500, 0);
                 return;
             }
             StopRepeatTimer();
