@@ -582,6 +582,7 @@ namespace Blade
 		    // The first byte that is not 0xFF must be 0x02, the start of a packet. Otherwise the
 		    // reply is rejected and m_bWaitForResponse is left unchanged.
 		    if( byData[iPos++] != 0x02 )    return false;
+		    if( iPos + 3 > iLen )    return false;
     		
 		    // The length byte is read as-is, and the byte after it (the destination code) is
 		    // skipped. The status byte therefore sits three bytes after the 0x02.
@@ -594,6 +595,7 @@ namespace Blade
             // Shared data...
 		    if( byCmdStatus == 0x01 )
 		    {
+                if( iPkgLen < 8 || iPos + iPkgLen - 2 > iLen )    return false;
                 m_sRxSDVar = System.Text.Encoding.ASCII.GetString(byData,iPos,6);
                 // An all-zero variable ID is treated as invalid shared data, and the response is
                 // cleared rather than decoded.
@@ -874,8 +876,8 @@ namespace Blade
         public int GetSubGroupsInfo(string sMajorGroup, out StringCollection scGroupID, out StringCollection scGroupName)
         {
             int iRows = m_dtGroup.Rows.Count;
-            // The arrays are sized for every group row. When fewer rows match, the remaining slots
-            // stay null and are still added to the collections.
+            // The arrays are sized for every group row. When fewer rows match, they are trimmed
+            // to the matched rows before being added to the collections.
             string[] arrID = new string[iRows];
             string[] arrGroupName = new string[iRows];
             StringCollection sc_ID = new StringCollection();
@@ -904,6 +906,8 @@ namespace Blade
                         iIndexRows++;
                     }
                 }
+                Array.Resize(ref arrID, iIndexRows);
+                Array.Resize(ref arrGroupName, iIndexRows);
                 sc_ID.AddRange(arrID);
                 sc_GroupName.AddRange(arrGroupName);
             }
