@@ -79,10 +79,11 @@ namespace Blade
                     }
 
                 }
-                // With no users found, the method returns before m_bTerminalReady is set again.
+                // With no users found, the method sets m_bTerminalReady again and returns.
                 if (nCnt <= 0)
                 {
                     productTalkHandler.Invoke(4, "No Users available for Login");
+                    m_bTerminalReady = true;
                     return;
                 }
                 if (objLoginFrm.cbUserName.Items.Count > 0)
@@ -109,6 +110,7 @@ namespace Blade
                 {
                     try
                     {
+                        LoginCompleted = false;
                         for (i = 0; i < nCnt; i++)
                         {
                             // User names are matched without regard to case. The loop index
@@ -133,8 +135,8 @@ namespace Blade
                                 System.Convert.ToByte(m_sRxResponse, 10);
                                 Thread.Sleep(100);
                                 // The password is also compared without regard to case. If no slot
-                                // matches the name, or the password differs, LoginCompleted keeps
-                                // its earlier value and no message is shown.
+                                // matches the name, or the password differs, LoginCompleted stays
+                                // false and no message is shown.
                                 if (sVar.ToUpper() == m_sPassword.ToUpper())
                                 {
                                     // Login only counts as complete when the terminal answers
