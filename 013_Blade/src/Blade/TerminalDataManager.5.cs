@@ -618,9 +618,9 @@ namespace Blade
 			}
 			else if(m_TemporaryTableAdapter == null || m_TemporaryTableDataSet == null || m_TemporaryTable == null)
 			{
-				// The rows are filled from ftare, but the insert, update and delete commands write
-				// to ftemptare.
-				String queryString = String.Format(QueryFormat, "ftare");
+				// The rows are filled from ftemptare, the same table the insert, update and delete
+				// commands write to.
+				String queryString = String.Format(QueryFormat, "ftemptare");
 				m_TemporaryTableAdapter = new OdbcDataAdapter(queryString, SabreConnection);
 				// AddWithKey brings the primary key into the filled table, so the adapter can
 				// match rows and reject duplicate ids while editing.
