@@ -449,7 +449,7 @@ namespace Blade
 				return false;
 			}
 
-			return true;
+			return false;
 		}
 
 		//**************************************
