@@ -471,16 +471,8 @@ public partial class TerminalDataManager {
                 // Multipe data given in one variable
                 string strData1 = GetCurrentValue(sTempVariableID, true);
                 nEnd = iFrom + iCount;
-                int idx1 = 0;
                 for (nStart = iFrom; nStart < nEnd; nStart++) {
-                    int idx2 = strData1.IndexOf(" ", idx1);
-                    // This is the last value
-                    if (idx2 < 0) {
-                        strData[nStart - iFrom] = strData1.Substring(idx1);
-                    } else {
-                        strData[nStart - iFrom] = strData1.Substring(idx1, (idx2 - idx1));
-                    }
-                    idx1 = idx2 + 1;
+                    strData[nStart - iFrom] = GetArrayIndexedData(strData1, nStart);
                 }
                 strGblCol.AddRange(strData);
             }
@@ -803,8 +795,9 @@ public partial class TerminalDataManager {
         return true;
     }
     /// <summary>
-    /// Writes one element of a space-separated array value. nArrayIndex is 1-based, and 0 or less
-    /// means the first element. Only ABY, ABL and AL controls are accepted.
+    /// Writes one element of a space-separated array value. nArrayIndex counts from 0, as in
+    /// GetCurrentValue(sVariableID, nArrayIndex), and less than 0 also means the first element.
+    /// Only ABY, ABL and AL controls are accepted.
     /// </summary>
     public bool SetVariable(string sVariableID, int nArrayIndex, string sValue) {
         // See if the variable is array type first
@@ -835,23 +828,29 @@ public partial class TerminalDataManager {
                 // If nArrayIndex exceeds lCount no write happens, but true is still returned.
                 for (int i = 0; i < lCount; i++) {
                     int iIndex1 = tWhole.IndexOf(" ", nStart);
+                    // Element i + 1 starts after this space; without it, it is missing.
+                    if (iIndex1 < 0) {
+                        return false;
+                    }
                     if (i == nArrayIndex - 1) {
                         // T should have the current value
+                        int iIndex2 = tWhole.IndexOf(" ", iIndex1 + 1);
                         string szSetValue =
                             tWhole.Substring(0, iIndex1 + 1)
-                            + sValue + tWhole.Substring(iIndex1 + sValue.Length + 1);
+                            + sValue + (iIndex2 < 0 ? "" : tWhole.Substring(iIndex2));
                         return SetVariable(sVariableID, szSetValue);
                     }
                     nStart = iIndex1 + 1;
                 }
             } else {
                 int iIndex1 = tWhole.IndexOf(" ", 0);
-                string szSetValue = sValue + tWhole.Substring(iIndex1 + sValue.Length - 1);
+                string szSetValue = sValue + (iIndex1 < 0 ? "" : tWhole.Substring(iIndex1));
                 return SetVariable(sVariableID, szSetValue);
             }
         } catch (Exception ex) {
-            // After an exception is reported, the method still returns true.
+            // After an exception is reported, the method returns false.
             productTalkHandler(4, ex.Message);
+            return false;
         }
         return true;
     }
