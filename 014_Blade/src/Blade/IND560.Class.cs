@@ -704,9 +704,8 @@ namespace Blade
                 strDesc = dr["Description"].ToString();
                 strDesc = UndoReplaceSpecialCharacters(strDesc);
                 // Descriptions are padded with NULs to TAR_DESC_SIZE characters so every record
-                // has the same length. Longer text is not cut here, which would make a record
-                // longer.
-                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0');
+                // has the same length. Longer text is cut to TAR_DESC_SIZE characters.
+                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0').Substring(0, TAR_DESC_SIZE);
                 tarTable.caDesctiption = InSiteEncoding.GetBytes(strDesc);
                 tarTable.nNValue = Convert.ToInt32(dr["N"]);
                 tarTable.dTareWeight = Convert.ToDouble(dr["Tare"]);
@@ -758,7 +757,7 @@ namespace Blade
                 tarTable.nUnit = Convert.ToInt32(dr["UnitsPos"]);
                 strDesc = dr["Description"].ToString();
                 strDesc = UndoReplaceSpecialCharacters(strDesc);
-                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0');
+                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0').Substring(0, TAR_DESC_SIZE);
                 tarTable.caDesctiption = InSiteEncoding.GetBytes(strDesc);
                 tarTable.nNValue = Convert.ToInt32(dr["N"]);
                 tarTable.dTareWeight = Convert.ToDouble(dr["Tare"]);
@@ -822,7 +821,7 @@ namespace Blade
                 tarTable.dFine = Convert.ToDouble(dr[TARGET_FINE]);
                 strDesc = dr["Description"].ToString();
                 strDesc = UndoReplaceSpecialCharacters(strDesc);
-                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0');
+                strDesc = strDesc.PadRight(TAR_DESC_SIZE, '\0').Substring(0, TAR_DESC_SIZE);
                 tarTable.caDesctiption = InSiteEncoding.GetBytes(strDesc);
                 w.Write(tarTable.nTareID);
                 w.Write(tarTable.nUnit);
