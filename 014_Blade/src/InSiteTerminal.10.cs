@@ -761,8 +761,8 @@ public partial class InSiteTerminal
 
     /// <summary>
     /// The discrete I/O table is built only when it is still null. Later calls reuse the earlier
-    /// result and do not read the terminal again. The method always returns true, even after a
-    /// caught exception.
+    /// result and do not read the terminal again. A caught exception discards the partial table
+    /// and returns false.
     /// </summary>
     private bool CreateDiscreteIOList()
     {
@@ -1058,6 +1058,8 @@ public partial class InSiteTerminal
         catch (Exception e)
         {
             Console.WriteLine("IND780 CreateDiscreteIOList " + e.Message);
+            m_dtDIOTable = null;
+            return false;
         }
         return true;
     }
