@@ -452,11 +452,13 @@ public partial class InSiteTerminal
         if (m_nTableBuffCount == 1029)
         {
             Byte[] bRespMsg = new Byte[1];
-            // On a bad block the reply is byte 21 and the counters are left at 1029. The next
-            // chunk then overflows and is dropped by the check above.
+            // On a bad block the reply is byte 21 and the counters are reset, so the
+            // retransmitted block is collected from the start.
             if (CheckPacket(m_bTableBuff) != true)
             {
                 bRespMsg[0] = 21;
+                m_nTableBuffCount = 0;
+                m_nTableBuffPos = 0;
                 productTalkHandler.Invoke(21, InSiteEncoding.GetString(bRespMsg));
                 return;
             }
@@ -543,15 +545,20 @@ public partial class InSiteTerminal
             m_bwToFile.Close();
             m_fsTableStream.Close();
             InitTableValues();
-            // Text mode is restored only on the success path. The catch path resets the flags but
-            // leaves the port mode unchanged.
+            // Text mode is restored here and on the catch path, which also closes the file.
             m_nCOMMode = MODE_TEXT;
             productTalkHandler.Invoke(22, m_nCOMMode.ToString());
             return true;
         }
         catch (Exception exp)
         {
+            if (m_bwToFile != null)
+                m_bwToFile.Close();
+            if (m_fsTableStream != null)
+                m_fsTableStream.Close();
             InitTableValues();
+            m_nCOMMode = MODE_TEXT;
+            productTalkHandler.Invoke(22, m_nCOMMode.ToString());
             Console.WriteLine("IND560 DownloadTableThroughSerial " + exp.Message);
             return false;
         }
@@ -653,6 +660,13 @@ public partial class InSiteTerminal
         }
         catch (Exception exp)
         {
+            if (m_brFromFile != null)
+                m_brFromFile.Close();
+            if (m_fsTableStream != null)
+                m_fsTableStream.Close();
+            InitTableValues();
+            m_nCOMMode = MODE_TEXT;
+            productTalkHandler.Invoke(22, m_nCOMMode.ToString());
             Console.WriteLine("IND560 DownloadTableThroughSerial " + exp.Message);
             return false;
         }
