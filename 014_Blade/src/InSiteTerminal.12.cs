@@ -577,7 +577,7 @@ public partial class InSiteTerminal
     /// Searches user names xu0101 to xu1901 (19 slots) for a case-insensitive match and reads that
     /// user's level from xu{nn}03. An empty level counts as 4. The display text is always resolved
     /// against the list read from xu0103. With no match, the level string is empty and the limit
-    /// keeps its previous value.
+    /// is 0.
     /// </summary>
     public string GetAccessRights(string sUserName)
     {
@@ -586,6 +586,7 @@ public partial class InSiteTerminal
             string sUserID = "xu{0}01";
             string sAccessID = "xu{0}03";
             m_sAccessLevel = "";
+            m_byAccessLimit = 0;
             string sID;
             string sValue;
             string sShValue;
