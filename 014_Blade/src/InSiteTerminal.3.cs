@@ -852,10 +852,10 @@ public partial class InSiteTerminal
                         // "07", and the list then depends on that channel's dc..07 setting.
                         sDc         = sVariableID.Substring(4, 2);
                         sQuerry     = "dc" + sDc + "07";
-                        sDcvalue    = GetCurrentValue(sQuerry, false);
+                        sDcvalue    = GetCurrentValue(sQuerry, true);
 
-                        // The comparison is made against dc..07 converted to display text, so a
-                        // translation of "2" or "16" would change which list is chosen.
+                        // The comparison is made against the stored dc..07 code, so the chosen
+                        // list does not depend on the display language.
                         if (String.Compare(sDcvalue, "2") == 0)
                             sVariableID = "99C2DC";
                         else if (String.Compare(sDcvalue, "16") == 0)
