@@ -165,11 +165,10 @@ public partial class InSiteTerminal {
 			// ethernet : for security, no KV_LF is passed
 			abyBuffer = byRxData;
 			nStartIndex = 0;
-			// Skips leading CR/LF bytes. The extra increment inside each branch, added to the
-			// loop's own, skips one more byte, so for example a CR LF pair is consumed as a unit.
-			// The indexing that follows assumes at least one non-CR/LF byte remains within the
-			// buffer.
-			for(; nStartIndex < iLen; nStartIndex++) {
+			// Skips leading CR/LF bytes. The increment inside each branch advances past exactly
+			// one byte, so for example a CR LF pair is consumed over two passes. A chunk of line
+			// breaks only is no reply.
+			for(; nStartIndex < iLen; ) {
 				if(abyBuffer[nStartIndex] == 10) {        //LF
 					nStartIndex++;
 				}
@@ -177,6 +176,9 @@ public partial class InSiteTerminal {
 					nStartIndex++;
 				}
 				else break;
+			}
+			if(nStartIndex >= iLen) {
+				return true;
 			}
 			if(abyBuffer[nStartIndex] == 62) {   //hMt telnet prompt
 				return true;
@@ -367,12 +369,18 @@ public partial class InSiteTerminal {
 
 		if(IsEthernetConnection == false) {
 			// The bytes after the closing LF still belong to this chunk. m_bFirst_LF_Found was
-			// cleared when the message completed, so those bytes are only buffered if a later LF
-			// in this scan sets it again. The scan starts at nLfIndex, which is always set here
-			// because an incomplete serial message returned earlier.
-			for(nStartIndex = nLfIndex; nStartIndex < iReceivedLen; nStartIndex++) {
+			// cleared when the message completed, so a later LF in this scan passes the rest of
+			// the chunk back through this method as a new message. The scan starts after nLfIndex,
+			// which is always set here because an incomplete serial message returned earlier.
+			for(nStartIndex = nLfIndex + 1; nStartIndex < iReceivedLen; nStartIndex++) {
 				if((byRxData[nStartIndex] == 0) && (nStartIndex == (iReceivedLen - 1))) {
 					//trailing null is ignored
+				}
+				else if(byRxData[nStartIndex] == 10) {		//LF
+					byte[] abyRest = new byte[iReceivedLen - nStartIndex];
+					Array.Copy(byRxData, nStartIndex, abyRest, 0, abyRest.Length);
+					ProcessDataFromTerminal(abyRest, abyRest.Length);
+					break;
 				}
 				else if(m_bFirst_LF_Found) {
 					if(m_iRxDataLen >= m_byRxData.Length) {	//if buffer is full and no LF received, clear 
@@ -747,6 +755,8 @@ public partial class InSiteTerminal {
 				}
 			}
 
+			Array.Resize(ref astrGroupID, iInsertCount);
+			Array.Resize(ref astrGroupName, iInsertCount);
 			sc1.AddRange(astrGroupID);
 			sc2.AddRange(astrGroupName);
 		}
@@ -755,7 +765,7 @@ public partial class InSiteTerminal {
 		}
 		scGroupID = sc1;
 		scGroupName = sc2;
-		return iRowCount;
+		return iInsertCount;
 	}
 
     /// <summary>
@@ -893,12 +903,11 @@ public partial class InSiteTerminal {
         }
 
         // Only one READ may be outstanding at a time. A re-entrant call made from DoEvents gets
-        // the fallback value and also clears the flag.
+        // the fallback value and leaves the flag set.
         if(m_bWaitForResponse) {	// previous command was still active do not send another read
 	        if(GetSpecialValue(sVariableID, ref sValue) == false) {
 		        sValue = GetDefaultValue(sVariableID, 0);
             }
-	        m_bWaitForResponse = false;
 	        return;
         }
         m_sTxVariableID = sVariableID;
