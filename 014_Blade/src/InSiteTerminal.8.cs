@@ -1202,13 +1202,10 @@ public partial class InSiteTerminal
         }
         else
         {
-            // An early return here skips the UpdateRPVariable refresh below.
-            if (sAssns == "4" || sAssns == "5" || sAssns == "7")
-            {
-                return true;
-            }
+            // Assignments 4, 5 and 7 may share a port with any connection that is not 6 or 8.
+            bool bSharesFreely = (sAssns == "4" || sAssns == "5" || sAssns == "7");
 
-            for (i = 1; i <= 20; i++)
+            for (i = 1; i <= 20 && !bSharesFreely; i++)
             {
                 if ((i != nWChange) && (sConns == sColConns[i - 1]) &&
                     sColAssns[i - 1] != "0" &&
@@ -1217,7 +1214,7 @@ public partial class InSiteTerminal
                 {
                     if (sColAssns[i - 1] == "4" || sColAssns[i - 1] == "5" || sColAssns[i - 1] == "7")
                     {
-                        return true;
+                        continue;
                     }
                     productTalkHandler(1, "1850");
                     return false;
@@ -1328,12 +1325,17 @@ public partial class InSiteTerminal
             nCnt = 1;
         }
 
-        // Duplicate check: nCnt is 1 when this row already holds a location, so one match is
-        // tolerated; with an empty current location any existing match is a duplicate. Quotes are
+        // Duplicate check: nCnt stays 1 only when this row itself is among the matches, so that
+        // match is tolerated; with an empty current location any existing match is a duplicate. Quotes are
         // doubled so the value stays a valid DataTable filter literal.
         sFilter = "Location= '" + sCol[1].Replace("'", "''") + "'";
 
         DataRow[] dr = m_dtDIOInputTable.Select(sFilter);
+
+        if (dr != null && Array.IndexOf(dr, m_dtDIOInputTable.Rows[nRow]) < 0)
+        {
+            nCnt = 0;
+        }
 
         //check whether the location is already used by another row
         if (dr != null && dr.Length > nCnt)
@@ -1425,11 +1427,16 @@ public partial class InSiteTerminal
                 nCnt = 1;
             }
 
-            // Same duplicate rule as for inputs: one match is allowed only when this row already
-            // has a location; quotes are doubled for the filter syntax.
+            // Same duplicate rule as for inputs: one match is allowed only when it is this row
+            // itself; quotes are doubled for the filter syntax.
             sFilter = "Location= '" + sCol[1].Replace("'", "''") + "'";
 
             DataRow[] dr = m_dtDIOOutputTable.Select(sFilter);
+
+            if (dr != null && Array.IndexOf(dr, m_dtDIOOutputTable.Rows[nRow]) < 0)
+            {
+                nCnt = 0;
+            }
 
             if (dr != null && dr.Length > nCnt)
             {
