@@ -353,7 +353,7 @@ namespace Blade
 						{
 							// The value is a space-separated list of character codes; each number
 							// becomes one character and a 0 ends the text. For "72 105 0" the
-							// result is "Hi" followed by a terminator.
+							// result is "Hi".
 							string sData = arrValuesReceived[0];
 							int iLenght = sData.Length;
 							char [] charValue = new char[iLenght + 1];
@@ -388,7 +388,7 @@ namespace Blade
 							// fits.
 							charValue[j] = '\0';
 
-							sValue = new String(charValue);
+							sValue = new String(charValue, 0, j);
 						}
 						break;
 
