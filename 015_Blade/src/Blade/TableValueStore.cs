@@ -878,8 +878,9 @@ namespace Blade
                         string temp = sValue.Substring(nSrt, nEnd - nSrt);
                         return temp;
                     }
-                    // When no space is found, nEnd is -1 and nSrt goes back to 0. The next pass
-                    // then searches again from the start of the value.
+                    // When no space is found, no further elements exist, so the search stops
+                    // and the method returns "".
+                    if(nEnd == -1) break;
                     nSrt = nEnd +1;
                 }
             }
