@@ -643,16 +643,17 @@ public partial class TableValueStore
         int i;
         for (i = 0; i < iLen; i++)
         {
-            // The loop index moves forward both here and in the for header, so a line break also
-            // skips the byte that follows it.
-            if (byData[i] == 0x0A) i++;		// 0x0A(Line Feed)
-            else if (byData[i] == 0x0D) i++;	// 0x0D(Carriage Return)
+            // Line breaks are skipped one byte at a time by the for header.
+            if (byData[i] == 0x0A) continue;		// 0x0A(Line Feed)
+            else if (byData[i] == 0x0D) continue;	// 0x0D(Carriage Return)
             else break;
         }
 
         // Leading line feeds and carriage returns are skipped first; a reply that is only '>' is
         // the terminal's ready prompt and needs no handling. If every byte is a line break, i
-        // reaches iLen and this read runs past the data.
+        // reaches iLen and there is nothing to handle.
+        if (i >= iLen)
+            return true;
         if (byData[i] == (byte) '>')  // Nothing else to do but return
             return true;
 
@@ -1067,7 +1068,7 @@ public partial class TableValueStore
     /// <param name="sMajorGroup">string containing major group.</param>
     /// <param name="scGroupID">StringCollection object that is used to return subgroup id list.</param>
     /// <param name="scGroupName">StringCollection object that is used to return subgroup name list.</param>
-    /// <returns>int - no of group rows scanned, or -1 if the major group is invalid.</returns>
+    /// <returns>int - no of matched subgroups, or -1 if the major group is invalid.</returns>
     public int GetSubGroupsInfo(string sMajorGroup, out StringCollection scGroupID, out StringCollection scGroupName)
     {
         int iCount = m_dtGroup.Rows.Count;
@@ -1085,9 +1086,7 @@ public partial class TableValueStore
                 scGroupName = scGroupNames;
                 return -1;
             }
-            // Matching IDs are packed at the start of the arrays. The arrays are as long as the
-            // whole group table, so the returned collections are padded with null entries, and the
-            // returned count is the number of rows scanned, not the number of matches.
+            // Matching IDs are packed at the start of the arrays and only those are returned.
             for (iReturn=0; iReturn<iCount; iReturn++) 
             {
                 if (m_dtGroup.Rows[iReturn]["MajorGroupID"].ToString() == sMajorGroup) 
@@ -1097,8 +1096,11 @@ public partial class TableValueStore
                     ++iSecCount;
                 }
             }
-            scGroups.AddRange(scTemp1);
-            scGroupNames.AddRange(scTemp2);
+            for (int j = 0; j < iSecCount; j++)
+            {
+                scGroups.Add(scTemp1[j]);
+                scGroupNames.Add(scTemp2[j]);
+            }
         }
         catch(Exception fEx) 
         {
@@ -1108,7 +1110,7 @@ public partial class TableValueStore
         scGroupID = scGroups;
         scGroupName = scGroupNames;
 
-        return iReturn;
+        return iSecCount;
     }
 }
 }
