@@ -115,8 +115,8 @@ public partial class TableValueStore
 		scVariableID = scID;
 		scVariableName = scName;
 
-		// This is the variable count over all groups, not the number added to the collections.
-		return iVariablesNo;
+		// This is the number of variables added to the collections.
+		return scID.Count;
 	}
 
 	//**************************************************************************
@@ -280,7 +280,9 @@ public partial class TableValueStore
 			string sZero = "0";
 			string sDot = ".";
 
-			// iDI and iRI were found in the whole operand list, not only in the input.
+			// iDI and iRI are taken from the input operand only.
+			iDI = sInput.IndexOf("DI");
+			iRI = sInput.IndexOf("RI");
 			switch(sType.ToUpper())
 			{
 				case "IP":
