@@ -218,8 +218,8 @@ public partial class TableValueStore
                 String sLLVal = GetCurrentValue(sLoc, true);
 
                 int MaxLadderRungs;
-                // A non-numeric rung count throws here, and no table is built. The method still
-                // returns true, because the catch falls through.
+                // A non-numeric rung count throws here, and no table is built. The method then
+                // returns false, and the next call tries again.
                 MaxLadderRungs = Convert.ToInt32( sLLVal );
 
                 //---------- start at ll0102
@@ -313,8 +313,8 @@ public partial class TableValueStore
                                 // The assignment token is read by fixed positions: characters 0-1
                                 // are the type, 2-3 the channel type and 4-5 the channel number. A
                                 // token shorter than six characters throws here, and the exception
-                                // is caught at the end of the method, so all rows parsed so far
-                                // stay in the table but no input or output table is built.
+                                // is caught at the end of the method, which drops the table so
+                                // that the next call builds it again.
                                 String sChanType = sAssignment.Substring(2, 2);
                                 String sChannelNumber = sAssignment.Substring(4, 2);
 
@@ -540,9 +540,11 @@ public partial class TableValueStore
         catch (Exception excp)
         {
             Console.WriteLine("IND780 CreateDiscreteIOList " + excp.Message);
+            m_dtDIOTable = null;
+            return false;
         }
-        // This returns true even when the parse failed. Callers must be ready for the input and
-        // output tables to be null.
+        // This returns true only when the input and output tables have been built, or were
+        // already built earlier.
         return true;
     }
 
