@@ -148,6 +148,8 @@ namespace Blade
                 catch (Exception e1)
                 {
                     Console.WriteLine("FTPFileHandler DownloadFile " + e1.Message);
+                    m_fParent.Cursor = Cursors.Default;
+                    return false;
                 }
                 return true;
             }
@@ -251,6 +253,8 @@ namespace Blade
                 catch (Exception e1)
                 {
                     Console.WriteLine("FTPFileHandler UploadFile " + e1.Message);
+                    m_fParent.Cursor = Cursors.Default;
+                    return false;
                 }
                 return true;
             }
