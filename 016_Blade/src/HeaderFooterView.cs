@@ -303,6 +303,10 @@ namespace Blade
 		/// </summary>
 		private void lblFormater_SizeChanged(object sender, System.EventArgs e)
 		{
+			if( lblFormater.Width <= 0 || lblFormater.Height <= 0 )
+			{
+				return;
+			}
 			if( m_MemoryBmp != null )
 			{
 				m_MemoryBmp.Dispose();
