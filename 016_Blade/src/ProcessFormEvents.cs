@@ -97,7 +97,7 @@ namespace Blade
 		public void ProcessButtonEventArgs(ButtonEventArgs btnEvent)
 		{
             //Invoke the Parent Form Function....
-			if (btnEvent.CallOrder == "3")
+			if (btnEvent.CallOrder == "3" && btnEvent.FuncName.Length > 0)
 			{
 				if(!InvokeFormFunction(btnEvent.FuncName))
 				{
