@@ -473,7 +473,7 @@ namespace Blade
         /// <returns></returns>
         public int GetSubGroupsInfo(string sMajorGroup, out System.Collections.Specialized.StringCollection scGroupID, out System.Collections.Specialized.StringCollection scGroupName)
         {
-            object[] args = new object[3] {sMajorGroup, null, null};
+            object[] args = new object[3] {sMajorGroup, new System.Collections.Specialized.StringCollection(), new System.Collections.Specialized.StringCollection()};
             object objRes = InvokeFunction("GetSubGroupsInfo", args);
             // The plug-in is expected to fill these out slots with StringCollection objects. The
             // return value is the count the plug-in reports, or 0 if it reports none.
@@ -497,7 +497,7 @@ namespace Blade
         /// <returns></returns>
         public int GetAllVariablesInfo(string sGroupID, out System.Collections.Specialized.StringCollection scVariableID, out System.Collections.Specialized.StringCollection scVariableName)
         {
-            object[] args = new object[3] { sGroupID, null, null };
+            object[] args = new object[3] { sGroupID, new System.Collections.Specialized.StringCollection(), new System.Collections.Specialized.StringCollection() };
             object objRes = InvokeFunction("GetAllVariablesInfo", args);
             scVariableID = args[1].GetType().ToString() == "System.Collections.Specialized.StringCollection"
                         ? (System.Collections.Specialized.StringCollection)args[1] : null;
@@ -518,7 +518,7 @@ namespace Blade
         /// <returns></returns>
         public int GetMajorGroupsInfo(out System.Collections.Specialized.StringCollection scMajorGroupID, out System.Collections.Specialized.StringCollection scMajorGroupName)
         {
-            object[] args = new object[2] { null, null };
+            object[] args = new object[2] { new System.Collections.Specialized.StringCollection(), new System.Collections.Specialized.StringCollection() };
             object objRes = InvokeFunction("GetMajorGroupsInfo", args);
             scMajorGroupID = args[0].GetType().ToString() == "System.Collections.Specialized.StringCollection"
                         ? (System.Collections.Specialized.StringCollection)args[0] : null;
