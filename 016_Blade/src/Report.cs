@@ -1156,7 +1156,7 @@ namespace Blade
             // the same section is picked up again on the next page.
             m_nPageNumber++;
 
-            if (m_nRowIndex < dtDataTable.Rows.Count)
+            if (m_nRowIndex < dtDataTable.Rows.Count || m_drSplitRow != null)
                 m_bReportPrintComplete = false;
             else
             {
@@ -1741,7 +1741,10 @@ namespace Blade
                             // finished when no later field has parameters, so the caller moves on
                             // to the next tab.
                             if (m_nParamNumber == dParamTable.Rows.Count)
+                            {
                                 m_nBranchNumber = i + 1;
+                                m_nParamNumber = -1;
+                            }
                             else
                                 m_nBranchNumber = i;
                             return !IsNextBranchAvailable(nTabPage, m_nBranchNumber);
@@ -1882,6 +1885,7 @@ namespace Blade
 
                     if (ContentsRect.Top >= ContentsRect.Bottom)
                     {
+                        m_nPageNumber++;
                         m_bReportPrintComplete = false;
                         return false;
                     }
