@@ -1776,7 +1776,8 @@ namespace Blade
 				}
 				else if(aDialogResult == DialogResult.Yes)
 				{
-					this.SaveFile();
+					if(this.SaveFile() == false)
+						return;
 				}
 			}
 
@@ -1808,7 +1809,8 @@ namespace Blade
 				}
 				else if(aDialogResult == DialogResult.Yes)
 				{
-					this.SaveFile();
+					if(this.SaveFile() == false)
+						return;
 				}
 			}
 
@@ -1889,7 +1891,8 @@ namespace Blade
 					}
 					else if(aDialogResult == DialogResult.Yes)
 					{
-						this.SaveFile();
+						if(this.SaveFile() == false)
+							return false;
 					}
 				}
 			}
@@ -2440,7 +2443,7 @@ namespace Blade
 			m_miToolsLanguage.Enabled = true;
 			// The PAC combo is re-enabled only when there is more than one PAC, matching
 			// UpdatePacInfo.
-			if(m_clProduct.AvailablePacs.Length > 1)
+			if(m_clProduct.AvailablePacs != null && m_clProduct.AvailablePacs.Length > 1)
 				m_cbPac.Enabled = true;
 
 			m_tbbConnect.Enabled = true;
@@ -2567,6 +2570,7 @@ namespace Blade
 				string sTempFile = "";
 				if(DecryptFile(m_sWriteFile, out sTempFile) == false)
 				{
+					m_sWriteFile = "";
 					m_bReadNecData = true ;
 					return;
 				}
