@@ -41,14 +41,26 @@ namespace InsiteSecurity
 
         public static bool EncryptFile(DataSet dataSet, String sFile)
         {
+            var sFilePlain = "";
             try
             {
-                dataSet.WriteXml(sFile);
-                secManager.EncryptFile(SecurityUtils.secInfo, sFile, sFile);
+                sFilePlain = Path.GetTempFileName();
+                dataSet.WriteXml(sFilePlain);
+                secManager.EncryptFile(SecurityUtils.secInfo, sFilePlain, sFile);
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                try
+                {
+                    File.Delete(sFilePlain);
+                }
+                catch
+                {
+                }
             }
             return true;
         }
