@@ -1368,7 +1368,7 @@ namespace Blade
 			if (nodeToGo != null && m_selectedNode != nodeToGo)
 			{
 				nodeToGo.EnsureVisible ();
-				SelectedNode = m_selectedNode = nodeToGo;
+				SelectedNode = nodeToGo;
 			}
 		}
 		#endregion
