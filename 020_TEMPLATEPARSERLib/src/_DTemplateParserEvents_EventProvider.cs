@@ -121,7 +121,7 @@ namespace TEMPLATEPARSERLib
 				int tempCount;
 				// Count is taken before any removal. Later, tempCount == 1 means the list held
 				// only this helper and is now empty.
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
@@ -205,7 +205,7 @@ namespace TEMPLATEPARSERLib
 			try
 			{
 				int tempCount;
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
@@ -282,7 +282,7 @@ namespace TEMPLATEPARSERLib
 			try
 			{
 				int tempCount;
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
@@ -357,7 +357,7 @@ namespace TEMPLATEPARSERLib
 			try
 			{
 				int tempCount;
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
@@ -432,7 +432,7 @@ namespace TEMPLATEPARSERLib
 			try
 			{
 				int tempCount;
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
@@ -507,7 +507,7 @@ namespace TEMPLATEPARSERLib
 			try
 			{
 				int tempCount;
-				tempCount=this.m_aEventSinkHelpers.Count;
+				tempCount=((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
 				int tempIndex;
 				tempIndex=0;
 				if ((0 < tempCount))
