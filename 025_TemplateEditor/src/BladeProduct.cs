@@ -1122,11 +1122,10 @@ namespace TemplateEditor
                                     m_szCaption, MessageBoxButtons.OK,MessageBoxIcon.Information);
                     break;
 
-                // The Yes or No choice made in this box is not returned to the wrapper.
+                // The Yes or No choice made in this box is returned to the wrapper.
                 case (int)BladeProduct.enumProductTalkID.MSGID_ERR_YESNO:
-                    MessageBox.Show( m_fBladeMain.GetMessage(Convert.ToInt32(sData, 10)),
-                                    m_szCaption, MessageBoxButtons.YesNo,MessageBoxIcon.Question);
-                    break;
+                    return MessageBox.Show( m_fBladeMain.GetMessage(Convert.ToInt32(sData, 10)),
+                                    m_szCaption, MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.Yes;
 
                 case (int)BladeProduct.enumProductTalkID.MSGSTR_ERR_OK:
                     MessageBox.Show(sData, m_szCaption, MessageBoxButtons.OK,MessageBoxIcon.Stop);
