@@ -79,6 +79,7 @@ namespace TemplateEditor
 		public bool WriteTemplate(string szFilePath)
 		{
 			// Initialize
+			FileStream filestream = null;
 			try
 			{
 				// A reader accepts the file only if these two bytes match the ones it checks
@@ -92,7 +93,7 @@ namespace TemplateEditor
 
 				// This overwrites any existing file. Field order below must match the order
 				// ReadTemplate reads in.
-				FileStream filestream = new FileStream(szFilePath, FileMode.Create);
+				filestream = new FileStream(szFilePath, FileMode.Create);
 
 				BinaryWriter binaryWriter = new BinaryWriter(filestream);
 
@@ -140,14 +141,20 @@ namespace TemplateEditor
 			{
 				return false;
 			}
+			finally
+			{
+				if (filestream != null)
+					filestream.Close();
+			}
 			return true;
 		}
 
 		public bool ReadTemplate(string szFilePath)
 		{
+			FileStream filestream = null;
 			try
 			{
-				FileStream filestream = new FileStream(szFilePath, FileMode.Open);
+				filestream = new FileStream(szFilePath, FileMode.Open);
 				BinaryReader binaryReader = new BinaryReader(filestream);
 				// Old-format files carry no template count, so the count passed to the constructor
 				// is used for them.
@@ -249,13 +256,18 @@ namespace TemplateEditor
 					Templates[i] = binaryReader.ReadChars(1000);
 				}
 
-				// On the early returns above, the reader and stream are left open.
+				// On the early returns above, the stream is closed in the finally block.
 				binaryReader.Close();
 				filestream.Close();
 			}
 			catch(Exception)	// Catch all. May be file doesnt exist or a virus has changed it.
 			{
 				return false;
+			}
+			finally
+			{
+				if (filestream != null)
+					filestream.Close();
 			}
 			return true;
 		}
