@@ -64,8 +64,10 @@ namespace TemplateEditor
 			g.DrawEllipse(penLight, r);
 			// The icon is loaded from an embedded resource on every paint and is scaled to the
 			// inner rectangle.
-			Icon icon = new Icon(this.GetType(), "Info.ico");
-			g.DrawIcon(icon, r);
+			using (Icon icon = new Icon(this.GetType(), "Info.ico"))
+			{
+				g.DrawIcon(icon, r);
+			}
 		}
 
 		protected override void OnEnabledChanged(EventArgs e)
