@@ -721,7 +721,7 @@ namespace TemplateEditor
 			try
 			{
 				// Open the temp file for writing
-				m_RecordWriter = new XmlTextWriter(m_szOutputFileName, System.Text.Encoding.UTF8);
+				m_RecordWriter = new XmlTextWriter(szOutputFileName, System.Text.Encoding.UTF8);
 				m_RecordWriter.WriteStartElement("Records");
 				m_RecordWriter.Formatting = System.Xml.Formatting.Indented;
 				m_RecordWriter.Indentation = 4;
