@@ -350,7 +350,7 @@ namespace TemplateEditor
             }
             catch (System.Exception ex) 
             {
-                ex = ex;
+                MessageBox.Show(this, ex.Message, GetMessage(MSG_CAPTION), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
