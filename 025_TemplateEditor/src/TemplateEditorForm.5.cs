@@ -523,6 +523,7 @@ namespace TemplateEditor
             catch (System.Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                return false;
             }
             return true;
         }
