@@ -228,7 +228,7 @@ using TEMPLATEPARSERLib;
                 m_bTemplateModified = false;  
             }
         }
-        catch(Exception) { }
+        catch(Exception) { return false; }
         return true;
       }
 
@@ -387,7 +387,8 @@ using TEMPLATEPARSERLib;
                   
                // The result of SaveTemplate does not change this method's result. Once a file name
                // is chosen, true is returned.
-               SaveTemplate(bSavetofile, bWriteAllTemplates,bClosing,bActionSave);
+               if(!SaveTemplate(bSavetofile, bWriteAllTemplates,bClosing,bActionSave))
+                  return true;
                DisplayTitle(GetShortName(m_szOpenFileName));
                AddRecentFileList(m_szOpenFileName);
 
