@@ -258,6 +258,8 @@ namespace TemplateEditor
 					}
 				}
 				TemplateTree.Enabled = true;
+				TemplateNameLabel.m_TemplateCombo.Enabled = true;
+				TemplateNameLabel.m_ProductCombo.Enabled = true;
 				m_dtDataTable.AcceptChanges();
 				PropertiesLayout.OnRecordSelected(m_nActiveIndex);
 				TemplateLayout.ClearEditMode();
@@ -422,9 +424,11 @@ namespace TemplateEditor
 
 				m_bDroppedRecord = false;
 			}	
-			catch(Exception)
+			catch(Exception exp)
 			{
-		    
+				MessageBox.Show(exp.Message, GetMessage(MSG_CAPTION), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				// The editor opens again, so the record can be corrected or the edit cancelled.
+				PropertiesLayout.ReadOnly = false;
 			}
 		}
 		/// <summary>
@@ -822,7 +826,7 @@ namespace TemplateEditor
 
 		private void TemplateEditorForm_SizeChanged(object sender, EventArgs e)
 		{
-			if( TemplateUsage != null)
+			if( TemplateUsage != null && TemplateUsage.ClientSize.Width > 0 && TemplateUsage.ClientSize.Height > 0)
 			{
 					// The font size is a quarter of the label's area over 100. A 200x40 label
 					// gives 20 points. A zero-sized label gives 0, which the Font constructor
