@@ -101,6 +101,11 @@ namespace TemplateEditor
                 // Last-used entries are added in stored order, so entry i gets node and icon
                 // number i+1.
                 m_LastusedTable = m_ClipboardDataSet.Tables["LastUsedSD"];
+                if (null == m_LastusedTable)
+                {
+                    m_LastusedTable = m_ClipboardDataSet.Tables.Add("LastUsedSD");
+                    m_LastusedTable.Columns.Add("SharedData");
+                }
                 if (null != m_LastusedTable)
                 {
                     string IconName;
@@ -115,6 +120,11 @@ namespace TemplateEditor
                 }
 
                 m_RecentLisTable = m_ClipboardDataSet.Tables["MRU"];
+                if (null == m_RecentLisTable)
+                {
+                    m_RecentLisTable = m_ClipboardDataSet.Tables.Add("MRU");
+                    m_RecentLisTable.Columns.Add("RecentList");
+                }
                 if (null != m_RecentLisTable)
                 {
                     Refresh_Recent_List();
@@ -134,6 +144,41 @@ namespace TemplateEditor
                     System.Data.DataRow dr1 = m_ClipboardShuffleTable.NewRow();
                     dr1["Index"] = "0";
                     m_ClipboardShuffleTable.Rows.Add(dr1);
+                }
+                if (null == m_ClipboardDataTable)
+                {
+                    m_ClipboardDataTable = m_ClipboardDataSet.Tables.Add("ClipboardItems");
+                    m_ClipboardDataTable.Columns.Add("ID");
+                    m_ClipboardDataTable.Columns.Add("Name");
+                    m_ClipboardDataTable.Columns.Add("TipText");
+                    m_ClipboardDataTable.Columns.Add("ShuffleIndex");
+                    if (null == m_ClipboardRecordsTable)
+                    {
+                        m_ClipboardRecordsTable = m_ClipboardDataSet.Tables.Add("Records");
+                        m_ClipboardRecordsTable.Columns.Add("TableID");
+                        m_ClipboardRecordsTable.Columns.Add("TemplateID");
+                        m_ClipboardRecordsTable.Columns.Add("Type");
+                        m_ClipboardRecordsTable.Columns.Add("Data");
+                        m_ClipboardRecordsTable.Columns.Add("DataLength");
+                        m_ClipboardRecordsTable.Columns.Add("Justification");
+                        m_ClipboardRecordsTable.Columns.Add("RecordLength");
+                        m_ClipboardRecordsTable.Columns.Add("SharePrefix");
+                        m_ClipboardRecordsTable.Columns.Add("TemplateToken");
+                        m_ClipboardRecordsTable.Columns.Add("NewRecord");
+                        m_ClipboardRecordsTable.Columns.Add("EOL");
+                        m_ClipboardRecordsTable.Columns.Add("Color");
+                        m_ClipboardRecordsTable.Columns.Add("RecordStatus");
+                        m_ClipboardRecordsTable.Columns.Add("SplValue");
+                        m_ClipboardRecordsTable.Columns.Add("LeadZero");
+                        if (null == m_ClipboardTableRel)
+                        {
+                            m_ClipboardTableRel = new System.Data.DataRelation("MyDataRel",
+                                m_ClipboardDataTable.Columns["ID"],
+                                m_ClipboardRecordsTable.Columns["TableID"], true);
+                            m_ClipboardTableRel.Nested = true;
+                            m_ClipboardDataSet.Relations.Add(m_ClipboardTableRel);
+                        }
+                    }
                 }
 
                 string szMyDataName = "";
