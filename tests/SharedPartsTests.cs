@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Blade;
 using InsiteSecurity;
 using Xunit;
@@ -89,6 +91,34 @@ namespace Tests
 			Assert.Single(forms);
 			Assert.Equal("Zero.xml", forms[0]["FormName"]);
 			Assert.Equal("Unit.xml", view.GetSetupTreeFieldInfo(1)[0]["FormName"]);
+		}
+
+		[Fact]
+		public void ArrowKeyRefusedByTheHostLeavesTheTreeWhereItWas()
+		{
+			FenneTecView view = new FenneTecView();
+			view.GetBladeTreeNodeName += delegate(int id) { return "Text" + id; };
+			bool leave = true;
+			view.BladeTreeBeforeNodeSelect += delegate(bool fromTree) { return leave; };
+			Assert.True(view.CreateTree(Data("Tree.xml")));
+			Form window = new Form();
+			window.Controls.Add(view);
+			window.Show();
+			Control first = view;
+			while (!(first is BladeTreeView))
+				first = first.Controls[0];
+			BladeTreeView tree = (BladeTreeView)first;
+			tree.ExpandAll();
+			tree.SelectedNode = tree.Nodes[0];
+			MethodInfo key = typeof(BladeTreeView).GetMethod("onKeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
+
+			leave = false;   // the shown form is not valid: the host keeps it
+			key.Invoke(tree, new object[] { tree, new KeyEventArgs(Keys.Down) });
+			Assert.Equal("Text201", tree.SelectedNode.Text);
+			leave = true;
+			key.Invoke(tree, new object[] { tree, new KeyEventArgs(Keys.Down) });
+			Assert.Equal("Text202", tree.SelectedNode.Text);
+			window.Dispose();
 		}
 	}
 }
