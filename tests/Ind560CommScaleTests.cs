@@ -70,6 +70,10 @@ namespace Tests
 			Assert.True(m.InvokeFunction("validatecommconnections", Col("1")));
 			Assert.Equal("1", m.GetCurrentValue("rp0108", true));
 			Assert.Equal("3", m.GetCurrentValue("rp0208", true));
+			// A shareable assignment marks its port's use too.
+			m.SetVariable("99dc01", "4");
+			Assert.True(m.InvokeFunction("validatecommconnections", Col("1")));
+			Assert.Equal("3", m.GetCurrentValue("rp0108", true));
 
 			// Clearing takes the two-digit connection number and frees the port.
 			Assert.True(m.InvokeFunction("clearcommvalues", Col("01")));
@@ -119,6 +123,9 @@ namespace Tests
 			Assert.Equal("0.1.2", dt.Rows[1]["Location"]);
 			Assert.False(m.InvokeFunction("updatediscreteinput", Col("2", "0.1.2", "+", "pr0101")));
 			Assert.Contains("1:1969", m_Talk);
+			// So is another row's location for a row that has one.
+			Assert.False(m.InvokeFunction("updatediscreteinput", Col("0", "0.1.2", "+", "pr0101")));
+			Assert.Equal("0.1.1", dt.Rows[0]["Location"]);
 			Assert.False(m.InvokeFunction("updatediscreteinput", Col("2", "0.1.5", "+", "pr0101")));
 			Assert.Contains("1:1979", m_Talk);
 			Assert.True(m.InvokeFunction("updatediscreteinput", Col("2", "0.1.3", "-", "pr0101")));
