@@ -281,6 +281,19 @@ namespace Tests
 					Assert.Equal(dt.Rows[i][c].ToString(), dt2.Rows[i][c].ToString());
 		}
 
+		[Fact]
+		public void Ind560_LongTareDescriptionIsCutToItsField()
+		{
+			InSiteTerminal m = New560();
+			m.TerminalConnected = true;
+			DataTable dt = null;
+			m.LoadDataTable("TareTableList", "", ref dt);
+			dt.Rows.Add(1, 2.5m, "kg", "Box of thirty-two characters ...", 4, 10m, "2");
+			dt.Rows.Add(2, 0.125m, "lb", "Lid", 0, 0m, "3");
+			m.UpdateTable("TareTableList");
+			Assert.Equal(3 * 52, File.ReadAllBytes(Path.Combine(Terminal, "Tare.bin")).Length);
+		}
+
 		// --- IND780 -------------------------------------------------------------------------
 
 		[Fact]
