@@ -497,8 +497,8 @@ namespace Blade
 					string sValue = GetCurrentValue(sVariable, true);
 					// Without a placeholder the single value is one space-separated array;
 					// elements are taken from its start, so iFrom only shifts the output slots,
-					// and once the spaces run out the search restarts at 0, so e.g. "a b" with
-					// iCount 3 gives a, b, a b.
+					// and once the spaces run out the remaining slots are empty, so e.g. "a b"
+					// with iCount 3 gives a, b, "".
 					for (int nCount = iFrom + iCount, nSpacePos = 0, i = iFrom; i < nCount; i++)
 					{
 						int nNextSpacePos = sValue.IndexOf(" ", nSpacePos);
@@ -506,7 +506,7 @@ namespace Blade
 							arrStr[i - iFrom] = sValue.Substring(nSpacePos);
 						else
 							arrStr[i - iFrom] = sValue.Substring(nSpacePos, nNextSpacePos - nSpacePos);
-						nSpacePos = nNextSpacePos+1;
+						nSpacePos = nNextSpacePos < 0 ? sValue.Length : nNextSpacePos+1;
 					}
 					strArr.AddRange(arrStr);
 				}
