@@ -298,6 +298,9 @@ public partial class TableValueStore
                                 sAssignment = sFirst;
                                 sChannel = sLast;
                             }
+                            // DI or RI is taken from the channel only, not from the assignment.
+                            nDIPos = sChannel.IndexOf("DI");
+                            nRIPos = sChannel.IndexOf("RI");
 
                             // Only MOV and MOVNOT rungs drive a discrete point. Any other opcode
                             // is marked 3 (unknown) but keeps its original text.
