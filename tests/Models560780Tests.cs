@@ -315,6 +315,9 @@ namespace Tests
 			Assert.True(m.SetVariable("dc0107", 0, "99"));
 			Assert.Equal("99 15 0", m.GetCurrentValue("dc0107", true));
 			Assert.Equal("15", m.GetCurrentValue("dc0107", 1));
+			// A value with fewer elements than the terminal length has nothing past its end.
+			Assert.True(m.SetVariable("dc0107", "7 8"));
+			Assert.Equal("", m.GetCurrentValue("dc0107", 2));
 		}
 
 		[Fact]
