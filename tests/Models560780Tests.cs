@@ -387,6 +387,11 @@ namespace Tests
 
 			Feed("99\r\n");
 			Assert.Contains("11:Error! Read/Write error", m_Talk);
+
+			// A chunk of line breaks only is ignored; a lone line feed before a reply is skipped.
+			Feed("\r\n");
+			Feed("\n81\r\n");
+			Assert.Contains("11:Error! Parameter syntax error", m_Talk);
 		}
 	}
 }
