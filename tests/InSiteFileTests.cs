@@ -143,6 +143,26 @@ namespace Tests
 			Assert.Equal(new string[] { "Unable to read File. File belongs to product IND780" }, shown);
 		}
 
+		[Fact]
+		public void NewKeepsTheValuesWhenTheirSaveFails()
+		{
+			Choose("IND560");
+			Assert.True(m_Main.m_clProduct.SetVariable("ce0101", "3"));
+			Field("m_sFileName").SetValue(m_Main, Path.Combine(m_sFile, "setup.bcf"));
+			Field("m_bIsDefaultFile").SetValue(m_Main, false);
+
+			// Yes to saving the changes, then OK to the failed write (its folder is not there).
+			List<string> shown = new List<string>();
+			Timer yes = Answer("Yes", shown), ok = null;
+			yes.Tick += delegate { if (shown.Count > 0 && ok == null) { yes.Stop(); ok = Answer("OK", shown); } };
+			Click("m_miFileNew");
+			yes.Stop();
+			if (ok != null)
+				ok.Stop();
+			Assert.Equal(2, shown.Count);
+			Assert.Equal("3", m_Main.m_clProduct.GetCurrentValue("ce0101", true));
+		}
+
 		static IEnumerable<Control> Descendants(Control c)
 		{
 			foreach (Control child in c.Controls)
