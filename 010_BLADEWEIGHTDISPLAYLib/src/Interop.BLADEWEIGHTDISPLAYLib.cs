@@ -60,7 +60,7 @@ namespace BLADEWEIGHTDISPLAYLib {
         public void remove_OnKeyPress(_DBladeWeightDisplayEvents_OnKeyPressEventHandler handler) {
             System.Threading.Monitor.Enter(this);
             try {
-                int helperCount = this.m_aEventSinkHelpers.Count;
+                int helperCount = ((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
                 for (int i = 0; (i < helperCount); i = (i + 1)) {
                     _DBladeWeightDisplayEvents_SinkHelper sinkHelper = ((_DBladeWeightDisplayEvents_SinkHelper)(this.m_aEventSinkHelpers[i]));
                     // Only the first sink whose delegate equals the handler is removed, so a
