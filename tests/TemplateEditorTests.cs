@@ -103,6 +103,8 @@ namespace Tests
 				other.GetMessage = delegate(int id) { message = id; throw new InvalidOperationException(); };
 				Assert.False(other.ReadTemplate(file));
 				Assert.Equal(20195, message);
+				// The refused file is closed again, so it can be saved over.
+				new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 			}
 			finally { File.Delete(file); }
 		}
