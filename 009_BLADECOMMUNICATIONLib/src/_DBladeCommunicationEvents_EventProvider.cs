@@ -51,7 +51,7 @@ namespace BLADECOMMUNICATIONLib
 			System.Threading.Monitor.Enter(this);
 			try
 			{
-				int tmp = m_aEventSinkHelpers.Count;
+				int tmp = (m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count;
 				for (int i = 0; i < tmp; ++i)
 				{
 					_DBladeCommunicationEvents_SinkHelper tmp2 = (_DBladeCommunicationEvents_SinkHelper)m_aEventSinkHelpers[i];
@@ -104,7 +104,7 @@ namespace BLADECOMMUNICATIONLib
 			System.Threading.Monitor.Enter(this);
 			try
 			{
-				int tmp = m_aEventSinkHelpers.Count;
+				int tmp = (m_aEventSinkHelpers == null) ? 0 : m_aEventSinkHelpers.Count;
 				for (int i = 0; i < tmp; ++i)
 				{
 					_DBladeCommunicationEvents_SinkHelper tmp2 = (_DBladeCommunicationEvents_SinkHelper)m_aEventSinkHelpers[i];
