@@ -755,13 +755,13 @@ namespace Blade
 							sColHostType [nCount - 1] != "5" &&
 							sColHostType [nCount - 1] != "7" )
 						{
-							// Returns true at the first matching partner of type "9", "11" or "6",
-							// so later entries are not checked.
+							// A partner of type "9", "11" or "6" may share the connection; the
+							// later entries are still checked.
 							if ( sColHostType [nCount - 1] == "9" || 
 									sColHostType [nCount - 1] == "11" || 									
 									sColHostType [nCount - 1] == "6" )
 							{
-								return true;
+								continue;
 							}
 							productTalkHandler(1, "1850");
 							return false;
