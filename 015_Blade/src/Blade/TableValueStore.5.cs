@@ -1099,6 +1099,7 @@ namespace Blade
 			string sLevel = "xu{0}01";
 			string sLimit = "xu{0}03";
 			m_sAccessLevel = "";
+			m_byAccessLimit = 0;
 			string sID,tempName,haLevel,hsLevel;
 			int index = 1;
 			sID = String.Format(sLimit,index.ToString("D2"));
