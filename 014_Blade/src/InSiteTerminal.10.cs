@@ -853,6 +853,9 @@ public partial class InSiteTerminal
                                 {
                                     DIorRI = strPolCha;
                                 }
+                                // DI or RI is taken from the module field only, not from the assignment.
+                                nDILoc = DIorRI.IndexOf("DI");
+                                nRILoc = DIorRI.IndexOf("RI");
                                 if (sInOut != "E" && sInOut != "U")
                                 {
                                     dtRow[DIO_ISVALIDDIO] = 3; //invalid

@@ -263,7 +263,7 @@ public partial class InSiteTerminal
                     {
                         sData[i - iFrom] = s.Substring(nPos, nEnd - nPos);
                     }
-                    nPos = nEnd + 1;
+                    nPos = nEnd < 0 ? s.Length : nEnd + 1;
                 }
 				strCollect.AddRange(sData);
             }

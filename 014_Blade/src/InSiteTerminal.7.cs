@@ -769,7 +769,7 @@ public partial class InSiteTerminal {
 	}
 
     /// <summary>
-    /// Returns the total variable count, not the number matched. The collections stay empty when
+    /// Returns the number of variables added to the collections. The collections stay empty when
     /// sGroupID is not found.
     /// </summary>
     public int GetAllVariablesInfo(string sGroupID, out System.Collections.Specialized.StringCollection scVariableID, out System.Collections.Specialized.StringCollection scVariableName)
@@ -811,7 +811,7 @@ public partial class InSiteTerminal {
 		}
 		scVariableID = sc1;
 		scVariableName = sc2;
-		return iVariableCount;
+		return sc1.Count;
 	}
 
     public int GetMajorGroupsInfo(out System.Collections.Specialized.StringCollection scMajorGroupID, out System.Collections.Specialized.StringCollection scMajorGroupName)

@@ -951,9 +951,9 @@ public partial class InSiteTerminal
 					strElemData = strData.Substring(nScanStart, nNextSpace - nScanStart);
 					return strElemData;
 				}
-				// If a space is missing before the requested index, IndexOf gives -1 and the scan
-				// restarts at 0, so a short value can return the first element again rather than
-				// nothing.
+				// If a space is missing before the requested index, no further elements exist, so
+				// the scan stops and the method returns "".
+				if(-1 == nNextSpace) break;
 				nScanStart = nNextSpace+1;
 			}
 		}
