@@ -64,16 +64,27 @@ namespace Blade
 		//Kept this as static so that any class can use it to decrypt, encrypt without having an instance of this class
 		public static bool EncryptFile(DataSet dataSet, string sFile)
 		{
+			string sFilePlain = "";
 			try
 			{
-				// The XML is written in plain text first and then encrypted in place over the same
-				// path.
-				dataSet.WriteXml(sFile);
-				secManager.EncryptFile(secInfo, sFile, sFile);
+				// The XML is written in plain text to a temp file and encrypted onto the path.
+				sFilePlain = Path.GetTempFileName();
+				dataSet.WriteXml(sFilePlain);
+				secManager.EncryptFile(secInfo, sFilePlain, sFile);
 			}
 			catch (Exception e)
 			{
 				return false;
+			}
+			finally
+			{
+				try
+				{
+					File.Delete(sFilePlain);
+				}
+				catch
+				{
+				}
 			}
 
 			return true;

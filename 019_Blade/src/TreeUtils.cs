@@ -50,17 +50,26 @@ namespace Blade
 
 		public static bool EncryptFile(DataSet dataSet , string sFile)
 		{			
+			string sFilePlain = "";
 			try
 			{
-				dataSet.WriteXml(sFile);								
-				// Encrypts in place: the plain XML is written to the target path first, then
-				// overwritten.
-				secManager.EncryptFile(secInfo,sFile,sFile);
+				// The plain XML is written to a temp file first, then encrypted onto the target path.
+				sFilePlain = Path.GetTempFileName();
+				dataSet.WriteXml(sFilePlain);								
+				secManager.EncryptFile(secInfo,sFilePlain,sFile);
 			}
 			catch (System.Exception)
 			{
 				return false ;
 			}		
+			finally
+			{
+				try
+				{
+					File.Delete(sFilePlain);
+				}
+				catch{}
+			}
 			return true ;
 		}
 	}
