@@ -311,6 +311,32 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Ind310LoginWithAWrongPasswordAfterAGoodOneIsNotCompleted()
+		{
+			TerminalDataManager model = New310();
+			new Terminal310(model);
+			LoginAs("secret");
+			model.TerminalConnected = true;
+			Assert.True(model.LoginCompleted);
+			model.TerminalConnected = false;
+			LoginAs("wrong");
+			model.TerminalConnected = true;
+			Assert.False(model.LoginCompleted);
+		}
+
+		[Fact]
+		public void Ind310ArrayElementSetByIndexKeepsTheOtherElements()
+		{
+			TerminalDataManager model = New310();
+			Assert.True(model.SetVariable("CX0101", 0, "8388608"));
+			Assert.True(model.SetVariable("CX0101", 1, "4194304"));
+			Assert.Equal("8388608 4194304", model.GetCurrentValue("CX0101", true));
+			Assert.Equal("4194304", model.GetCurrentValue("CX0101", 1));
+			Assert.False(model.SetVariable("CX0101", 2, "1"));     // there is no third element
+			Assert.Equal("8388608 4194304", model.GetCurrentValue("CX0101", true));
+		}
+
+		[Fact]
 		public void Ind310LocalSettingWrittenTwiceSetsItsTerminalVariables()
 		{
 			TerminalDataManager model = New310();
