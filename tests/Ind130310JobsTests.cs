@@ -263,6 +263,11 @@ namespace Tests
 			model.InvokeFunction("startsmartcalibration", new StringCollection { "100 kg", "100 kg", "2", "2", "50 kg" });
 			Assert.Contains("1:1776", messages);
 
+			// Weights typed without a unit are taken as they are.
+			terminal.Sent.Clear();
+			Assert.True(model.InvokeFunction("startsmartcalibration", new StringCollection { "1000", "100", "2", "2", "50" }));
+			Assert.Contains("EW00,50C300000040", terminal.Sent);
+
 			// Clear sets the listed variables back to the definition's defaults.
 			Assert.True(model.InvokeFunction("clearvalues", new StringCollection { "XFINE01" }));
 			Assert.Equal("0", model.GetCurrentValue("XFINE01", true));
