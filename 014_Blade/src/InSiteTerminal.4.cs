@@ -249,21 +249,9 @@ public partial class InSiteTerminal
                 // and iCount 2 gives "5" and "7".
                 string s = GetCurrentValue(sTemp, true);
                 int iTotal = iFrom + iCount;
-                Int32 nPos = 0;
                 for (Int32 i = iFrom; i < iTotal; ++i)
                 {
-                    Int32 nEnd = s.IndexOf(" ", nPos);
-                    if (nEnd < 0)
-                    {
-                        // The last element has no trailing space, so it runs to the end of the
-                        // string.
-                        sData[i - iFrom] = s.Substring(nPos);
-                    }
-                    else
-                    {
-                        sData[i - iFrom] = s.Substring(nPos, nEnd - nPos);
-                    }
-                    nPos = nEnd < 0 ? s.Length : nEnd + 1;
+                    sData[i - iFrom] = GetArrayIndexedData(s, i);
                 }
 				strCollect.AddRange(sData);
             }
@@ -996,6 +984,9 @@ public partial class InSiteTerminal
                 for (Int32 i = 0; i < nArraySize; ++i)
                 {
                     Int32 nEndPos = sData.IndexOf(@" ", nStartPos);
+                    // No space before element nArrayIndex: the element is not there.
+                    if (nEndPos < 0)
+                        return false;
                     if (i == nArrayIndex - 1)
                     {
                         // Get the replaced string
@@ -1011,7 +1002,7 @@ public partial class InSiteTerminal
                 // Everything from the first space on is kept. Example: "10 20 30" with sValue "99"
                 // is written as "99 20 30".
                 Int32 nStartPos = sData.IndexOf(@" ", 0);
-                string sReplace = sValue + sData.Substring(nStartPos);
+                string sReplace = sValue + (nStartPos < 0 ? "" : sData.Substring(nStartPos));
                 return SetVariable(sVariableID, sReplace);
             }
         }
@@ -1020,7 +1011,7 @@ public partial class InSiteTerminal
             System.Console.WriteLine(@"IND560.cs SetVariable(string sVariableID, int nArrayIndex, string sValue) " + e.Message);
         }
 
-        return true;
+        return false;
     }
 
     /// <summary>

@@ -496,17 +496,12 @@ namespace Blade
 				{
 					string sValue = GetCurrentValue(sVariable, true);
 					// Without a placeholder the single value is one space-separated array;
-					// elements are taken from its start, so iFrom only shifts the output slots,
-					// and once the spaces run out the remaining slots are empty, so e.g. "a b"
-					// with iCount 3 gives a, b, "".
-					for (int nCount = iFrom + iCount, nSpacePos = 0, i = iFrom; i < nCount; i++)
+					// elements iFrom .. iFrom+iCount-1 are taken from it, and slots past its
+					// last element are empty, so e.g. "a b" with iFrom 0 and iCount 3 gives
+					// a, b, "".
+					for (int nCount = iFrom + iCount, i = iFrom; i < nCount; i++)
 					{
-						int nNextSpacePos = sValue.IndexOf(" ", nSpacePos);
-						if (nNextSpacePos < 0)
-							arrStr[i - iFrom] = sValue.Substring(nSpacePos);
-						else
-							arrStr[i - iFrom] = sValue.Substring(nSpacePos, nNextSpacePos - nSpacePos);
-						nSpacePos = nNextSpacePos < 0 ? sValue.Length : nNextSpacePos+1;
+						arrStr[i - iFrom] = GetArrayIndexedData(sValue, i);
 					}
 					strArr.AddRange(arrStr);
 				}
@@ -1091,6 +1086,9 @@ namespace Blade
 					for(int nSpaceFrom = 0, i = 0; i < nArrayLength;i ++)
 					{
 						int nSpaceNext = sCurrentValue.IndexOf(" " , nSpaceFrom);
+						// No space before element nArrayIndex: the element is not there.
+						if (nSpaceNext < 0)
+							return false;
 						// The match is found one step early: at i == nArrayIndex - 1 nSpaceNext is
 						// the space just before element nArrayIndex, so that space is the splice
 						// point.
@@ -1110,7 +1108,7 @@ namespace Blade
 				{
 					int nSpaceNext = sCurrentValue.IndexOf(" ", 0);
 					// Element 0 path: keeps the tail from the first space on.
-					string sComplete = sValue + sCurrentValue.Substring(nSpaceNext);
+					string sComplete = sValue + (nSpaceNext < 0 ? "" : sCurrentValue.Substring(nSpaceNext));
 					return SetVariable(sVariableID,sComplete);
 					
 				}
@@ -1119,9 +1117,8 @@ namespace Blade
 			{
 				Console.WriteLine("IND780.cs SetVariable(string sVariableID, int nArrayIndex, string sValue) " + exception.Message );
 			}
-			// Reached only after an exception is logged, so a write that threw still reports true
-			// here.
-			return true;
+			// Reached only after an exception is logged, so a write that threw reports false.
+			return false;
 		}
 
         public static byte[] GetABytesFromChar(char ch)
