@@ -148,8 +148,7 @@ public partial class TerminalDataManager
     {
         get
         {
-            string sReturn = "";
-            return sReturn;
+            return "";
         }
     }
 

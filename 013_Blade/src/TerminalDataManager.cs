@@ -603,8 +603,7 @@ public partial class TerminalDataManager {
                 bLast = true;
             }
             if (nLoop2 == nPos) {
-                string ret = sData.Substring(idx1, (idx2 - idx1));
-                return ret;
+                return sData.Substring(idx1, (idx2 - idx1));
             }
             if (bLast) {
                 break;

@@ -449,8 +449,7 @@ public partial class InSiteTerminal
             }
             if (iCount == nPos)
             {
-                string strEData = sData.Substring(nPrevPos, nPos1 - nPrevPos);
-                return strEData;
+                return sData.Substring(nPrevPos, nPos1 - nPrevPos);
             }
 
             // This is the last iteration

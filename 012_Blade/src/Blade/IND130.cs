@@ -282,8 +282,7 @@ namespace Blade
                 string sName = m_dtVariables.Rows[i]["Label"].ToString();
                 if(sName == sVariableID)
                 {
-                    string sDefault = m_dtVariables.Rows[i]["Default"].ToString();
-                    return sDefault;
+                    return m_dtVariables.Rows[i]["Default"].ToString();
                 }
             }
 
@@ -850,8 +849,7 @@ namespace Blade
                         case "XMTNSTV":
                         case "XZERTOL":
                         case "XLAST_RACK":
-                           string strEnum = GetMultilingualAllValues(sVals);
-                           return strEnum;
+                           return GetMultilingualAllValues(sVals);
                   }
                   return sVals;
              }
@@ -1063,8 +1061,7 @@ namespace Blade
                     string sTermType = m_dtVarTypes.Rows[iIndex]["Terminal"].ToString().ToUpper();
                     string sUIType = m_dtVarTypes.Rows[iIndex]["UI"].ToString().ToUpper();
                     string sVals = m_dtVariables.Rows[iIndex]["Values"].ToString();
-                    string sResult = GetEnumID(sVals, sValue);
-                    return sResult;
+                    return GetEnumID(sVals, sValue);
                 }
             }
 
@@ -3679,8 +3676,7 @@ namespace Blade
         {
             get
             {
-                string sVersion = "";
-                return sVersion;
+                return "";
             }
         }
 

@@ -634,8 +634,7 @@ namespace Blade
 							pos = sData.Length;
 						}
 
-						string tmpstr = sData.Substring(start, pos - start);
-						return tmpstr;
+						return sData.Substring(start, pos - start);
 					}
 					else
 					{

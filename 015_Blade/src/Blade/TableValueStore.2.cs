@@ -672,8 +672,7 @@ namespace Blade
 
 				if (nCounter == nPos)
 				{
-					string strExtract = sData.Substring(nStarted, nSpaceNext - nStarted);
-					return strExtract;
+					return sData.Substring(nStarted, nSpaceNext - nStarted);
 				}
 				if (bExit)
 				{

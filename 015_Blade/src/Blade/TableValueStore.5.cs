@@ -1353,8 +1353,7 @@ namespace Blade
 		{
 			get
 			{
-				string devInfo = "";
-				return devInfo;
+				return "";
 			}
 		}
 
@@ -1372,8 +1371,7 @@ namespace Blade
 		{
 			get
 			{
-				string prodVersion = "";
-				return prodVersion;
+				return "";
 			}
 		}
 		//
@@ -1420,8 +1418,7 @@ namespace Blade
 		//
 		public bool IsReportMustDisplay(string sSharedVar)
 		{
-			bool bReportDisplay = false;
-			return bReportDisplay;
+			return false;
 		}
 
 		//

@@ -875,8 +875,7 @@ namespace Blade
                         // The last element has no space after it, so the substring runs to the end
                         // of the value.
                         if(nEnd == -1) nEnd = sValue.Length;
-                        string temp = sValue.Substring(nSrt, nEnd - nSrt);
-                        return temp;
+                        return sValue.Substring(nSrt, nEnd - nSrt);
                     }
                     // When no space is found, no further elements exist, so the search stops
                     // and the method returns "".

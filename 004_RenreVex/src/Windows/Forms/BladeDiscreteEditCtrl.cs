@@ -292,8 +292,7 @@ namespace RenreVex.Windows.Forms
 		{
 			get
 			{
-				string text = string.Format("{0}.{1}.{2}", Text1.Text, Text2.Text, Text3.Text);
-					return text;
+				return string.Format("{0}.{1}.{2}", Text1.Text, Text2.Text, Text3.Text);
 			}
 
 			set
