@@ -21,7 +21,7 @@ public partial class InSiteTerminal
         if (LookupCaches.ValueLookup == null)
         {
             Hashtable          varControlMap;
-            varControlMap = new Hashtable(20, (float)0.5);
+            varControlMap = new Hashtable(20, 0.5F);
             varControlMap.Add("targetid",       0);
             varControlMap.Add("targetdesc",     1);
             varControlMap.Add("targetwt",       2);
@@ -747,7 +747,7 @@ public partial class InSiteTerminal
         if (LookupCaches.ScaleCache == null)
         {
             Hashtable m_varLocalMap;
-            m_varLocalMap = new Hashtable(42, (float)0.5);
+            m_varLocalMap = new Hashtable(42, 0.5F);
             m_varLocalMap.Add("99AX02", 0);
             m_varLocalMap.Add("99DC01", 1);
             m_varLocalMap.Add("99DC02", 2);

@@ -508,7 +508,7 @@ namespace Blade
 
             // The gap above and below the contents is 2% of the page height; a 1000-unit page
             // gives 20.
-            float fOffset = PageRect.Height * (float)2 / 100;
+            float fOffset = PageRect.Height * 2 / 100;
             // Page count is only known after a dry run. The same renderers run with drawing off to
             // walk every section, then the cursors are reset so the real drawing starts again at
             // the first section. The total-pages tag in headers and footers reads m_nTotalPages,

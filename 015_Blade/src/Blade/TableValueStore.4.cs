@@ -782,31 +782,31 @@ namespace Blade
 		{
 			if(HashtableRegistry.NonaryTable==null)
 			{
-				Hashtable funcHash = new Hashtable(46,(float)0.5);
-				funcHash.Add("loaddefaultsoftkeys",(int)0);
-				funcHash.Add("validatecommconnections",(int)1);
-				funcHash.Add("updateratedcelloutput",(int)2);
-				funcHash.Add("clearcommvalues", (int) 3 );
-				funcHash.Add("clearvalues", (int) 4 );
-				funcHash.Add("verifyuserinfo", (int) 5 );
-				funcHash.Add("verifyftpuserinfo", (int) 6 );
+				Hashtable funcHash = new Hashtable(46,0.5F);
+				funcHash.Add("loaddefaultsoftkeys", 0);
+				funcHash.Add("validatecommconnections", 1);
+				funcHash.Add("updateratedcelloutput", 2);
+				funcHash.Add("clearcommvalues", 3);
+				funcHash.Add("clearvalues", 4);
+				funcHash.Add("verifyuserinfo", 5);
+				funcHash.Add("verifyftpuserinfo", 6);
 
-				funcHash.Add("resetapplication", (int) 7 );
-				funcHash.Add("resetterminal", (int) 8 );
-				funcHash.Add("resetcommunication", (int) 9 );
-				funcHash.Add("resetmaintenance", (int) 10 );
-				funcHash.Add("resetscale", (int) 11 );
-				funcHash.Add("invoketemplateeditor", (int) 12 );
-				funcHash.Add("resetall", (int) 13 );
-				funcHash.Add("addnewrecord", (int) 14 );
-				funcHash.Add("deletetablerow", (int) 15 );
+				funcHash.Add("resetapplication", 7);
+				funcHash.Add("resetterminal", 8);
+				funcHash.Add("resetcommunication", 9);
+				funcHash.Add("resetmaintenance", 10);
+				funcHash.Add("resetscale", 11);
+				funcHash.Add("invoketemplateeditor", 12);
+				funcHash.Add("resetall", 13);
+				funcHash.Add("addnewrecord", 14);
+				funcHash.Add("deletetablerow", 15);
 
-				funcHash.Add("resettaretable", (int) 16 );
-				funcHash.Add("resetchangelog", (int) 17 );
-				funcHash.Add("reseterrorlog", (int) 18 );
-				funcHash.Add("resetmaintenancelog", (int) 19 );
-				funcHash.Add("resettargettable", (int) 20 );
-				funcHash.Add("calculateandupdateminweigh", (int) 21 );
+				funcHash.Add("resettaretable", 16);
+				funcHash.Add("resetchangelog", 17);
+				funcHash.Add("reseterrorlog", 18);
+				funcHash.Add("resetmaintenancelog", 19);
+				funcHash.Add("resettargettable", 20);
+				funcHash.Add("calculateandupdateminweigh", 21);
 
 				HashtableRegistry.NonaryTable = funcHash;
 			}
