@@ -18,18 +18,18 @@ namespace Blade
 		private BladeForm m_bParentForm = null;
 
 		public delegate void ControlEvent(object sender, ControlEventArgs btnEventArgs);
-		private ControlEvent ag ;
+		private ControlEvent m_OnControlEvent ;
 		public event ControlEvent OnControlEvent
 		{
-			add {	ag += value; }
-			remove { ag -= value; }
+			add {	m_OnControlEvent += value; }
+			remove { m_OnControlEvent -= value; }
 		}
 		public delegate void ParameterValueChange(string sParamName, string sParamValue);
-		private ParameterValueChange ah ;
+		private ParameterValueChange m_OnParameterValueChange ;
 		public event ParameterValueChange OnParameterValueChange
 		{
-			add {	ah += value; }
-			remove { ah -= value; }
+			add {	m_OnParameterValueChange += value; }
+			remove { m_OnParameterValueChange -= value; }
 		}
 		string m_sControlId;
 		ControlEventArgs m_GotFocusArgs;
@@ -177,11 +177,11 @@ namespace Blade
 
 		public delegate void ButtonEventsHandler(object sender, ButtonEventArgs btnEvent);
 
-		private ButtonEventsHandler ai;
+		private ButtonEventsHandler m_OnButtonEvent;
 		public event ButtonEventsHandler OnButtonEvent
 		{
-			add {	ai += value; }
-			remove { ai -= value; }
+			add {	m_OnButtonEvent += value; }
+			remove { m_OnButtonEvent -= value; }
 		}
 
 		public ControlEventArgs GotFocusArgs
@@ -224,17 +224,17 @@ namespace Blade
      
 		private void BladeListCtrl_GotFocus(object sender, EventArgs e)
 		{
-			if(ag != null && this.GotFocusArgs != null)
+			if(m_OnControlEvent != null && this.GotFocusArgs != null)
 			{
-				ag(this, this.GotFocusArgs);  //to fire the control event, in the form class
+				m_OnControlEvent(this, this.GotFocusArgs);  //to fire the control event, in the form class
 			}
 		}
 
 		private void BladeListCtrl_LostFocus(object sender, EventArgs e)
 		{
-			if(ag != null && this.LostFocusArgs != null)
+			if(m_OnControlEvent != null && this.LostFocusArgs != null)
 			{
-				ag(this, this.LostFocusArgs);  //to fire the control event, in the form class
+				m_OnControlEvent(this, this.LostFocusArgs);  //to fire the control event, in the form class
 			}
 		}
 
