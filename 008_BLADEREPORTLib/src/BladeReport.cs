@@ -168,9 +168,9 @@ namespace BLADEREPORTLib {
     }
 
     public void Dispose() {
-      // Finalize does the teardown here; suppressing afterwards keeps the finalizer from running
-      // it a second time.
-      Finalize();
+      // Teardown unadvises the sinks and releases the connection point; the finalizer is then
+      // suppressed.
+      Teardown();
       System.GC.SuppressFinalize(this);
     }
 

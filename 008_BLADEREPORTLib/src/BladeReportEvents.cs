@@ -39,7 +39,7 @@ namespace BLADEREPORTLib {
     /// The teardown Dispose runs: every sink helper is unadvised and the connection point is
     /// released. Nothing is held before Init has run.
     /// </summary>
-    private void Finalize() {
+    private void Teardown() {
       lock (this) {
         if (m_ConnectionPoint == null) return;
         foreach (_DBladeReportEvents_SinkHelper helper in m_aEventSinkHelpers)
