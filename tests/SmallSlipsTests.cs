@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Small jobs of issue 13: File New after a note (InSite), Cut then Paste in the Template
+	/// Small jobs: File New after a note (InSite), Cut then Paste in the Template
 	/// Editor's grid, and the Template Editor's IND310 template read and write over its link.
 	/// </summary>
 	public class SmallSlipsTests
