@@ -25,7 +25,7 @@ internal class HashtableRegistry
     internal static System.Collections.Hashtable NonaryTable = null;
     internal static System.Collections.Hashtable DenaryTable = null;
 
-    // The IND560 model's tables; 014 names this class LookupCaches.
+    // The IND560 model's tables; InSiteTerminal names this class LookupCaches.
     internal static Hashtable MapCache = null;
     internal static Hashtable IndexCache = null;
     internal static Hashtable ValueLookup = null;

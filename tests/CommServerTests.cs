@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// ucCommServer (026) over Ethernet: to the terminal stand-in, to no one, and to a bare socket
+	/// ucCommServer over Ethernet: to the terminal stand-in, to no one, and to a bare socket
 	/// that checks each frame's bytes both ways.
 	/// </summary>
 	public class CommServerTests

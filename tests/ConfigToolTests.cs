@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The configuration tool (016): its start with the shipped data beside it, and its FTP client
+	/// The configuration tool: its start with the shipped data beside it, and its FTP client
 	/// against a loopback FTP server.
 	/// </summary>
 	public class ConfigToolTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The forms engine (005) driven as the configuration tool (016 frmBladeMain) drives it: a
+	/// The forms engine driven as the configuration tool (frmBladeMain) drives it: a
 	/// BladeForm in a panel of a shown window, its events answered by the host.
 	/// </summary>
 	public class FormsEngineTests : IDisposable
@@ -47,7 +47,7 @@ namespace Tests
 				if (e == null)
 					return;
 				formEvents.Add(e);
-				// 016 ProcessFormEvents.ProcessEvents: read the variables into the form, then refresh its UI list
+				// ProcessFormEvents.ProcessEvents: read the variables into the form, then refresh its UI list
 				foreach (string var in e.ReadVariables.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (form.IsComboVariable(var))

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The terminal models IND130 (012) and IND310 (013, TerminalDataManager), made as BladeProduct
+	/// The terminal models IND130 and IND310 (TerminalDataManager), made as BladeProduct
 	/// makes them, with a simulated terminal behind their events.
 	/// </summary>
 	public class Models130310Tests

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The security file format (018), the message translator (006) and the tree view (019).
+	/// The security file format, the message translator and the tree view.
 	/// </summary>
 	public class SharedPartsTests
 	{

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The Template Editor: the code emitter (024), the .tpr file (025 FileHeader), the record grid
+	/// The Template Editor: the code emitter, the .tpr file (FileHeader), the record grid
 	/// (Layout) and the program's template load path through the parser control.
 	/// </summary>
 	public class TemplateEditorTests

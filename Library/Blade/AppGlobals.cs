@@ -23,7 +23,7 @@ namespace Blade {
 		EnableAndReload,
 		DisableAndReload,
 
-		// The names the tree (019), the forms engine (005) and the program (016) use.
+		// The names the tree, the forms engine and the program use.
 		RefreshNone = None, NO_CHANGE = None, REFRESH_NONE = None,
 		SHOW = Show, REFRESH_SHOW = Show, REFRESHTYPE_VISABLE = Show,
 		HIDE = Hide, REFRESH_HIDE = Hide, REFRESHTYPE_INVISABLE = Hide,
@@ -52,7 +52,7 @@ namespace Blade {
 		PAGEUP_NODE,
 		PAGEDOWN_NODE,
 
-		// The names the tree (019) and the program (016) use.
+		// The names the tree and the program use.
 		TOP_NODE = FIRST_NODE, TREE_NODE_POSITION_TOP = FIRST_NODE,
 		PREVIOUS_NODE = PREV_NODE, TREE_NODE_POSITION_BOTTOM = LAST_NODE
 	};

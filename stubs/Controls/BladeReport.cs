@@ -1,4 +1,4 @@
-// Stand-in for the maker's BladeReport ActiveX control (002/008), which cannot run here: there is
+// Stand-in for the maker's BladeReport ActiveX control (AxBLADEREPORTLib, BLADEREPORTLib), which cannot run here: there is
 // no COM under Mono. AxBladeReport takes this class as its control on Mono (Blade.ActiveXStandIn
 // finds it by the control's CLSID). It keeps the report tree the program builds with AddChild and
 // shows the print dialog: the checkable tree, the printer, print to file, manual duplex and the

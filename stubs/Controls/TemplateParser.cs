@@ -1,4 +1,4 @@
-// Stand-in for the maker's template parser ActiveX control (TEMPLATEPARSERLib, 003/020), which
+// Stand-in for the maker's template parser ActiveX control (AxTEMPLATEPARSERLib, TEMPLATEPARSERLib), which
 // cannot run here. It parses the terminal template language the editor's TemplateCodeEmitter
 // writes (literal strings with repeat, justification and zero fill, new lines, repeated and
 // special characters, shared-data fields, nested pt01kk template calls, the !/E0 end) and reports

@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Stand-in for the IND310 terminal's database (ODBC DSN Sabre310): with Debian's PostgreSQL
 # running (and unixodbc, odbc-postgresql installed), creates the role and database the program's
-# connection string names (UID root, DATABASE Sabre), the tables its SQL names (013_Blade
-# TerminalDataManager.5.cs/.6.cs), and the DSN Sabre310 in ~/.odbc.ini. Installs nothing.
+# connection string names (UID root, DATABASE Sabre), the tables its SQL names
+# (TerminalDataManager.OdbcTables.cs, TerminalDataManager.ReadWriteAll.cs), and the DSN Sabre310 in ~/.odbc.ini. Installs nothing.
 set -e
 psql_() { su postgres -c "psql -q -v ON_ERROR_STOP=1 $*"; }
 psql_ "-tc \"SELECT 1 FROM pg_roles WHERE rolname='root'\"" | grep -q 1 || psql_ "-c \"CREATE ROLE root LOGIN PASSWORD 'YOUR_PASSWORD'\""
