@@ -17,12 +17,12 @@ internal class HashtableRegistry
     internal static System.Collections.Hashtable PrimaryTable = null;
     internal static System.Collections.Hashtable SecondaryTable = null;
     internal static System.Collections.Hashtable TertiaryTable = null;
-    internal static System.Collections.Hashtable QuaternaryTable = null;
-    internal static System.Collections.Hashtable QuinaryTable = null;
-    internal static System.Collections.Hashtable SenaryTable = null;
+    internal static System.Collections.Hashtable SetVariableCases = null;
+    internal static System.Collections.Hashtable ResponseCommands = null;
+    internal static System.Collections.Hashtable DataTypes = null;
     internal static System.Collections.Hashtable SeptenaryTable = null;
     internal static System.Collections.Hashtable OctonaryTable = null;
-    internal static System.Collections.Hashtable NonaryTable = null;
+    internal static System.Collections.Hashtable FunctionCases = null;
     internal static System.Collections.Hashtable DenaryTable = null;
 
     // The IND560 model's tables; InSiteTerminal names this class LookupCaches.

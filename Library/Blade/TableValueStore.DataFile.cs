@@ -622,7 +622,7 @@ public partial class TableValueStore
 
     public bool ProcessDataFromTerminal(Byte[] byData, int iLen)
     {
-        if (HashtableRegistry.QuinaryTable == null) 
+        if (HashtableRegistry.ResponseCommands == null) 
         {
             // The reply code table is built once and shared through HashtableRegistry, so later
             // calls reuse it. Each code may be added only once, because Hashtable.Add throws on a
@@ -638,7 +638,7 @@ public partial class TableValueStore
             hCommand.Add("83", (int) RESPONSE_COMMAND.ERROR_CMD_NOT_FOUND);
             hCommand.Add("93", (int) RESPONSE_COMMAND.ERROR_ACCESS);
             hCommand.Add("99", (int) RESPONSE_COMMAND.ERROR_READWRITE);
-            HashtableRegistry.QuinaryTable = hCommand;
+            HashtableRegistry.ResponseCommands = hCommand;
         }            
         int i;
         for (i = 0; i < iLen; i++)
@@ -661,7 +661,7 @@ public partial class TableValueStore
         string sResponse = System.Text.Encoding.ASCII.GetString(byData,i,2);
         i = i + 2;
         
-        object oCommand = HashtableRegistry.QuinaryTable[sResponse];
+        object oCommand = HashtableRegistry.ResponseCommands[sResponse];
         switch (oCommand == null ? -1 : (int) oCommand) 
         {
                 
@@ -860,7 +860,7 @@ public partial class TableValueStore
 
     String ConvertTerminalDataToString(String sVariableID, String sRxResponse)
     {
-        if( HashtableRegistry.SenaryTable == null )
+        if( HashtableRegistry.DataTypes == null )
         {
             Hashtable hDataType = new Hashtable( 26, .5f );
             hDataType.Add( "BL", (int) VARIABLE_DATA.BOOLEAN );
@@ -875,7 +875,7 @@ public partial class TableValueStore
             hDataType.Add( "AL", (int) VARIABLE_DATA.ARRAY_OF_LONG );
             hDataType.Add( "S", (int) VARIABLE_DATA.STRING );
             hDataType.Add( "STRUCT", (int) VARIABLE_DATA.STRUCT );
-            HashtableRegistry.SenaryTable = hDataType;
+            HashtableRegistry.DataTypes = hDataType;
         }
         string sDataType, sGroupCode, sGroupName, sSubGroup, sDefaultValue, sBuildLabel, sContext;
         int iAreaCode, iVariableIndex;
@@ -887,7 +887,7 @@ public partial class TableValueStore
         sRxResponse = sRxResponse.Trim();
 
         sDataType = sDataType.Trim();
-        object oDataType = HashtableRegistry.SenaryTable[ sDataType.ToUpper() ];
+        object oDataType = HashtableRegistry.DataTypes[ sDataType.ToUpper() ];
         switch (oDataType == null ? -1 : (int) oDataType )
         {                                                
             case (int) VARIABLE_DATA.STRUCT:

@@ -780,7 +780,7 @@ namespace Blade
 		/// </summary>
 		public bool InvokeFunction(string sFunc, StringCollection sCol)
 		{
-			if(HashtableRegistry.NonaryTable==null)
+			if(HashtableRegistry.FunctionCases==null)
 			{
 				Hashtable funcHash = new Hashtable(46,0.5F);
 				funcHash.Add("loaddefaultsoftkeys", 0);
@@ -808,11 +808,11 @@ namespace Blade
 				funcHash.Add("resettargettable", 20);
 				funcHash.Add("calculateandupdateminweigh", 21);
 
-				HashtableRegistry.NonaryTable = funcHash;
+				HashtableRegistry.FunctionCases = funcHash;
 			}
 
 			string sFunction = sFunc.ToLower();
-			object oFuncIndex = HashtableRegistry.NonaryTable[sFunction];
+			object oFuncIndex = HashtableRegistry.FunctionCases[sFunction];
 			if ( oFuncIndex == null )
 			{
 				Console.WriteLine("IND780 InvokeFunction Specified Function not found");

@@ -20,7 +20,7 @@ public partial class TableValueStore
             // The code-to-case lookup is built once and shared via HashtableRegistry, so the case
             // numbers in the switch below must stay in step with the values added here. Adding a
             // key twice throws from Hashtable.Add.
-            if (HashtableRegistry.QuaternaryTable == null)
+            if (HashtableRegistry.SetVariableCases == null)
             {
                 System.Collections.Hashtable variableIDs = new Hashtable(226, 0.5f);
                 variableIDs.Add("99APPROVAL", 0);
@@ -136,7 +136,7 @@ public partial class TableValueStore
                 variableIDs.Add("99KH0102", 110);
                 variableIDs.Add("99KH0103", 111);
                 variableIDs.Add("99KH0104", 112);
-                HashtableRegistry.QuaternaryTable = variableIDs;
+                HashtableRegistry.SetVariableCases = variableIDs;
             }
 
             try
@@ -213,7 +213,7 @@ public partial class TableValueStore
                 {
                     // An ID missing from the table yields null and falls through with num_keys 0,
                     // so only the composite value is stored.
-                    object variableIndex = HashtableRegistry.QuaternaryTable[sVariableID.ToUpper()];
+                    object variableIndex = HashtableRegistry.SetVariableCases[sVariableID.ToUpper()];
                     if (variableIndex != null)
                     {
                     switch ((int)variableIndex)
