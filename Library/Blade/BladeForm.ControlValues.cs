@@ -434,7 +434,6 @@ namespace Blade
         {
             Control bControl;
             int num;
-            int num1;
 			BladeTextBox bTextBox;
 			BladeLabel	bLabel;
 			BladeComboBox	bCombo;
@@ -567,8 +566,7 @@ namespace Blade
 				// by ID, ignoring case, supplies its DefaultValue.
 				if (this.m_LocalVariables != null)
 				{
-					num1 = this.m_LocalVariables.Length;
-					for (int i = 0; i < num1; i++)
+					for (int i = 0; i < this.m_LocalVariables.Length; i++)
 					{
 						LocalVariables lclTemp = this.m_LocalVariables[i];
 						if (lclTemp != null)

@@ -779,7 +779,7 @@ public partial class InSiteTerminal
             {
 				return;
             }
-            string text0 = String.Format(m_sCalText, nScale.ToString("D1"));
+            string sCalElement = String.Format(m_sCalText, nScale.ToString("D1"));
 			string myRow;
             for (int i = 0; i < dtCalTest.Rows.Count; i++)
             {
@@ -788,7 +788,7 @@ public partial class InSiteTerminal
                 myRow = dtCalTest.Rows[i][CALTEST_STEP].ToString() + "," + dtCalTest.Rows[i][CALTEST_TESTLOAD].ToString() + "," +
                     dtCalTest.Rows[i][CALTEST_TOLERANCE].ToString() + "," + dtCalTest.Rows[i][CALTEST_PROMPT1].ToString() + "," +
                     dtCalTest.Rows[i][CALTEST_PROMPT2].ToString() + "," + dtCalTest.Rows[i]["Units"].ToString();
-				textWriter.WriteStartElement(text0);
+				textWriter.WriteStartElement(sCalElement);
                 textWriter.WriteStartElement(CALTEST_STEP);
                 textWriter.WriteString(myRow);
                 textWriter.WriteEndElement();
