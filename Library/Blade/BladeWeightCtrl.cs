@@ -466,16 +466,10 @@ namespace Blade
                 {
                     // A second separator, '.' or ',', is refused unless the current selection
                     // contains the existing one, because typing then replaces that selection.
-                    if (e.KeyChar == '.')
+                    if (e.KeyChar == '.' || e.KeyChar == ',')
                     {
                         int index = m_txtWtValue.Text.Replace(',', '.').IndexOf(".");
                         if ((index != -1) && (m_txtWtValue.SelectedText.Replace(',', '.').IndexOf(".") == -1))
-                            e.Handled = true;
-                    }
-                    else if (e.KeyChar == ',')
-                    {
-                        int index = m_txtWtValue.Text.Replace('.', ',').IndexOf(",");
-                        if ((index != -1) && (m_txtWtValue.SelectedText.Replace('.', ',').IndexOf(",") == -1))
                             e.Handled = true;
                     }
                 }
