@@ -1096,11 +1096,10 @@ public partial class TableValueStore
                     ++iSecCount;
                 }
             }
-            for (int j = 0; j < iSecCount; j++)
-            {
-                scGroups.Add(scTemp1[j]);
-                scGroupNames.Add(scTemp2[j]);
-            }
+            Array.Resize(ref scTemp1, iSecCount);
+            Array.Resize(ref scTemp2, iSecCount);
+            scGroups.AddRange(scTemp1);
+            scGroupNames.AddRange(scTemp2);
         }
         catch(Exception fEx) 
         {
