@@ -8,6 +8,46 @@ namespace TemplateEditor
     public partial class TemplateEditorForm : System.Windows.Forms.Form
      {
         /// <summary>
+        /// Adds the empty clipboard tables, ClipboardItems and Records, and the relation between
+        /// them to the settings data set.
+        /// </summary>
+        private void AddClipboardTables()
+        {
+            m_ClipboardDataTable = m_ClipboardDataSet.Tables.Add("ClipboardItems");
+            m_ClipboardRecordsTable = m_ClipboardDataSet.Tables.Add("Records");
+            m_ClipboardDataTable.Columns.Add("ID");
+            m_ClipboardDataTable.Columns.Add("Name");
+            m_ClipboardDataTable.Columns.Add("TipText");
+            m_ClipboardDataTable.Columns.Add("ShuffleIndex");
+            m_ClipboardRecordsTable.Columns.Add("TableID");
+            m_ClipboardRecordsTable.Columns.Add("TemplateID");
+            m_ClipboardRecordsTable.Columns.Add("Type");
+            m_ClipboardRecordsTable.Columns.Add("Data");
+            m_ClipboardRecordsTable.Columns.Add("DataLength");
+            m_ClipboardRecordsTable.Columns.Add("Justification");
+            m_ClipboardRecordsTable.Columns.Add("RecordLength");
+            m_ClipboardRecordsTable.Columns.Add("SharePrefix");
+            m_ClipboardRecordsTable.Columns.Add("TemplateToken");
+            m_ClipboardRecordsTable.Columns.Add("NewRecord");
+            m_ClipboardRecordsTable.Columns.Add("EOL");
+            m_ClipboardRecordsTable.Columns.Add("Color");
+            m_ClipboardRecordsTable.Columns.Add("RecordStatus");
+            m_ClipboardRecordsTable.Columns.Add("SplValue");
+            m_ClipboardRecordsTable.Columns.Add("LeadZero");
+
+            // The relation name "MyDataRel" is how the relation is found again after
+            // loading, so both must stay in step. Passing true adds constraints that tie
+            // every Records.TableID to a ClipboardItems.ID.
+            m_ClipboardTableRel = new System.Data.DataRelation("MyDataRel",
+                m_ClipboardDataSet.Tables["ClipboardItems"].Columns["ID"],
+                m_ClipboardDataSet.Tables["Records"].Columns["TableID"], true);
+            // A nested relation writes each record inside its parent clipboard item when
+            // the data set is saved as XML.
+            m_ClipboardTableRel.Nested = true;
+            m_ClipboardDataSet.Relations.Add(m_ClipboardTableRel);
+        }
+
+        /// <summary>
         /// Loads the clipboard, last-used shared data, recent files and view settings from the
         /// settings file. When there is no file, it builds the same tables empty with default
         /// settings. Any exception is swallowed, leaving whatever was loaded up to that point.
@@ -21,8 +61,7 @@ namespace TemplateEditor
                 System.IO.FileStream fileStr = null;
                 if (!(File.Exists(m_szSettingsFileName))) // if file doesn't exist, create an empty dataset
                 {
-                    m_ClipboardDataTable = m_ClipboardDataSet.Tables.Add("ClipboardItems");
-                    m_ClipboardRecordsTable = m_ClipboardDataSet.Tables.Add("Records");
+                    AddClipboardTables();
                     m_ClipboardShuffleTable = m_ClipboardDataSet.Tables.Add("LastClip");
                     m_DefSettingsTable = m_ClipboardDataSet.Tables.Add("Settings");
                     // Columns added by name alone are string columns, so every value here is
@@ -31,36 +70,6 @@ namespace TemplateEditor
                     dr = m_ClipboardShuffleTable.NewRow();
                     dr["Index"] = "0";
                     m_ClipboardShuffleTable.Rows.Add(dr);
-                    m_ClipboardDataTable.Columns.Add("ID");
-                    m_ClipboardDataTable.Columns.Add("Name");
-                    m_ClipboardDataTable.Columns.Add("TipText");
-                    m_ClipboardDataTable.Columns.Add("ShuffleIndex");
-                    m_ClipboardRecordsTable.Columns.Add("TableID");
-                    m_ClipboardRecordsTable.Columns.Add("TemplateID");
-                    m_ClipboardRecordsTable.Columns.Add("Type");
-                    m_ClipboardRecordsTable.Columns.Add("Data");
-                    m_ClipboardRecordsTable.Columns.Add("DataLength");
-                    m_ClipboardRecordsTable.Columns.Add("Justification");
-                    m_ClipboardRecordsTable.Columns.Add("RecordLength");
-                    m_ClipboardRecordsTable.Columns.Add("SharePrefix");
-                    m_ClipboardRecordsTable.Columns.Add("TemplateToken");
-                    m_ClipboardRecordsTable.Columns.Add("NewRecord");
-                    m_ClipboardRecordsTable.Columns.Add("EOL");
-                    m_ClipboardRecordsTable.Columns.Add("Color");
-                    m_ClipboardRecordsTable.Columns.Add("RecordStatus");
-                    m_ClipboardRecordsTable.Columns.Add("SplValue");
-                    m_ClipboardRecordsTable.Columns.Add("LeadZero");
-
-                    // The relation name "MyDataRel" is how the relation is found again after
-                    // loading, so both must stay in step. Passing true adds constraints that tie
-                    // every Records.TableID to a ClipboardItems.ID.
-                    m_ClipboardTableRel = new System.Data.DataRelation("MyDataRel",
-                        m_ClipboardDataSet.Tables["ClipboardItems"].Columns["ID"],
-                        m_ClipboardDataSet.Tables["Records"].Columns["TableID"], true);
-                    // A nested relation writes each record inside its parent clipboard item when
-                    // the data set is saved as XML.
-                    m_ClipboardTableRel.Nested = true;
-                    m_ClipboardDataSet.Relations.Add(m_ClipboardTableRel);
 
                     m_LastusedTable = m_ClipboardDataSet.Tables.Add("LastUsedSD");
                     m_LastusedTable.Columns.Add("SharedData");
@@ -145,40 +154,10 @@ namespace TemplateEditor
                     dr1["Index"] = "0";
                     m_ClipboardShuffleTable.Rows.Add(dr1);
                 }
-                if (null == m_ClipboardDataTable)
+                // A file saved with no clipboard items holds neither table, nor their relation.
+                if (null == m_ClipboardDataTable && null == m_ClipboardRecordsTable)
                 {
-                    m_ClipboardDataTable = m_ClipboardDataSet.Tables.Add("ClipboardItems");
-                    m_ClipboardDataTable.Columns.Add("ID");
-                    m_ClipboardDataTable.Columns.Add("Name");
-                    m_ClipboardDataTable.Columns.Add("TipText");
-                    m_ClipboardDataTable.Columns.Add("ShuffleIndex");
-                    if (null == m_ClipboardRecordsTable)
-                    {
-                        m_ClipboardRecordsTable = m_ClipboardDataSet.Tables.Add("Records");
-                        m_ClipboardRecordsTable.Columns.Add("TableID");
-                        m_ClipboardRecordsTable.Columns.Add("TemplateID");
-                        m_ClipboardRecordsTable.Columns.Add("Type");
-                        m_ClipboardRecordsTable.Columns.Add("Data");
-                        m_ClipboardRecordsTable.Columns.Add("DataLength");
-                        m_ClipboardRecordsTable.Columns.Add("Justification");
-                        m_ClipboardRecordsTable.Columns.Add("RecordLength");
-                        m_ClipboardRecordsTable.Columns.Add("SharePrefix");
-                        m_ClipboardRecordsTable.Columns.Add("TemplateToken");
-                        m_ClipboardRecordsTable.Columns.Add("NewRecord");
-                        m_ClipboardRecordsTable.Columns.Add("EOL");
-                        m_ClipboardRecordsTable.Columns.Add("Color");
-                        m_ClipboardRecordsTable.Columns.Add("RecordStatus");
-                        m_ClipboardRecordsTable.Columns.Add("SplValue");
-                        m_ClipboardRecordsTable.Columns.Add("LeadZero");
-                        if (null == m_ClipboardTableRel)
-                        {
-                            m_ClipboardTableRel = new System.Data.DataRelation("MyDataRel",
-                                m_ClipboardDataTable.Columns["ID"],
-                                m_ClipboardRecordsTable.Columns["TableID"], true);
-                            m_ClipboardTableRel.Nested = true;
-                            m_ClipboardDataSet.Relations.Add(m_ClipboardTableRel);
-                        }
-                    }
+                    AddClipboardTables();
                 }
 
                 string szMyDataName = "";
