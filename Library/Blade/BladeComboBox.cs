@@ -159,15 +159,15 @@ namespace Blade
 
 		private void BladeComboBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			// The flag is cleared by the change it announced, also while the control is hidden,
+			// disabled or has no handler, so the next change the user makes is reported.
+			if(m_bUpdateValues == true)
+			{
+				m_bUpdateValues = false;
+				return;
+			}
 			if(OnControlEvent != null  && Enabled == true && Visible == true && m_SelEventArgs != null)
 			{
-				// The flag is cleared only when an event would otherwise be raised; it stays set
-				// while the control is hidden, disabled or has no handler.
-				if(m_bUpdateValues == true)
-				{
-					m_bUpdateValues = false;
-					return;
-				}
 				FireComboEvent();
 			}
 		}
