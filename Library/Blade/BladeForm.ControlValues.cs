@@ -547,12 +547,14 @@ namespace Blade
 								}
 								break;
 							}
-							// The first soft key box reached ends the search, whatever its id, and
-							// the queried name is returned unchanged. Controls later in the array
-							// and the local variables are then not examined.
+							// A soft key box with the queried id gives the queried name unchanged.
 							case "Blade.BladeSoftKeyBox":
 							{
-								return sSharedVar;
+								if (string.Compare(((BladeSoftKeyBox)bControl).ControlId, sSharedVar, true) == 0)
+								{
+									return sSharedVar;
+								}
+								break;
 							}
 							default:
 							{
