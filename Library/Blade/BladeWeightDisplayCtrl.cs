@@ -197,6 +197,12 @@ namespace Blade
 
 		private void WgtTimerOnTick(object state)
 		{
+			// The timer fires on a thread-pool thread; the control is used on its own thread.
+			if (InvokeRequired)
+			{
+				BeginInvoke(new System.Threading.TimerCallback(WgtTimerOnTick), new object[] { state });
+				return;
+			}
 			// The timer is stopped first, so the status message shows again when the next valid
 			// frame restarts it.
 			StopWgtTimer();
@@ -253,7 +259,7 @@ namespace Blade
 					//	Bit 0 is used to indicate that weight is shut of.
 					//	Bit 1 is used to indicate the sign of the weight (1=Negative, 0=Positive)
 					//	Bit 2 is used to indicate that weight is valid
-					//	Bit 3 is used to indicate that the weighing platform is stable 
+					//	Bit 3 is set while the weighing platform is in motion, clear when it is stable
 					//	Bit 4 is used to indicate that the weight is shown in kg. If bit is 0, weight is in Ib
 					//	Bit 5 reserved for another type of unit
 					//	Bit 6 reserved for another type of unit
@@ -491,7 +497,7 @@ namespace Blade
 						//	Bit 0 is used to indicate that weight is shut of.
 						//	Bit 1 is used to indicate the sign of the weight (1=Negative, 0=Positive)
 						//	Bit 2 is used to indicate that weight is valid
-						//	Bit 3 is used to indicate that the weighing platform is stable 
+						//	Bit 3 is set while the weighing platform is in motion, clear when it is stable
 						//	Bit 4 is used to indicate that the weight is shown in kg. If bit is 0, weight is in Ib
 						if ((bData[1] & 0x08) == 0x08)
 							ShowStable = false;
