@@ -1030,11 +1030,10 @@ public partial class InSiteTerminal {
 		        sRef = sSecond;
 		        sTarget = sFirst;
 	        }
-	        // sType was upper-cased, so it never equals "e" or "u" here, and every path returns
-	        // the invalid-format value. The PY branch below is not reached.
+	        // sType was upper-cased with the rest of the format text.
 	        switch(sType) {
-		        case "e":
-		        case "u":
+		        case "E":
+		        case "U":
 		        {
 			        break;
 		        }
@@ -1095,7 +1094,7 @@ public partial class InSiteTerminal {
 
 		        case "PY":	//polarity
 		        {
-			        if(sType == "e") {	//stroke
+			        if(sType == "E") {	//stroke
 				        sValue = "+";
 			        }
 			        else {	//movement
