@@ -822,11 +822,15 @@ public partial class TerminalDataManager
                         iCount = 1;
                         sVehicleID = sVariableID.Substring(4, 2);
                         sTempVariableID[0] = "DP" + sVehicleID + "08";
-                        // Any non-zero value clears DP..08. For "0", sTempValue[0] is left unset,
-                        // and that unset value is what gets written.
+                        // The alias is the reverse of DP..08: any non-zero value clears it and
+                        // "0" sets it, as the alias is read back.
                         if (sValue != "0")
                         {
                             sTempValue[0] = "0";
+                        }
+                        else
+                        {
+                            sTempValue[0] = "1";
                         }
                         break;
 
