@@ -940,7 +940,7 @@ public partial class InSiteTerminal
     /// Writes one element of an array setting by rebuilding the whole space-separated value and
     /// writing it back. Only raw config types ABY, ABL and AL are handled. Any other type, an
     /// unknown variable, or an empty current value returns false. Exceptions are logged and the
-    /// method then returns true.
+    /// method then returns false.
     /// </summary>
     public bool SetVariable(string sVariableID, Int32 nArrayIndex, string sValue)
     {

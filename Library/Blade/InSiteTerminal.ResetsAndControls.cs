@@ -675,8 +675,8 @@ public partial class InSiteTerminal
 
     /// <summary>
     /// The reset order is Scale 1, Application, Terminal, Maintenance, Communication, then the
-    /// tables. Any group failure stops the sequence with the failure message. An exception is only
-    /// logged, and true is still returned.
+    /// tables. Any group failure stops the sequence with the failure message. An exception is
+    /// logged and returns false, so the caller reports the failure.
     /// </summary>
     private bool ResetAllValues()
     {
@@ -734,6 +734,7 @@ public partial class InSiteTerminal
         catch (Exception Ex)
         {
             Console.WriteLine("IND560  ResetAll " + Ex.Message);
+            return false;
         }
         return true;
     }
