@@ -218,6 +218,9 @@ public partial class TableValueStore
             dtr[CALTEST_TESTLOAD] = scTemp[1];
             dtr[CALTEST_TOLERANCE] = scTemp[2];
             dtr[CALTEST_PROMPT] = scTemp[3];
+            // The prompt is the last field, so the commas it holds split it further.
+            for (int i = 4; i < scTemp.Count; i++)
+                dtr[CALTEST_PROMPT] += "," + scTemp[i];
 
             dtDest.Rows.Add( dtr );
         }
