@@ -684,26 +684,23 @@ namespace Blade {
 
             int nCurIndex = GetActiveFormatIndex();
 
-            // Seeds the first run with character 0 and the font it is shown in.
+            // Seeds the first run with the font character 0 is shown in.
             ActiveView.SelectionStart = 0;
             ActiveView.SelectionLength = 1;
             Font CurFont = ActiveView.SelectionFont;
-            string szNewStr = ActiveView.SelectedText;
+            string szNewStr = "";
 
             HeaderFooterConst.TOKEN_TYPE TokenType = HeaderFooterConst.TOKEN_TYPE.TEXT;
             string szNameToken = "";
 
-            char[] cTagStart = {'&',']'};
-
             DataRow NewRow = null;
 
             int i;
-            // Walks the text one character at a time from index 1, because character 0 already
-            // seeded szNewStr and CurFont. Setting SelectionStart keeps the length of 1, so each
-            // step selects only character i. The pending run is written out on the last character,
-            // on a newline, or when the font changes. On a font change, character i is not part of
+            // Walks the text one character at a time from index 0. Setting SelectionStart keeps
+            // the length of 1, so each step selects only character i. The pending run is written
+            // out on the last character, on a newline, or when the font changes. On a font change, character i is not part of
             // the run being written; it starts the next run.
-            for (i = 1; i < ActiveView.Text.Length; i ++) {
+            for (i = 0; i < ActiveView.Text.Length; i ++) {
                 ActiveView.SelectionStart = i;
                 // Characters that are not plain text, such as embedded objects, are skipped and
                 // add nothing to any run.
@@ -725,25 +722,18 @@ namespace Blade {
                         szNewStr += ActiveView.SelectedText;
                     }
 
-					// Splitting on '&' and ']' cuts tag markers out of the run. For "Pg &[X] ok"
-					// the pieces are "Pg ", "[X" and " ok". Empty pieces are dropped below.
-					string[] ss = szNewStr.Split(cTagStart);
+					// Splitting around each "&[...]" keeps it as a piece of its own. For
+					// "Pg &[X] ok" the pieces are "Pg ", "&[X]" and " ok". Empty pieces are
+					// dropped below.
+					string[] ss = System.Text.RegularExpressions.Regex.Split(szNewStr, @"(&\[[^\]]*\])");
 					foreach ( string s in ss ) {
 						szNameToken = s;
 
 						if(szNameToken.Length > 0) {
-							if (szNameToken[0]=='[') {
-								// Split removed the closing ']', so it is put back to give "[X]"
-								// before the tag lookup.
-								szNameToken += ']';
-							}
-
-							// A piece is a tag only when "&" plus the piece equals a predefined
-							// tag; it is then stored with the '&' restored. Any other bracketed
-							// piece is stored as text, keeping the restored ']'.
-							if ( IsTag(szNameToken) ) {   
+							// A piece is a tag only when it equals a predefined tag. Any other
+							// piece is stored as text, as typed.
+							if ( szNameToken.StartsWith("&[") && IsTag(szNameToken.Substring(1)) ) {   
 								TokenType = HeaderFooterConst.TOKEN_TYPE.TAG;
-								szNameToken = "&" + szNameToken;
 							}
 							else if (szNameToken == "\n") {
 								TokenType = HeaderFooterConst.TOKEN_TYPE.NEWLINE;
