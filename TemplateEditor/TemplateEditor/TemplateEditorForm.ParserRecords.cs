@@ -184,11 +184,12 @@ namespace TemplateEditor
 				{
 					if (ParentExist(TemplateID, Convert.ToInt32(Row["ParentID"])))
 					{
-						// Count is a reference count: a repeated link raises it instead of adding
-						// a second row.
-						nCount = Convert.ToInt32(Row["Count"]);
+						// Count is a reference count: a repeated link raises this template's own
+						// row instead of adding a second one.
+						DataRow OwnRow = m_dtParentTable.Select("TemplateID = '" + TemplateID + "' AND ParentID = '" + Row["ParentID"] + "'")[0];
+						nCount = Convert.ToInt32(OwnRow["Count"]);
 						nCount++;
-						Row["Count"] = nCount.ToString();
+						OwnRow["Count"] = nCount.ToString();
 					}
 					else
 					{
@@ -308,28 +309,29 @@ namespace TemplateEditor
 				// disturb the iteration.
 				foreach (DataRow ChildRowItem in ChildRow.GetChildRows(m_ParentRelation))
 				{
+					// Entries shared with the removed parent's own ancestors, or the parent
+					// itself, lose one reference. At zero the row is deleted.
+					bool bCommon = Convert.ToInt32(ChildRowItem["ParentID"]) == ParentID;
 					foreach (DataRow ParentRowItem in ParentRow.GetChildRows(m_ParentRelation))
 					{//Look for common items most exterior parents
-						// Entries shared with the removed parent's own ancestors, or the parent
-						// itself, lose one reference. At zero the row is deleted.
-						if (Convert.ToInt32(ChildRowItem["ParentID"]) == Convert.ToInt32(ParentRowItem["ParentID"])
-							|| Convert.ToInt32(ChildRowItem["ParentID"]) == ParentID)
-						{//Common most exterior: decrease count
-							nCount = Convert.ToInt32(ChildRowItem["Count"]);
-							nCount--;
-							if(nCount > 0)
-							{
-								ChildRowItem["Count"] = nCount.ToString();
-							}
-							else
-							{
-								ChildRowItem.Delete();
-							}
-							// AcceptChanges removes deleted rows from the table, so later lookups
-							// no longer see them.
-							m_dtParentTable.AcceptChanges();
-							break;
+						if (Convert.ToInt32(ChildRowItem["ParentID"]) == Convert.ToInt32(ParentRowItem["ParentID"]))
+							bCommon = true;
+					}
+					if (bCommon)
+					{//Common most exterior: decrease count
+						nCount = Convert.ToInt32(ChildRowItem["Count"]);
+						nCount--;
+						if(nCount > 0)
+						{
+							ChildRowItem["Count"] = nCount.ToString();
 						}
+						else
+						{
+							ChildRowItem.Delete();
+						}
+						// AcceptChanges removes deleted rows from the table, so later lookups
+						// no longer see them.
+						m_dtParentTable.AcceptChanges();
 					}					
 				}
 				//--displaying
