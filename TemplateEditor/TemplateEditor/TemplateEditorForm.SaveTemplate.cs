@@ -168,7 +168,9 @@ using TEMPLATEPARSERLib;
      {
         try
         {
-            SaveCurrentTemplate();
+            // Emitted code too long to store stops the save; the message has been shown.
+            if(!SaveCurrentTemplate())
+                return false;
             
             int index;
             for(index = 0; index < m_nMaxTemplates; index++)
