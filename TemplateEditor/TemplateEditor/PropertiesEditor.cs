@@ -1628,6 +1628,7 @@ namespace TemplateEditor
 					DataLength = Convert.ToInt32(ShareProfix);
 				}
 				
+				object[] OldValues = Table.Rows[m_nActiveIndex].ItemArray;
 				if (RecordType  == RECORD_TYPE.RECORD_TYPE_LOCAL_SHARED_DATA || 
 				    RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_SHARED_DATA || 
 				    RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_FORMAT ||
@@ -1635,18 +1636,6 @@ namespace TemplateEditor
 				    RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE ||
 					RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
 				{
-					// LocalTemplate Needs the deletion of shared parent
-					if (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
-					{
-						if (GetActiveTemplateID != null && DeleteParent != null)
-						{
-							// Characters 5 and 6 of the data give the id passed first, e.g.
-							// "pt0103" gives 3. This runs before Check_with_template, so it
-							// happens even when that check rejects the record.
-							DeleteParent(Convert.ToInt32(ShareProfix.Substring(4,2)), GetActiveTemplateID());
-						}
-					}
-
 					// Check if template, local shared data, remote shared data
 					ScId = Convert.ToInt32(ShareProfix.Substring(4,2));
 					// ScId uses the same two digits, so data shorter than six characters throws
@@ -1693,10 +1682,26 @@ namespace TemplateEditor
 				if (Check_with_template != null)
 				{
 					// RecordType here is the type read before the Type column was rewritten above.
-					// Shareno is 0 when the prefix box is empty.
+					// Shareno is 0 when the prefix box is empty. A refused record keeps the type
+					// and prefix it had.
 					if (Check_with_template(ShareProfix, DataLength, RecordLength, Justification, RecordType, Shareno, bEOL,
 						SplCharValue, bLeadZero ) == false)
+					{
+						Table.Rows[m_nActiveIndex].ItemArray = OldValues;
 						return false;
+					}
+				}
+
+				// LocalTemplate Needs the deletion of shared parent
+				if (RecordType == RECORD_TYPE.RECORD_TYPE_LOCAL_TEMPLATE || RecordType == RECORD_TYPE.RECORD_TYPE_REMOTE_TEMPLATE)
+				{
+					if (GetActiveTemplateID != null && DeleteParent != null)
+					{
+						// Characters 5 and 6 of the data give the id passed first, e.g.
+						// "pt0103" gives 3. This runs once Check_with_template has accepted the
+						// record.
+						DeleteParent(Convert.ToInt32(ShareProfix.Substring(4,2)), GetActiveTemplateID());
+					}
 				}
 																						
 
@@ -1962,13 +1967,14 @@ namespace TemplateEditor
 		// Captures return and escape keys to handle save and cancel properly 
 		protected override bool ProcessDialogKey(System.Windows.Forms.Keys keyData)
 		{
-			// Return saves and Escape cancels from anywhere in the panel. Both keys are consumed,
-			// so child controls never receive them, and the handlers get a null sender and null
-			// args.
+			// Return saves (in edit mode only) and Escape cancels from anywhere in the panel. Both
+			// keys are consumed, so child controls never receive them, and the handlers get a null
+			// sender and null args.
 			switch (keyData)
 			{
 				case System.Windows.Forms.Keys.Return:
-					SaveButton_Click(null, null);
+					if (!m_bReadOnly)
+						SaveButton_Click(null, null);
 					return true;
 	
 				case System.Windows.Forms.Keys.Escape:
