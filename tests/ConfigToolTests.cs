@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -173,6 +175,33 @@ namespace Tests
 				Assert.Throws<WebException>(() => client.FTPChangeDir("flash:"));
 				client.FTPClose();
 			}
+		}
+
+		/// <summary>
+		/// View › Header/Footer › Customize: OK writes each section's runs as rows of the format;
+		/// text keeps its '&' and brackets, a tag is a row of its own, and a one-character
+		/// section is written too.
+		/// </summary>
+		[Fact]
+		public void HeaderSectionsAreWrittenAsTyped()
+		{
+			DataTable table = new DataTable();
+			foreach (string column in new string[] { "ID", "Justification", "Type", "Data", "FontName", "FontSize", "Bold", "Italic", "Underline", "Strikeout" })
+				table.Columns.Add(column);
+			using (HeadFootSelector selector = new HeadFootSelector())
+			{
+				selector.GetCurrentTable += () => table;
+				selector.GetActiveFormatIndex += () => 1;
+				selector.UpdateFormatInfo += () => { };
+				Font font = new Font("Arial", 10);
+				selector.UpdateSection(HeaderFooterConst.SECTION_TYPE.LEFT_SECTION, "R&D [1] &[Page]", font);
+				selector.UpdateSection(HeaderFooterConst.SECTION_TYPE.CENTER_SECTION, "&[Date]", font);
+				selector.UpdateSection(HeaderFooterConst.SECTION_TYPE.RIGHT_SECTION, "X", font);
+				selector.Show();
+				Application.DoEvents();
+				Field<Button>(selector, "button1").PerformClick();
+			}
+			Assert.Equal(new string[] { "TEXT:R&D [1] ", "TAG:&[Page]", "TAG:&[Date]", "TEXT:X" }, table.Rows.Cast<DataRow>().Select(r => r["Type"] + ":" + r["Data"]).ToArray());
 		}
 	}
 }
