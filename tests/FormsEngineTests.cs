@@ -124,6 +124,15 @@ namespace Tests
 			Assert.Equal("2", changed.Value);
 			Assert.Equal("Unit03", changed.WriteVariables);
 
+			// A value the host sets while the combo is hidden does not swallow the user's next pick.
+			refresh = RefreshType.REFRESHTYPE_INVISABLE;
+			form.RefreshControls("Unit03");
+			form.SetValue("Unit03", "1");
+			refresh = RefreshType.REFRESHTYPE_SHOW;
+			form.RefreshControls("Unit03");
+			((ComboBox)Find("BladeComboBox", null)).SelectedIndex = 0;
+			Assert.Equal("0", controlEvents.Last().Value);
+
 			Control edit = Find("BladeTextBox", null);
 			edit.Focus();
 			Application.DoEvents();
