@@ -211,13 +211,13 @@ public partial class TableValueStore
             DataRow dtr;
             dtr = dtDest.NewRow();
             // Each stored row is a single CSV string of step, test load, tolerance and prompt. A
-            // row with fewer than four fields throws here.
+            // row with fewer than three fields throws here; an empty prompt leaves no fourth.
             scTemp = GetStringCollectionFromCSV(dtSource.Rows[iRow][CALTEST_STEP].ToString());
 
             dtr[CALTEST_STEP] = scTemp[0];
             dtr[CALTEST_TESTLOAD] = scTemp[1];
             dtr[CALTEST_TOLERANCE] = scTemp[2];
-            dtr[CALTEST_PROMPT] = scTemp[3];
+            dtr[CALTEST_PROMPT] = scTemp.Count > 3 ? scTemp[3] : "";
             // The prompt is the last field, so the commas it holds split it further.
             for (int i = 4; i < scTemp.Count; i++)
                 dtr[CALTEST_PROMPT] += "," + scTemp[i];
