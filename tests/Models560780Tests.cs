@@ -337,6 +337,10 @@ namespace Tests
 			DataTable dt = null;
 			Assert.True(m.LoadDataTable("TareTableList", "", ref dt));
 			dt.Rows.Add("3", "2.5", "kg", "Pail", 2, "5");
+			DataTable cal = null;
+			Assert.True(m.LoadDataTable("CalibrationTestList1", "", ref cal));
+			cal.Rows.Add("1", "10", "0.1", "Load 10 kg, then press OK");
+			cal.Rows.Add("2", "20", "0.1", "");
 			m.Notes = "Note";
 			Assert.True(m.WriteToDataXML(sFile));
 
@@ -350,6 +354,8 @@ namespace Tests
 			Assert.Equal(1, dt2.Rows.Count);
 			foreach (DataColumn c in dt.Columns)
 				Assert.Equal(dt.Rows[0][c.ColumnName].ToString(), dt2.Rows[0][c.ColumnName].ToString());
+			Assert.True(m2.LoadDataTable("CalibrationTestList1", "", ref cal));
+			Assert.Equal(new object[] { "Load 10 kg, then press OK", "" }, new object[] { cal.Rows[0]["Prompt"], cal.Rows[1]["Prompt"] });
 		}
 
 		[Fact]
