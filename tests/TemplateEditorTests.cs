@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using TemplateEditor;
 using Xunit;
@@ -212,6 +215,29 @@ namespace Tests
 					editor.WaitForExit(5000);
 				Directory.Delete(dir, true);
 			}
+		}
+
+		/// <summary>
+		/// The parent lists kept for the parser's template calls: a template keeps one row per
+		/// ancestor, counted on its own row, and a call removed from a template no template calls
+		/// drops the link.
+		/// </summary>
+		[Fact]
+		public void ParentListsCountEachAncestorOnTheTemplateItself()
+		{
+			TemplateEditorForm editor = (TemplateEditorForm)FormatterServices.GetUninitializedObject(typeof(TemplateEditorForm));
+			GC.SuppressFinalize(editor);
+			typeof(TemplateEditorForm).GetField("m_nMaxTemplates", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, 5);
+			Action<string, object[]> call = (name, args) => typeof(TemplateEditorForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(editor, args);
+			call("CreateTemplateTables", null);
+			call("AddParent", new object[] { 2, 1 });
+			call("AddParent", new object[] { 3, 1 });
+			call("AddParent", new object[] { 3, 2 });
+			DataTable parents = (DataTable)typeof(TemplateEditorForm).GetField("m_dtParentTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+			Func<string> links = () => string.Join(" ", parents.Rows.Cast<DataRow>().Select(r => r["TemplateID"] + "<" + r["ParentID"] + "x" + r["Count"]));
+			Assert.Equal("2<1x1 3<1x2 3<2x1", links());
+			call("DeleteParent", new object[] { 2, 1 });
+			Assert.Equal("3<1x2 3<2x1", links());
 		}
 	}
 }
