@@ -1641,15 +1641,15 @@ namespace TemplateEditor
 					// ScId uses the same two digits, so data shorter than six characters throws
 					// and the save returns false. With a share number the record becomes remote,
 					// and without one it becomes local. It becomes a template only when the data
-					// starts with "pt01" and ScId is between 1 and MaxTemplates, e.g. "pt0103"
-					// with MaxTemplates 5.
+					// starts with "pt01", in either case, and ScId is between 1 and MaxTemplates,
+					// e.g. "pt0103" with MaxTemplates 5.
 					if (RemoteEdit.Text.Length > 0)
 					{
 						Shareno = Convert.ToInt32(RemoteEdit.Text);
 						// The prefix is stored without padding, e.g. "07" is stored as "7".
 						// UpdateFields_From_XML pads it back for display.
 						Table.Rows[m_nActiveIndex]["sharePrefix"] = Shareno.ToString();
-						if (String.Compare(ShareProfix, 0, "pt01" ,0, 4) == 0 &&
+						if (String.Compare(ShareProfix, 0, "pt01" ,0, 4, true) == 0 &&
 						    ScId > 0 &&
 						    ScId <= MaxTemplates)
 						{
@@ -1664,7 +1664,7 @@ namespace TemplateEditor
 					else
 					{
 						Table.Rows[m_nActiveIndex]["sharePrefix"] ="";
-						if (String.Compare(ShareProfix, 0, "pt01" ,0, 4) == 0 &&
+						if (String.Compare(ShareProfix, 0, "pt01" ,0, 4, true) == 0 &&
 						    ScId > 0 &&
 						    ScId <= MaxTemplates)
 						{

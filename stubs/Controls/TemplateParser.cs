@@ -459,7 +459,7 @@ namespace Stubs
 		private static bool IsTemplateName(string szName)
 		{
 			int nNumber;
-			return szName.Length == 6 && szName.StartsWith("pt01") && Int32.TryParse(szName.Substring(4), out nNumber) && nNumber > 0;
+			return szName.Length == 6 && szName.StartsWith("pt01", StringComparison.OrdinalIgnoreCase) && Int32.TryParse(szName.Substring(4), out nNumber) && nNumber > 0;
 		}
 
 		private static short TemplateNumber(string szName)
