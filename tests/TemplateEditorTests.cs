@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Windows.Forms;
 using TemplateEditor;
 using Xunit;
 
@@ -238,6 +239,57 @@ namespace Tests
 			Assert.Equal("2<1x1 3<1x2 3<2x1", links());
 			call("DeleteParent", new object[] { 2, 1 });
 			Assert.Equal("3<1x2 3<2x1", links());
+		}
+
+		/// <summary>
+		/// The properties panel saving a shared-data record: a template call typed into its
+		/// upper-case data box becomes a template record, and one the template check refuses keeps
+		/// its type and parent link.
+		/// </summary>
+		[Fact]
+		public void PanelSavesATypedTemplateCallOnlyWhenTheCheckTakesIt()
+		{
+			DataTable records = new DataTable();
+			foreach (string column in new string[] { "Type", "Data", "DataLength", "Justification", "RecordLength", "sharePrefix", "EOL", "SplValue", "RecordStatus", "LeadZero" })
+				records.Columns.Add(column);
+			records.Rows.Add("263", "ce0103", "6", "0", "0", "", "False", "0", "0", "False");
+			records.AcceptChanges();
+			bool accept = false;
+			int unlinked = 0;
+			using (PropertiesEditor panel = new PropertiesEditor())
+			{
+				panel.GetDataTable = () => records;
+				panel.GetMessageString = id => "";
+				panel.ValidateInputData = (field, data) => true;
+				panel.Check_with_template = (data, dataLength, recordLength, justification, type, share, eol, special, leadZero) => accept;
+				panel.GetActiveTemplateID = () => 1;
+				panel.DeleteParent = (template, parent) => unlinked++;
+				panel.MaxTemplates = 5;
+				panel.OnRecordSelected(0);
+				panel.ReadOnly = false;
+				((TextBox)typeof(PropertiesEditor).GetField("TextEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel)).Text = "PT0103";
+				Func<bool> save = () => (bool)typeof(PropertiesEditor).GetMethod("UpdateFields_To_XML", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, null);
+
+				Assert.False(save());
+				Assert.Equal(new object[] { "263", "ce0103" }, new object[] { records.Rows[0]["Type"], records.Rows[0]["Data"] });
+
+				accept = true;
+				Assert.True(save());
+				Assert.Equal(new object[] { "265", "PT0103" }, new object[] { records.Rows[0]["Type"], records.Rows[0]["Data"] });
+
+				// Now a template record: a refused edit leaves its parent link alone.
+				accept = false;
+				Assert.False(save());
+				Assert.Equal(0, unlinked);
+				accept = true;
+				Assert.True(save());
+				Assert.Equal(1, unlinked);
+
+				// Return saves only in edit mode.
+				panel.ReadOnly = true;
+				typeof(PropertiesEditor).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { Keys.Return });
+				Assert.Equal(1, unlinked);
+			}
 		}
 	}
 }
