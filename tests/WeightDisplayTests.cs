@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Blade;
 using Xunit;
@@ -55,6 +56,17 @@ namespace Tests
 				Assert.Equal("100", display.TareWeight);
 				Assert.Equal("kg ", display.Unit);
 				Assert.True(display.ShowNet);
+
+				// Ten seconds without a frame: the timeout is reported on the form's own thread.
+				int nThread = -1;
+				form.OnCommTimeOutEvent += delegate { nThread = Thread.CurrentThread.ManagedThreadId; };
+				DateTime until = DateTime.Now.AddSeconds(15);
+				while (nThread < 0 && DateTime.Now < until)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.Equal(Thread.CurrentThread.ManagedThreadId, nThread);
 				form.UnLoadForm(false);
 			}
 		}
