@@ -698,8 +698,8 @@ namespace Blade {
             int i;
             // Walks the text one character at a time from index 0. Setting SelectionStart keeps
             // the length of 1, so each step selects only character i. The pending run is written
-            // out on the last character, on a newline, or when the font changes. On a font change, character i is not part of
-            // the run being written; it starts the next run.
+            // out on the last character, on a newline, or when the font changes. On a font change,
+            // character i is not part of the run being written; it starts the next run.
             for (i = 0; i < ActiveView.Text.Length; i ++) {
                 ActiveView.SelectionStart = i;
                 // Characters that are not plain text, such as embedded objects, are skipped and
