@@ -218,6 +218,14 @@ namespace Tests
 				Assert.Equal("999", terminal.Store["CS0102"]);
 				Assert.Equal("55", terminal.Store["SU0138"]);
 				Assert.Equal("Admin", terminal.Store["XU0101"]);     // the terminal keeps a user to log in with
+
+				// A reset list that holds no groups stops the write, and the host is told.
+				string dir = Beside("IND310");
+				List<string> said = new List<string>();
+				model = new TerminalDataManager(Path.Combine(dir, "IND310.xml"), Path.Combine(dir, "IND310Data.xml"), Path.Combine(dir, "IND310.bcf"), file);
+				model.OnProductTalk += (iID, sData) => { said.Add(iID + ":" + sData); return true; };
+				model.WriteAllToTerminal(file);
+				Assert.Contains(said, s => s.StartsWith("4:"));
 			}
 			finally { File.Delete(file); }
 		}

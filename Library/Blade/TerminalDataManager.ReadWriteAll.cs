@@ -637,6 +637,7 @@ namespace Blade {
 			catch( System.Exception e )
 				{
 				System.Console.WriteLine( "IND780 ReadAll" + e.Message );
+				productTalkHandler( 4, e.Message );
 				}
 			m_bWriteAllInProgress = false;
 			}//WriteAllToTerminal
