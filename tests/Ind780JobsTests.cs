@@ -119,6 +119,13 @@ namespace Tests
 			// file lacks is sent at its default.
 			Assert.Contains("WRITE CE0103 150", m_Sent);
 			Assert.Contains("WRITE CE0104 1", m_Sent);
+
+			// A reset list that holds no groups stops the write, and the host is told.
+			string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "writeall780") + @"\";
+			TableValueStore m3 = new TableValueStore(sPath + "IND780.xml", sPath + "IND780Data.xml", sPath + "IND780Setup.xml", sFile);
+			m3.OnProductTalk += (id, s) => { m_Talk.Add(id + ":" + s); return true; };
+			m3.WriteAllToTerminal(sFile);
+			Assert.Contains(m_Talk, s => s.StartsWith("4:"));
 		}
 
 		[Fact]

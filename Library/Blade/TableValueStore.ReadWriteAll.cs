@@ -888,6 +888,7 @@ namespace Blade
 			catch(Exception e)
 			{
 				Console.WriteLine("IND780 ReadAll"+e.Message);
+				productTalkHandler(4, e.Message);
 			}
 			m_bWriteAllInProgress = false;
 		}
